@@ -1,0 +1,9 @@
+using System;
+
+namespace Calrira
+{
+    public class ConsumablePurchase
+    {
+        public DateTime PurchaseDateUtc { get; set; }
+    }
+}

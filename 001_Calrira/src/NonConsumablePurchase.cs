@@ -1,0 +1,9 @@
+using System;
+
+namespace Calrira
+{
+    public class NonConsumablePurchase
+    {
+        public DateTime PurchaseDateUtc { get; set; }
+    }
+}

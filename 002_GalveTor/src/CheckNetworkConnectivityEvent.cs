@@ -1,0 +1,9 @@
+namespace GalveTor
+{
+    public class CheckNetworkConnectivityEvent
+    {
+        public CheckNetworkConnectivityEvent()
+        {
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using System.Globalization;
+using Xamarin.Forms;
+
+namespace GalveTor.Converters
+{
+    public class HasValue : BaseConverter
+    {
+        public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            bool retVal = false;
+
+            if (value != null)
+            {
+                retVal = true;
+            }
+
+            return retVal;
+        }
+    }
+}

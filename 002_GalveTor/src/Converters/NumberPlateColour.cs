@@ -1,0 +1,20 @@
+using Xamarin.Forms;
+using System;
+
+namespace GalveTor.Converters
+{
+    public class NumberPlateColour : IValueConverter
+    {
+        #region methods
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value as Vdm;
+        }
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return "";
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace GalveTor.CustomRenderers
+{
+    public class CustomDatePicker : DatePicker
+    {
+        public CustomDatePicker()
+        {
+        }
+    }
+}

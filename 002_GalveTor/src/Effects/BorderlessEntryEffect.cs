@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace GalveTor.Effects
+{
+    public class BorderlessEntryEffect : RoutingEffect
+    {
+        public BorderlessEntryEffect() : base("GalveTor.BorderlessEntryEffect")
+        {
+        }
+
+    }
+}

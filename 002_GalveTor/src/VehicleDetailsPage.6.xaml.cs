@@ -1,0 +1,11 @@
+namespace GalveTor
+{
+	[Xamarin.Forms.Xaml.XamlFilePath("VehicleDetailsPage.xaml")]
+	public partial class VehicleDetailsPage : BaseContentPage
+	{
+		public VehicleDetailsPage()
+		{
+			this.InitializeComponent();
+		}
+	}
+}

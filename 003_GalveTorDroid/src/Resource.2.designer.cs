@@ -1,0 +1,19 @@
+namespace GalveTor.Droid
+{
+	public partial class Resource
+	{
+		
+		public partial class Style
+		{
+			
+			static Style()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Style()
+			{
+			}
+		}
+	}
+}
