@@ -1,7 +1,4 @@
 using FFImageLoading.Forms;
-using GradientProgressBarControl;
-using ImageAndVideoPicker;
-using Plugin.CrossShove;
 using Plugin.CrossShovePlugin;
 using Plugin.DeviceInfo;
 using Plugin.Media;
@@ -10,10 +7,6 @@ using Rg.Plugins.Popup.Services;
 using Syncfusion.DataSource.Extensions;
 using Syncfusion.ListView.XForms;
 using Version.Plugin;
-using GalveTor.Helper;
-using GalveTor.InstancePages;
-using GalveTor.Interfaces;
-using GalveTor.LogBook;
 using GalveTor.Models;
 using GalveTor.Popups;
 using GalveTor.ViewModels;
@@ -25,7 +18,6 @@ namespace GalveTor
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ArchivePage : BaseContentPage
     {
-        public override bool AutoHideNavigationBar { get => true; }
 
         private DataTemplate CreateDeleteButtonTemplate()
         {

@@ -33,7 +33,7 @@ namespace GalveTor
                     : Device.RuntimePlatform == Device.Android ? new Thickness(-15, 5, 0, 0)
                     : default(Thickness)
             };
-            reminderTabs.GestureRecognizers.Add(CreateTemplateTap("TapCustomReminderTabs", archivePage));
+            reminderTabs.GestureRecognizers.Add(CreateTemplateTap("TapReminderTabs", archivePage));
 
             var tabBackgroundConverter = (IValueConverter)FindTemplateResource("GarageTabBackgroundColour");
             var tabTextConverter = (IValueConverter)FindTemplateResource("GarageCustomReminderText");

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using GalveTor.Models.Entities;
 using GalveTor.Popups;
 using GalveTor.Services;
-using GalveTor.Viewmodel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -348,7 +347,7 @@ namespace GalveTor
                             hub.Publish(new ProgressEvent(ProgressEvent.ProgressEventEnum.displaySpinner, "Updating MOT & Tax\nfor " + _Vdm.VehicleDetails.Registration));
                             AnalyticsManager.RegisterEvent(this, Constants.ANALYTIC_EVENT_ARCHIVE_ACTION, new Dictionary<string, string> { { "Action", action } });
 
-                            garageUpdateResponse = await VelmeVikService.Instance.UpdateIndividualVehicle(_Vdm);
+                            garageUpdateResponse = await VelmeVikService.Instance.UpdateIndividualVehicle(_Vdm, true);
                             Vehicles[Vehicles.IndexOf(_Vdm)] = VelmeVikService.Instance.GetVdm(_Vdm.VehicleDetails.Registration);
 
                             await ProcessGarageUpdateResults(true, garageUpdateResponse);

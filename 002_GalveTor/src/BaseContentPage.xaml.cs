@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Runtime.CompilerServices;
 using Xamarin.Forms;
+using static Xamarin.Forms.Button;
 using Xamarin.Essentials;
 
 using Ninject;

@@ -68,7 +68,7 @@ namespace GalveTor
 
                 var nameScope = new NameScope();
                 NameScope.SetNameScope(cell, nameScope);
-                nameScope.RegisterName("ContactFinanceButton", contactFinanceButton);
+                ((INameScope)nameScope).RegisterName("ContactFinanceButton", contactFinanceButton);
 
                 cell.View = detailsLayout;
                 return cell;

@@ -9,7 +9,6 @@ using PubSub;
 using Syncfusion.Licensing;
 using GalveTor.Services;
 using GalveTor.Services.InternetConnectivity;
-using GalveTor.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

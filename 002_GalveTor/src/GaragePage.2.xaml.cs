@@ -7,8 +7,6 @@ using Syncfusion.DataSource.Extensions;
 using System.Threading.Tasks;
 using GalveTor.Models;
 using GalveTor.Models.Entities;
-using GalveTor.Repository;
-using GalveTor.Resources;
 using GalveTor.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -21,7 +19,7 @@ namespace GalveTor
         private async void HandleArchiveEvent(ArchiveEvent archiveEvent)
         {
 	        GarageList.DataSource.RefreshFilter();            
-            await VelmeVikService.Instance.SaveGarage(saveToCloud: false);
+            await VelmeVikService.Instance.SaveGarage(true, true, false);
             if (archiveEvent != null && !archiveEvent.archiving)
             {
                 if (archiveEvent.archivedVehiclesList != null && archiveEvent.archivedVehiclesList.Count > 0)
@@ -220,13 +218,13 @@ namespace GalveTor
                     }
 
                     if (PULL_TO_REFRESH_ALL_VEHICLES.Equals(action))
-                        garageUpdateResponse = await VelmeVikService.Instance.UpdateGarage(dueReminders: false, updateNotUpdatedFor7Days: false);
+                        garageUpdateResponse = await VelmeVikService.Instance.UpdateGarage(UpdateVehiclesDueMotOrTax: false, UpdateVehiclesNotUpdatedFor7Days: false);
 
                     if (PULL_TO_REFRESH_DUE_MOT_AND_TAX.Equals(action))
-                        garageUpdateResponse = await VelmeVikService.Instance.UpdateGarage(dueReminders: true, updateNotUpdatedFor7Days: false);
+                        garageUpdateResponse = await VelmeVikService.Instance.UpdateGarage(UpdateVehiclesDueMotOrTax: true, UpdateVehiclesNotUpdatedFor7Days: false);
 
                     if (PULL_TO_REFRESH_VEHICLES_NOT_UPDATED_FOR_7_DAYS.Equals(action))
-                        garageUpdateResponse = await VelmeVikService.Instance.UpdateGarage(dueReminders: false, updateNotUpdatedFor7Days: true);
+                        garageUpdateResponse = await VelmeVikService.Instance.UpdateGarage(UpdateVehiclesDueMotOrTax: false, UpdateVehiclesNotUpdatedFor7Days: true);
 
 
                     if (garageUpdateResponse.NumberOfSuccessfulVehicleUpdates > 0)
@@ -553,6 +551,13 @@ namespace GalveTor
                     await CloseNavigationDrawer();
                 });
 	        }
+        }
+
+        private async Task CloseNavigationDrawer()
+        {
+            foreach (var popupPage in Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.ToList())
+                if (popupPage is GalveTor.Popups.NavigationDrawerPopup)
+                    await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(popupPage);
         }
 
         public void ShowNavigationDrawer(object sender, EventArgs e)

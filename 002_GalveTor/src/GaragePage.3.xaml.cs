@@ -117,7 +117,7 @@ namespace GalveTor
 
         }
 
-        private void ListViewSwipeStarted(object sender, SwipeStartedEventArgs e)
+        private void ListViewSwipeStarted(object sender, Syncfusion.ListView.XForms.SwipeStartedEventArgs e)
         {
             //prevent the context buttons being clicked as they slide into view...its a divide by zero error in the component spread about 4 classes...wouldnt it be luvverly if it was observeable and bindable!
             IsSwiping = true;

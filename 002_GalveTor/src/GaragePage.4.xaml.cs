@@ -310,7 +310,7 @@ namespace GalveTor
             GarageList.SwipeStarted += ListViewSwipeStarted;
             GarageList.Swiping += ListViewSwiping;
             GarageList.SwipeReset += ListViewSwipeReset;
-            GroupHeaderTemplate = new DataTemplate(CreateGroupHeaderTemplate);
+            GroupHeaderTemplate = CreateGroupHeaderTemplate();
             GarageList.GroupHeaderTemplate = GroupHeaderTemplate;
             GarageList.RightSwipeTemplate = new DataTemplate(CreateRightSwipeTemplate);
             PullToRefresh.Content = GarageList;

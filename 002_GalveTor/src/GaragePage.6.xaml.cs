@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using GalveTor.Services;
 using GalveTor.Models;
 using PubSub;
-using GalveTor.Utilities;
 using FFImageLoading.Forms;
 using GalveTor.Controls;
 using GalveTor.Converters;
@@ -171,6 +170,16 @@ namespace GalveTor
 
 			return cell;
 		}
+
+		private object CreateBaseTemplate() => LoadDataTemplate();
+
+		private object CreateSortTemplate() => LoadDataTemplate();
+
+		private object CreateDragTemplate() => LoadDataTemplate();
+
+		private object CreateSelectItemTemplate() => LoadDataTemplate();
+
+		private object CreateFooterTemplate() => new StackLayout();
 
 		private static StackLayout CreateGripColumn()
 		{

@@ -6,7 +6,6 @@ namespace GalveTor
 	/// <summary>
 	/// Page that gives a list of vehicles in users' garages
 	/// </summary>
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class GaragePage : BaseContentPage
 	{
 		/// <summary>

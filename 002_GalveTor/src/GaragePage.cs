@@ -6,15 +6,13 @@ namespace GalveTor
 {
     public partial class GaragePage : BaseContentPage
     {
-        private sealed partial class dn
-        {
             private const string PageName = "GaragePageXaml";
             private const int ReminderTabCount = 8;
             private const string RegistrationPath = "VehicleDetails.Registration";
 
-            internal object LoadDataTemplate()
+            private object CreateRightSwipeTemplate()
             {
-                var page = FindByName(PageName);
+                var page = this;
 
                 var grid = new Grid
                 {
@@ -138,31 +136,13 @@ namespace GalveTor
                 view.GestureRecognizers.Add(tap);
             }
 
-            private object FindByName(string name)
-            {
-                foreach (var value in parentValues)
-                {
-                    if (!(value is BindableObject bindable))
-                        continue;
-                    var scope = Xamarin.Forms.Internals.NameScope.GetNameScope(bindable);
-                    var found = scope?.FindByName(name);
-                    if (found != null)
-                        return found;
-                }
-                throw new InvalidOperationException("Can not find the object referenced by " + name);
-            }
-
             private object FindResource(string key)
             {
-                foreach (var value in parentValues)
-                {
-                    if (value is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var resource))
-                        return resource;
-                }
-                if (Application.Current is IResourcesProvider application && application.IsResourcesCreated && application.Resources.TryGetValue(key, out var applicationResource))
+                if (Resources != null && Resources.TryGetValue(key, out var resource))
+                    return resource;
+                if (Application.Current.Resources.TryGetValue(key, out var applicationResource))
                     return applicationResource;
                 throw new KeyNotFoundException("StaticResource not found for key " + key);
             }
-        }
     }
 }

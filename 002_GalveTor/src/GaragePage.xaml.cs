@@ -516,7 +516,7 @@ namespace GalveTor
                             }
                             else
                             {
-                                if (UserSettingsModel.GarageSortEnum.None != UserSettingsService.Instance.UserSettings.GarageSort)
+                                if (UserSettingsModel.GarageSortEnum.NO_SORT != UserSettingsService.Instance.UserSettings.GarageSort)
                                 {
                                     ApplySortToVehicles();
                                 }

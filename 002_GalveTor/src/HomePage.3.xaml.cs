@@ -10,6 +10,17 @@ namespace GalveTor
 {
     public partial class HomePage : CustomKeyboardPage
     {
+        private HomePage HomePageXaml;
+        private StackLayout MainView;
+        private Controls.StatusBar StatusBar;
+        private Label ProfileImage;
+        private Image ImageLogo;
+        private Image ImageLogoLights;
+        private Label PremiumTopText;
+        private CustomEntry VehicleRegText;
+        private Button SearchButton;
+        private Button MyGarageButton;
+
         private void InitializeComponent()
         {
             var greyBackground = new Color(0.9607843160629272d, 0.9607843160629272d, 0.9607843160629272d, 1d);

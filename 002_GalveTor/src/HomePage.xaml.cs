@@ -1,4 +1,3 @@
-using CalriraSDK;
 using FFImageLoading;
 using FFImageLoading.Transformations;
 using Ninject;

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Vdm;
-using Vdm.PVD;
 using GalveTor.Services;
-using GalveTor.Db;
 using GalveTor.Models.Entities;
 using System.Threading.Tasks;
 using System.ComponentModel;
@@ -29,22 +26,22 @@ namespace GalveTor
                         return;
                     }
 
-                    InsuranceData.ConfusedIsGuestQuote = false;
-                    InsuranceData.ConfusedIsMemberQuote = true;
-                    InsuranceData.ConfusedQuoteLow = response.QuoteLow;
-                    InsuranceData.ConfusedQuoteHigh = response.QuoteHigh;
-                    InsuranceData.VendorName = response.VendorName;
-                    InsuranceData.VendorVersion = response.VendorVersion;
-                    InsuranceData.TotalExcess = response.TotalExcess;
-                    InsuranceData.Deposit = response.Deposit;
-                    InsuranceData.MonthlyPremium = response.MonthlyPremium;
-                    InsuranceData.TotalRepayable = response.TotalRepayable;
-                    InsuranceData.LegalCover = response.LegalCover;
-                    InsuranceData.CourtesyCover = response.CourtesyCover;
-                    InsuranceData.BreakdownCover = response.BreakdownCover;
-                    InsuranceData.WindscreenCover = response.WindscreenCover;
-                    InsuranceData.DefactoRating = response.DefactoRating;
-                    InsuranceData.BrandName = response.BrandName;
+                    Vdm.PVD.InsuranceData.ConfusedIsGuestQuote = false;
+                    Vdm.PVD.InsuranceData.ConfusedIsMemberQuote = true;
+                    Vdm.PVD.InsuranceData.ConfusedQuoteLow = response.QuoteLow;
+                    Vdm.PVD.InsuranceData.ConfusedQuoteHigh = response.QuoteHigh;
+                    Vdm.PVD.InsuranceData.VendorName = response.VendorName;
+                    Vdm.PVD.InsuranceData.VendorVersion = response.VendorVersion;
+                    Vdm.PVD.InsuranceData.TotalExcess = response.TotalExcess;
+                    Vdm.PVD.InsuranceData.Deposit = response.Deposit;
+                    Vdm.PVD.InsuranceData.MonthlyPremium = response.MonthlyPremium;
+                    Vdm.PVD.InsuranceData.TotalRepayable = response.TotalRepayable;
+                    Vdm.PVD.InsuranceData.LegalCover = response.LegalCover;
+                    Vdm.PVD.InsuranceData.CourtesyCover = response.CourtesyCover;
+                    Vdm.PVD.InsuranceData.BreakdownCover = response.BreakdownCover;
+                    Vdm.PVD.InsuranceData.WindscreenCover = response.WindscreenCover;
+                    Vdm.PVD.InsuranceData.DefactoRating = response.DefactoRating;
+                    Vdm.PVD.InsuranceData.BrandName = response.BrandName;
                     DefaqtoImage = "defaqto" + response.DefactoRating + ".png";
                     if (response.DefactoRating > 0)
                     {

@@ -10,7 +10,6 @@ using Xamarin.Forms;
 using GalveTor.Services;
 using GalveTor.CustomRenderers;
 using GalveTor.ViewModels;
-using GalveTor.Utilities;
 
 namespace GalveTor
 {
@@ -469,7 +468,7 @@ namespace GalveTor
 
         protected async override void OnDisappearing()
         {
-            await VelmeVikService.Instance.SaveGarage(savePvlFile: true, saveHpiFile: true, saveMigrate: false);
+            await VelmeVikService.Instance.SaveGarage(true, true, false);
             hub.Unsubscribe<ToggleVehicleInGarageEvent>(this, null);
 
             base.OnDisappearing();

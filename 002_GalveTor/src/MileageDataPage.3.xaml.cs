@@ -1,6 +1,5 @@
 namespace GalveTor
 {
-    using Shared.Model;
     using Syncfusion.SfChart.XForms;
     using Xamarin.Forms;
 
@@ -9,19 +8,5 @@ namespace GalveTor
         private static readonly long UK_AVERAGE_MILEAGE_CAR = 7090;
         private static readonly long UK_AVERAGE_MILEAGE_MOTORCYCLE = 4838;
         private static readonly double MILES_TO_KMS = 1.6;
-
-        public MileageDataPage()
-        {
-            InitializeComponent();
-
-            ScrollView.VerticalOptions = LayoutOptions.FillAndExpand;
-            ScrollView.HorizontalOptions = LayoutOptions.FillAndExpand;
-
-            MileageChart.VerticalOptions = LayoutOptions.FillAndExpand;
-            MileageChart.HorizontalOptions = LayoutOptions.FillAndExpand;
-
-            AverageMileageChart.VerticalOptions = LayoutOptions.FillAndExpand;
-            AverageMileageChart.HorizontalOptions = LayoutOptions.FillAndExpand;
-        }
     }
 }

@@ -1,4 +1,3 @@
-using Particle.Forms.Charts;
 using Syncfusion.SfChart.XForms;
 using System;
 using System.Collections.Generic;

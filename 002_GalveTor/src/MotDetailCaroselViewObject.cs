@@ -1,9 +1,5 @@
 using System;
 
-using GalveTor.Mot.Base;
-using GalveTor.Resx;
-using GalveTor.Site;
-using GalveTor.Users;
 using Xamarin.Forms;
 
 namespace GalveTor

@@ -1,13 +1,9 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GalveTor.Entities.Enums;
-using GalveTor.ObjectModel;
 using GalveTor.Models;
-using GalveTor.Entities;
 
 namespace GalveTor
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MotDetailsPage : BaseContentPage
     {
         private DataTemplate CreateDefectItemTemplate()

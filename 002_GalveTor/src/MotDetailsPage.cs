@@ -20,18 +20,6 @@ namespace GalveTor
             InitializeComponent();
         }
 
-        public MotDetailsPage(String vrm, int vehiclesSavedIndex = -1)
-        {
-            viewModel = new VehicleMotViewModel(vrm, vehiclesSavedIndex);
-
-            InitializeComponent();
-
-            viewModel.ViewMpsTestResultsRequested += ViewModel_ViewMPSTestResultsRequested;
-            viewModel.ViewRFRAlldvisoryRequested += ViewModel_ViewRFRAlldvisoryRequested;
-
-            BindingContext = viewModel;
-        }
-
         // Builds the content shown for a single MOT test.
         private View CreateMotTestView()
         {
@@ -252,8 +240,8 @@ namespace GalveTor
                 Spacing = 1
             };
             failureLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Failures"));
-            BindableLayout.SetItemTemplate(failureLayout, new DataTemplate(CreateFailureItemView));
-            BindableLayout.SetEmptyViewTemplate(failureLayout, new DataTemplate(CreateNoFailuresView));
+            BindableLayout.SetItemTemplate(failureLayout, CreateDefectItemTemplate());
+            BindableLayout.SetEmptyViewTemplate(failureLayout, CreateEmptyItemTemplate());
             failuresContainer.Children.Add(failureLayout);
             failuresFrame.Content = failuresContainer;
             mainLayout.Children.Add(failuresFrame);
@@ -300,8 +288,8 @@ namespace GalveTor
                 Spacing = 1
             };
             advisoryLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Advisories"));
-            BindableLayout.SetItemTemplate(advisoryLayout, new DataTemplate(CreateAdvisoryItemView));
-            BindableLayout.SetEmptyViewTemplate(advisoryLayout, new DataTemplate(CreateNoAdvisoriesView));
+            BindableLayout.SetItemTemplate(advisoryLayout, CreateDefectItemTemplate());
+            BindableLayout.SetEmptyViewTemplate(advisoryLayout, CreateEmptyItemTemplate());
             advisoriesContainer.Children.Add(advisoryLayout);
             advisoriesFrame.Content = advisoriesContainer;
             mainLayout.Children.Add(advisoriesFrame);
@@ -310,7 +298,7 @@ namespace GalveTor
 
             var nameScope = new NameScope();
             NameScope.SetNameScope(scrollView, nameScope);
-            nameScope.RegisterName("FailureLayout", failureLayout);
+            ((INameScope)nameScope).RegisterName("FailureLayout", failureLayout);
 
             return scrollView;
         }

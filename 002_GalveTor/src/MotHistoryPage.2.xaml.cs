@@ -1,13 +1,10 @@
 using System;
 using GalveTor.Controls;
 using GalveTor.Converters;
-using GalveTor.Shared.Models;
-using GalveTor.Shared.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-[assembly: Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
 namespace GalveTor
 {
     public partial class MotHistoryPage : BaseContentPage
@@ -327,6 +324,15 @@ namespace GalveTor
 
             Content = pageLayout;
         }
+
+        private object LoadViewOneTemplate() => LoadMotSummaryView();
+        private object LoadViewTwoTemplate() => CreateFailureSummaryTemplate().CreateContent();
+        private object LoadViewThreeTemplate() => CreateAdvisoriesTemplate().CreateContent();
+        private object LoadViewFourTemplate() => CreateSecondTemplate().CreateContent();
+        private object LoadViewFiveTemplate() => CreateThirdTemplate().CreateContent();
+        private object LoadViewSixTemplate() => CreateFourthTemplate().CreateContent();
+        private object LoadViewEmptyTemplate() => CreateFifthTemplate().CreateContent();
+        private object LoadMotItemTemplate() => new MotHistoryItemTemplate().LoadDataTemplate();
 
         private static ImageSource GetResourceImage(string resourceId)
         {

@@ -8,16 +8,10 @@ using GalveTor;
 
 namespace GalveTor
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MotHistoryPage : BaseContentPage
     {
         private const string StatusIcon = "\uF0C8";
         private const string IconFontFamily = "FontAwesomeProSolid";
-
-        public MotHistoryPage()
-        {
-            InitializeComponent();
-        }
 
         private View LoadMotSummaryView()
         {

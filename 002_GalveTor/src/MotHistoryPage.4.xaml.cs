@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GalveTor
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MotHistoryPage : BaseContentPage
     {
         private DataTemplate CreateFailureSummaryTemplate()

@@ -11,11 +11,11 @@ namespace GalveTor
                 var frame = new Frame
                 {
                     Margin = new Thickness(10, 0, 10, 1),
-                    Style = (Style)App.Current.Resources["VsFrame"],
+                    Style = (Style)Application.Current.Resources["VsFrame"],
                     Padding = new Thickness(5, 0, 10, 0)
                 };
                 frame.SetBinding(VisualElement.BackgroundColorProperty,
-                    new Binding(".", converter: (IValueConverter)App.Current.Resources["MotColour"]));
+                    new Binding(".", converter: (IValueConverter)Application.Current.Resources["MotColour"]));
 
                 var grid = new Grid
                 {
@@ -86,7 +86,7 @@ namespace GalveTor
                                     "Large")
                 };
                 statusLabel.SetBinding(Label.TextProperty,
-                    new Binding(".", converter: (IValueConverter)App.Current.Resources["MotStatus"]));
+                    new Binding(".", converter: (IValueConverter)Application.Current.Resources["MotStatus"]));
 
                 grid.Children.Add(statusLabel, 1, 0);
 

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using GalveTor.Services;
 using GalveTor.Popups;
-using GalveTor.Pages;
 using System.Linq;
 using GalveTor.Models;
 using Newtonsoft.Json;

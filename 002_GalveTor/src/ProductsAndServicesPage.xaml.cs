@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Microsoft.Extensions.Logging;
 using Version.Plugin;
 using Xamarin.Essentials;
-using GalveTor.Extensions;
 using System.Threading.Tasks;
 using GalveTor.Services;
 
@@ -39,7 +38,7 @@ namespace GalveTor
 			}
 		}
 
-        public ProductsAndServicesPage(VelmeVikModel _Vdm, bool _ScrollToGovServices, bool _ScrollToBreakdown, bool _ScrollToCarParts, bool _ScrollToCarFinance, bool _scrollToTyres, bool _scrollToTempInsurance)
+        public ProductsAndServicesPage(VelmeVikModel _Vdm, bool _ScrollToGovServices = false, bool _ScrollToBreakdown = false, bool _ScrollToCarParts = false, bool _ScrollToCarFinance = false, bool _scrollToTyres = false, bool _scrollToTempInsurance = false)
 		{
 
 			ScrollToGovServices = _ScrollToGovServices;

@@ -9,15 +9,12 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.SfChart.XForms;
 using GalveTor.Base;
-using GalveTor.Customs;
-using GalveTor.Extensions;
 using GalveTor.Models.Entities;
 using GalveTor.Popups;
 using GalveTor.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
-using File = PCLStorage.File;
 
 namespace GalveTor {
     public partial class ProfilePage : BaseContentPage {

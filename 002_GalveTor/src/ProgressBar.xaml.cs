@@ -25,5 +25,18 @@ namespace GalveTor
 
         public double Level;
         #endregion
+
+        public double Progress { get => (double)GetValue(ProgressProperty); set => SetValue(ProgressProperty, value); }
+        public Color ProgressColor { get => (Color)GetValue(ProgressColorProperty); set => SetValue(ProgressColorProperty, value); }
+        public string ProgressText { get => (string)GetValue(ProgressTextProperty); set => SetValue(ProgressTextProperty, value); }
+        public ProgressBarDirection ProgressDirection { get => (ProgressBarDirection)GetValue(ProgressDirectionProperty); set => SetValue(ProgressDirectionProperty, value); }
+        public int ProgressFontSize { get => (int)GetValue(ProgressFontSizeProperty); set => SetValue(ProgressFontSizeProperty, value); }
+        public Color ProgressFontColor { get => (Color)GetValue(ProgressFontColorProperty); set => SetValue(ProgressFontColorProperty, value); }
+        public FontAttributes ProgressFontAttributes { get => (FontAttributes)GetValue(ProgressFontAttributesProperty); set => SetValue(ProgressFontAttributesProperty, value); }
+
+        static void OnProgressBarProgressChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((ProgressBar)bindable).Level = (double)newValue;
+        }
     }
 }

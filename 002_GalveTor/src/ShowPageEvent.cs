@@ -93,7 +93,7 @@ namespace GalveTor
         /// </summary>
         /// <param name="_page">Page.</param>
         /// <param name="_tabbedPage">Tabbed page.</param>
-        public ShowPageEvent(PageTypeEnum _page, TabbedPageTypeEnum _tabbedPage)
+        public ShowPageEvent(PageTypeEnum _page, TabbedPageTypeEnum _tabbedPage = TabbedPageTypeEnum.NoPage)
         {
             Page = _page;
             TabbedPage = _tabbedPage;

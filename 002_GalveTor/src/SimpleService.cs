@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
 using Plugin.DeviceInfo; 
 using GalveTor.Base;
-using GalveTor.Enumerations;
 using GalveTor.Models;
 using GalveTor.Models.Entities;
 using GalveTor.Models.VDM.VehicleChecks;
@@ -19,10 +18,8 @@ using GalveTor.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using PCLStorage;
-using GalveTor.Extensions;
 using Newtonsoft.Json;
 using System.Threading;
-using GalveTor.StringConstants;
 using Ninject;
 using GalveTor.Services.InternetConnectivity;
 

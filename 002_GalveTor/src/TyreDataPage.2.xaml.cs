@@ -112,5 +112,17 @@ namespace GalveTor
 
 			Content = layout;
 		}
+
+		private object LoadTyreOptionTemplate ()
+		{
+			var card = new StackLayout { Spacing = 2 };
+			foreach (var path in new [] { "Front.Width", "Front.Ratio", "Front.Rim", "Front.LoadIndex", "Front.SpeedRating", "Front.PressureStandard",
+				"Rear.Width", "Rear.Ratio", "Rear.Rim", "Rear.LoadIndex", "Rear.SpeedRating", "Rear.PressureStandard", "Note" }) {
+				var label = new Label { TextColor = Color.Black, FontSize = Device.GetNamedSize (NamedSize.Small, typeof (Label)) };
+				label.SetBinding (Label.TextProperty, path, stringFormat: path + ": {0}");
+				card.Children.Add (label);
+			}
+			return new Frame { Style = (Style)Application.Current.Resources ["VsFrame"], BackgroundColor = Color.White, Content = card };
+		}
 	}
 }

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Xamarin.Forms;
-using GalveTor.Managers;
 using Xamarin.Essentials;
-using GalveTor.Extensions;
 
 namespace GalveTor
 {
@@ -52,6 +50,10 @@ namespace GalveTor
         bool _IsFail;
         [JsonProperty(PropertyName = "IsFail")]
         public bool IsFail { get { return _IsFail; } set { SetField<bool>(ref _IsFail, value); } }
+
+        // The check gave a result (pass, warn or fail).
+        [JsonIgnore]
+        public bool CheckPassed { get { return IsPass || IsWarn || IsFail; } }
 
 
         string _Result;

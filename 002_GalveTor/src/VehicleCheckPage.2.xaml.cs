@@ -1,8 +1,6 @@
 using Ninject;
 using Particle;
 using Syncfusion.SfListView.XForms;
-using GalveTor.Appstore;
-using GalveTor.CustomComponents;
 using GalveTor.CustomRenderers;
 using GalveTor.Services;
 using System;

@@ -1,6 +1,5 @@
 using NodaTime;
 using System;
-using Lib = GalveTor.Lib;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -13,7 +12,6 @@ using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.SfChart.XForms;
 using Plugin.Share;
 using Xamarin.Forms.PlatformConfiguration;
-using ImageTrim;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Microsoft.AppCenter.Analytics;
@@ -21,7 +19,6 @@ using System.Linq.Expressions;
 using Syncfusion.SfImageEditor.XForms;
 
 namespace GalveTor {
-    [Xamarin.Forms.Xaml.XamlFilePathAttribute("VehicleCheckPage.xaml")]
     public partial class VehicleCheckPage : BaseContentPage {
         private void InitSalvageCheckDisplay() {
             if (Vdm.IsVehicleSalvageChecked) {

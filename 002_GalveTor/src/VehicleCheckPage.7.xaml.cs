@@ -1,6 +1,4 @@
 using System;
-using GalveTor.Business;
-using GalveTor.Model;
 using GalveTor.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;

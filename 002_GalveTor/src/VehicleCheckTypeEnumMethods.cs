@@ -138,7 +138,7 @@ namespace GalveTor
         /// Matching is exact and case-sensitive; a null or unrecognised SKU is logged and becomes
         /// UNKNOWN rather than throwing.
         /// </summary>
-        public static VehicleCheckTypeEnum ConvertAppStoreSkuToVehicleCheckTypeEnum(string vehicleCheckAppStoreSku)
+        public static VehicleCheckTypeEnum ConvertAppStoreSkuToVehicleCheckTypeEnum(this string vehicleCheckAppStoreSku)
         {
             switch (vehicleCheckAppStoreSku)
             {
@@ -174,7 +174,7 @@ namespace GalveTor
 		/// <summary>
 		/// Goes through the SKU lookup, so an unknown SKU is logged and displays as "Unknown".
 		/// </summary>
-		public static string GetFriendlyDisplayName(string sku)
+		public static string GetFriendlyDisplayName(this string sku)
 		{
             return GetFriendlyDisplayName(ConvertAppStoreSkuToVehicleCheckTypeEnum(sku));
 		}

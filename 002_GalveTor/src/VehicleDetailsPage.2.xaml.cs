@@ -9,17 +9,13 @@ using System;
 using Version.Plugin;
 
 using Xamarin.Essentials;
-using GalveTor.Controls.CustomDependencyMethods;
-using GalveTor.Controls.CustomControls;
 
 using GalveTor.Models.Entities;
-using GalveTor.Models.Enums;
 using GalveTor.Controls;
 
 using PubSub;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-using GalveTor.Controls.UserInterface;
 using System.ComponentModel;
 
 namespace GalveTor {

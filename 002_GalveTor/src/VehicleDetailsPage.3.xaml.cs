@@ -534,7 +534,7 @@ namespace GalveTor
 
         private async void ReportVehicle(object sender, EventArgs e)
         {
-            await Utility.DisplayPage(this, typeof(VehicleReportingPage), "VehicleReportingPage", async () =>
+            await Utility.DisplayPage(this, typeof(ProductsAndServicesPage), "VehicleReportingPage", async () =>
             {
                 AnalyticsManager.RegisterEvent(this, Constants.ANALYTIC_EVENT_VEHICLE_DETAILS_PAGE_ACTION, new Dictionary<string, string>() { { Constants.ANALYTIC_EVENT_DATA_KEY_WHAT, "Report Vehicle Tapped" } });
             });
@@ -560,6 +560,17 @@ namespace GalveTor
                 Logger.Log(this, $"inGarage={IsInGarage}");
             });
         }
+
+        private async Task helper()
+        {
+            foreach (var popup in new List<PopupPage>(PopupNavigation.Instance.PopupStack))
+                if (popup is Popups.VehicleDetailsNavDrawerPopup)
+                    await PopupNavigation.Instance.RemovePageAsync(popup);
+        }
+
+        private void PromoIcon_Tapped(object sender, EventArgs e) => ToggleNavigationDrawer(sender, e);
+
+        private void OnDisplayStoleCheckInfo(object sender, EventArgs e) => OnTappedPoliceStolenCheck(sender, e);
 
         public async Task HideNavigationDrawer(object sender, EventArgs e)
         {

@@ -1,12 +1,9 @@
 using Ninject;
-using PubSubs;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using GalveTor.Popups;
 using GalveTor.Services;
-using Vhdm;
-using Vdm;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Microsoft.AppCenter.Analytics;

@@ -8,7 +8,6 @@ namespace GalveTor
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("VehicleDetailsPage.xaml")]
     public partial class VehicleDetailsPage : BaseContentPage
     {
         #region XAML NEEDS

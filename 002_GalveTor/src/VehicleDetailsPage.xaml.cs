@@ -16,13 +16,11 @@ using System.Runtime.CompilerServices;
 using Xamarin.Essentials;
 using Rg.Plugins.Popup.Extensions;
 using PCLStorage;
-using PrivacyStatement;
 using System.Text.RegularExpressions;
 using System.Globalization;
 using Version = Plugin.Version.Abstractions.VersionInfo;
 using VersionInfo = Plugin.Version.VersionImplementation;
 using GalveTor.Services;
-using GalveTor.ViewModels.VehicleCheck;
 using static GalveTor.Constants;
 using GalveTor.Controls;
 

@@ -4,9 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Text.RegularExpressions;
-using Vdm.SharedEntities.DTO.Enums;
-using GalveTor.Analytics;
-using GalveTor.Helpers;
 using GalveTor.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -14,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GalveTor
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VehicleNotesPage : BaseContentPage
     {
         #region Switch toggles and reminders

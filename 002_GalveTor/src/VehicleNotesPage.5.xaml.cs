@@ -4,10 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using GalveTor.Services;
-using GalveTor.ViewModel;
 using Plugin.CrossShovePlugin;
-using GalveTor.ViewModel.Services;
-using GalveTor.ViewModel.ViewModel;
 using NodaTime;
 using Syncfusion.SfChart.XForms;
 using Syncfusion.DataSource.Extensions;
@@ -22,7 +19,6 @@ using Xamarin.Essentials;
 
 namespace GalveTor
 {
-    [XamlFilePath("VehicleNotesPage.xaml")]
     public partial class VehicleNotesPage : BaseContentPage
     {
         private void EditSave(object sender, EventArgs e)

@@ -7,9 +7,6 @@ using System.Globalization;
 using System.Threading.Tasks;
 using GalveTor.CustomRenderers;
 using GalveTor.Services;
-using Vdm;
-using Vdm.Database;
-using Vdm.Database.Entities;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

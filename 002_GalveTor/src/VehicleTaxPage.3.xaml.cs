@@ -3,7 +3,6 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PubSub;
-using GalveTor.ViewModel;
 using System.Text.RegularExpressions;
 
 namespace GalveTor
@@ -33,6 +32,37 @@ namespace GalveTor
         string _TotalCostDirectDebitTwelveMonthsPrem = "N/A";
         string _TotalCostSinglePaymentSixMonthsPrem = "N/A";
         string _TotalCostSinglePaymentTwelveMonthsPrem = "N/A";
+        string _PremiumRate = "N/A";
+
+        bool _DisplayErrorMessage;
+        bool _DisplayEmissionsGraph;
+        int _EmissionsGraphMarker;
+        bool _DisplayEmissions;
+        bool _IsNotHistoricExempt;
+        bool _IsRegisteredMarch2001ToMarch2017;
+        bool _IsRegisteredPostApril2017;
+        bool _IsRegisteredPreApril2017;
+
+        public string DirectDebitMonthly { get => _DirectDebitMonthly; set => SetField(ref _DirectDebitMonthly, value); }
+        public string DirectDebitSixMonths { get => _DirectDebitSixMonths; set => SetField(ref _DirectDebitSixMonths, value); }
+        public string DirectDebitTwelveMonths { get => _DirectDebitTwelveMonths; set => SetField(ref _DirectDebitTwelveMonths, value); }
+        public string SinglePaymentSixMonths { get => _SinglePaymentSixMonths; set => SetField(ref _SinglePaymentSixMonths, value); }
+        public string SinglePaymentTwelveMonths { get => _SinglePaymentTweleveMonths; set => SetField(ref _SinglePaymentTweleveMonths, value); }
+        public string TotalCostDirectDebitMonthly { get => _TotalCostDirectDebitMonthly; set => SetField(ref _TotalCostDirectDebitMonthly, value); }
+        public string TotalCostDirectDebitSixMonths { get => _TotalCostDirectDebitSixMonths; set => SetField(ref _TotalCostDirectDebitSixMonths, value); }
+        public string TotalCostDirectDebitTwelveMonths { get => _TotalCostDirectDebitTwelveMonths; set => SetField(ref _TotalCostDirectDebitTwelveMonths, value); }
+        public string TotalCostSinglePaymentSixMonths { get => _TotalCostSinglePaymentSixMonths; set => SetField(ref _TotalCostSinglePaymentSixMonths, value); }
+        public string TotalCostSinglePaymentTwelveMonths { get => _TotalCostSinglePaymentTwelveMonths; set => SetField(ref _TotalCostSinglePaymentTwelveMonths, value); }
+        public string DirectDebitMonthlyPrem { get => _DirectDebitMonthlyPrem; set => SetField(ref _DirectDebitMonthlyPrem, value); }
+        public string DirectDebitSixMonthsPrem { get => _DirectDebitSixMonthsPrem; set => SetField(ref _DirectDebitSixMonthsPrem, value); }
+        public string DirectDebitTwelveMonthsPrem { get => _DirectDebitTwelveMonthsPrem; set => SetField(ref _DirectDebitTwelveMonthsPrem, value); }
+        public string SinglePaymentSixMonthsPrem { get => _SinglePaymentSixMonthsPrem; set => SetField(ref _SinglePaymentSixMonthsPrem, value); }
+        public string SinglePaymentTwelveMonthsPrem { get => _SinglePaymentTweleveMonthsPrem; set => SetField(ref _SinglePaymentTweleveMonthsPrem, value); }
+        public string TotalCostDirectDebitMonthlyPrem { get => _TotalCostDirectDebitMonthlyPrem; set => SetField(ref _TotalCostDirectDebitMonthlyPrem, value); }
+        public string TotalCostDirectDebitSixMonthsPrem { get => _TotalCostDirectDebitSixMonthsPrem; set => SetField(ref _TotalCostDirectDebitSixMonthsPrem, value); }
+        public string TotalCostDirectDebitTwelveMonthsPrem { get => _TotalCostDirectDebitTwelveMonthsPrem; set => SetField(ref _TotalCostDirectDebitTwelveMonthsPrem, value); }
+        public string TotalCostSinglePaymentSixMonthsPrem { get => _TotalCostSinglePaymentSixMonthsPrem; set => SetField(ref _TotalCostSinglePaymentSixMonthsPrem, value); }
+        public string PremiumRate { get => _PremiumRate; set => SetField(ref _PremiumRate, value); }
 
         public VehicleTaxPage(VelmeVikModel _Vdm)
         {

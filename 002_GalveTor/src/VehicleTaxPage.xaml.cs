@@ -1,9 +1,7 @@
 using System;
-using GalveTor.Services.Managers;
 using GalveTor.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GalveTor.Calculations;
 using System.Text.RegularExpressions;
 using PubSub;
 using System.Linq;

@@ -1189,7 +1189,7 @@ namespace GalveTor
             return Vehicles.FirstOrDefault(vdm => vdm.VehicleDetails.Registration.Equals(vehicleReg));
         }
 
-        public async Task SaveGarage(bool ignoreVehicleCheckCount, bool shouldAttemptSendingSummaryStats, bool shouldAutoBackup)
+        public async Task SaveGarage(bool ignoreVehicleCheckCount, bool shouldAttemptSendingSummaryStats, bool shouldAutoBackup = false)
         {
             if ((Vehicles.Count > 0) || (ignoreVehicleCheckCount))
             {

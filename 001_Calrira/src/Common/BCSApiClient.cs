@@ -131,7 +131,7 @@ namespace Calrira.Common
         }
 
 
-        public async Task<(IList<string>, bool)> SyncPurchases(string userId, List<string> jwts, bool reassociate)
+        public async Task<(IList<string> purchaseTokens, bool alreadyAssociated)> SyncPurchases(string userId, List<string> jwts, bool reassociate)
         {
             var request = new PurchasesSynchRequest
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
-using Calrira.Android;
 using Android.Content;
 using Newtonsoft.Json;
 
@@ -225,6 +224,16 @@ namespace Calrira.Common
         //
         //
 
+        public abstract Store CurrentStore { get; }
+        public abstract bool IsLoggedIn { get; }
+        public abstract string UserId { get; }
+        public abstract string InstallId { get; }
+        public abstract void Dispose();
+        public abstract Task<(IList<CalriraPurchase> Purchases, bool)> RestorePurchases(bool reassign = false);
+        public abstract void AttachRevokedHandler(IRevokedHandler handler);
+        public abstract void AttachPurchaseHandler(IPurchaseHandler handler);
+        public abstract Task Resumed();
+
         // Refresh any expired auto renew subscriptions with the Calrira Backend
         public async Task<List<CalriraPurchase>> RefreshExpiredPurchases()
         {
@@ -233,12 +242,12 @@ namespace Calrira.Common
 
             List<CalriraPurchase> expiredPurchases = purchaseCache.Purchases(x => x.PurchaseTokenExpired || (x.Type == ProductType.NonConsumable && x.PurchaseTokenExpireDateUtc == null)).ToList();
 
-            List<CalriraPurchase> refreshedPurchases = await RefreshPurchases(expiredPurchases);
+            List<CalriraPurchase> refreshedPurchases = (await RefreshPurchases(expiredPurchases)).ToList();
 
             return refreshedPurchases;
         }
 
-        protected async Task<List<CalriraPurchase>> RefreshPurchases(IList<CalriraPurchase> preRefreshPurchases)
+        public virtual async Task<IList<CalriraPurchase>> RefreshPurchases(IList<CalriraPurchase> preRefreshPurchases = null)
         {
             if (preRefreshPurchases.Count == 0)
             {

@@ -248,12 +248,12 @@ namespace Calrira.Droid
         /// </summary>
         private async Task ProcessPurchase(global::Android.BillingClient.Api.Purchase purchase)
         {
-            if (purchase.PurchaseState == PurchaseState.Purchased)
+            if (purchase.PurchaseState == global::Android.BillingClient.Api.PurchaseState.Purchased)
             {
                 await HandlePurchasedTransaction(purchase);
                 // The transaction has been completed. The app should deliver the content to the user if it has not already.
             }
-            else if (purchase.PurchaseState == PurchaseState.Pending)
+            else if (purchase.PurchaseState == global::Android.BillingClient.Api.PurchaseState.Pending)
             {
                 HandlePendingTransactions(purchase);
             }
@@ -539,7 +539,7 @@ namespace Calrira.Droid
         /// signed records to the server. With no history the cache is left as it is and its current
         /// purchases are returned.
         /// </summary>
-        public override async Task<(IList<CalriraPurchase> purchases, bool)> RestorePurchases(bool reassign = false)
+        public override async Task<(IList<CalriraPurchase> Purchases, bool)> RestorePurchases(bool reassign = false)
         {
             const bool alreadyAssigned = false;
 

@@ -347,7 +347,7 @@ namespace Calrira.Droid
 
         private void StorageDirPatch1(string appId, string newDir)
         {
-            string filesDirOld = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string filesDirOld = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
             string oldPath = Path.Combine(filesDirOld, appId + "_key_val_store.json");
             string newPath = Path.Combine(newDir, "key_val_store.json");
 
@@ -372,7 +372,7 @@ namespace Calrira.Droid
 
         private string CreateStorageDir()
         {
-            string filesDirRoot = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string filesDirRoot = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
             string filesDir = Path.Combine(filesDirRoot, "billingsom");
 
             logger.LogInformation("Calrira Storage Dir=" + filesDir);

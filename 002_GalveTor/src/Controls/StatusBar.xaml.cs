@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using PubSub;
 using GalveTor;
 using System.Runtime.CompilerServices;
-using GalveTor.Commands;
 
 namespace GalveTor.Controls
 {

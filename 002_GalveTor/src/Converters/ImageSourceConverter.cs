@@ -10,7 +10,7 @@ namespace GalveTor.Converters
         {
             if (value is string imageName && !string.IsNullOrWhiteSpace(imageName))
             {
-                var assembly = typeof(MediaSourceConverter).GetTypeInfo().Assembly;
+                var assembly = typeof(ImageSourceConverter).GetTypeInfo().Assembly;
 
                 var image = ImageSource.FromResource(imageName, assembly);
                 return image;

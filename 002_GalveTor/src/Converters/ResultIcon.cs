@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using GalveTor.Common.Models;
 
 namespace GalveTor.Converters
 {

@@ -134,16 +134,16 @@ namespace GalveTor.Converters
         public override object Convert(object value, Type targetType, object parameter,
            System.Globalization.CultureInfo culture)
         {
-            Color tableDataColour = (Color)App.Current.Resources["StatusRed"];
+            Color tableDataColour = (Color)Application.Current.Resources["StatusRed"];
 
             if (value != null)
             {
                 if (((MotData)value).TestResult)
                 {
-                    tableDataColour = (Color)App.Current.Resources["StatusGreen"];
+                    tableDataColour = (Color)Application.Current.Resources["StatusGreen"];
                     if(((MotData)value).AdvisoryNoticeItems.Count > 0)
                     {
-                        tableDataColour = (Color)App.Current.Resources["StatusAmber"];
+                        tableDataColour = (Color)Application.Current.Resources["StatusAmber"];
                     }
                 }
 
@@ -162,16 +162,16 @@ namespace GalveTor.Converters
         public override object Convert(object value, Type targetType, object parameter,
            System.Globalization.CultureInfo culture)
         {
-            Color tableDataColour = (Color)App.Current.Resources["StatusRedDarkGradient"];
+            Color tableDataColour = (Color)Application.Current.Resources["StatusRedDarkGradient"];
 
             if (value != null)
             {
                 if (((MotData)value).TestResult)
                 {
-                    tableDataColour = (Color)App.Current.Resources["StatusGreenDarkGradient"];
+                    tableDataColour = (Color)Application.Current.Resources["StatusGreenDarkGradient"];
                     if (((MotData)value).AdvisoryNoticeItems.Count > 0)
                     {
-                        tableDataColour = (Color)App.Current.Resources["StatusAmberDarkGradient"];
+                        tableDataColour = (Color)Application.Current.Resources["StatusAmberDarkGradient"];
                     }
                 }
 
@@ -237,7 +237,7 @@ namespace GalveTor.Converters
                 }
                 else
                 {
-                    difference = (Color)App.Current.Resources["StatusAmber"];
+                    difference = (Color)Application.Current.Resources["StatusAmber"];
                 }
                 
             }
@@ -583,14 +583,14 @@ namespace GalveTor.Converters
 
                 if (vdm.VehicleDetails.NoMotResultsReturnedByDvla)
                     {
-                    backgroundColour = (Color)App.Current.Resources["StatusGreen"];
+                    backgroundColour = (Color)Application.Current.Resources["StatusGreen"];
                 }
                 
                 else if (vdm.VehicleDetails.NoMotDataHeldByDvla)
                 {
                     if (!motDueDate.HasValue)
                     {
-                        backgroundColour = (Color)App.Current.Resources["StatusGreen"];
+                        backgroundColour = (Color)Application.Current.Resources["StatusGreen"];
                     }
                     else
                     {
@@ -606,16 +606,16 @@ namespace GalveTor.Converters
 
                             if (isInNext30Days <= 0)
                             {
-                                backgroundColour = (Color)App.Current.Resources["StatusAmber"];
+                                backgroundColour = (Color)Application.Current.Resources["StatusAmber"];
                             }
                             else
                             {
-                                backgroundColour = (Color)App.Current.Resources["StatusGreen"];
+                                backgroundColour = (Color)Application.Current.Resources["StatusGreen"];
                             }
                         }
                         else
                         {
-                            backgroundColour = (Color)App.Current.Resources["StatusRed"];
+                            backgroundColour = (Color)Application.Current.Resources["StatusRed"];
                         }
                     }
                 }
@@ -623,7 +623,7 @@ namespace GalveTor.Converters
                 {
                     if (!motDueDate.HasValue)
                     {
-                        backgroundColour = (Color)App.Current.Resources["StatusGreen"];
+                        backgroundColour = (Color)Application.Current.Resources["StatusGreen"];
                     }
                     else
                     {
@@ -638,16 +638,16 @@ namespace GalveTor.Converters
 
                             if (isInNext30Days <= 0)
                             {
-                                backgroundColour = (Color)App.Current.Resources["StatusAmber"];
+                                backgroundColour = (Color)Application.Current.Resources["StatusAmber"];
                             }
                             else
                             {
-                                backgroundColour = (Color)App.Current.Resources["StatusGreen"];
+                                backgroundColour = (Color)Application.Current.Resources["StatusGreen"];
                             }
                         }
                         else
                         {
-                            backgroundColour = (Color)App.Current.Resources["StatusRed"];
+                            backgroundColour = (Color)Application.Current.Resources["StatusRed"];
                         }
                     }
                 }
@@ -688,16 +688,16 @@ namespace GalveTor.Converters
 
                             if (isInNext30Days <= 0)
                             {
-                                backgroundColour = (Color)App.Current.Resources["StatusAmber"];
+                                backgroundColour = (Color)Application.Current.Resources["StatusAmber"];
                             }
                             else
                             {
-                                backgroundColour = (Color)App.Current.Resources["StatusGreen"];
+                                backgroundColour = (Color)Application.Current.Resources["StatusGreen"];
                             }
                         }
                         else
                         {
-                            backgroundColour = (Color)App.Current.Resources["StatusRed"];
+                            backgroundColour = (Color)Application.Current.Resources["StatusRed"];
                         }
 
                     }
@@ -705,7 +705,7 @@ namespace GalveTor.Converters
                 }
                 else if (vdm.VehicleDetails.NotTaxedForOnRoadUse == true)
                 {
-                    backgroundColour = (Color)App.Current.Resources["StatusGreen"];
+                    backgroundColour = (Color)Application.Current.Resources["StatusGreen"];
                 }
 
             }
@@ -740,16 +740,16 @@ namespace GalveTor.Converters
 
                     if (isInNext30Days <= 0)
                     {
-                        backgroundColour = (Color)App.Current.Resources["StatusAmber"];
+                        backgroundColour = (Color)Application.Current.Resources["StatusAmber"];
                     }
                     else
                     {
-                        backgroundColour = (Color)App.Current.Resources["StatusGreen"];
+                        backgroundColour = (Color)Application.Current.Resources["StatusGreen"];
                     }
                 }
                 else
                 {
-                    backgroundColour = (Color)App.Current.Resources["StatusRed"];
+                    backgroundColour = (Color)Application.Current.Resources["StatusRed"];
                 }
             }
 
@@ -866,7 +866,7 @@ namespace GalveTor.Converters
         public override object Convert(object value, Type targetType, object parameter,
            System.Globalization.CultureInfo culture)
         {
-            Color plateColour = (Color)App.Current.Resources["PlateBlue"];
+            Color plateColour = (Color)Application.Current.Resources["PlateBlue"];
 
             if (value != null)
             {
@@ -874,12 +874,12 @@ namespace GalveTor.Converters
 
                 if (vdm.VehicleDetails.Fuel.ToUpper().Equals("ELECTRICITY") || vdm.VehicleDetails.Fuel.ToUpper().Equals("ELECTRIC"))
                 {
-                    plateColour = (Color)App.Current.Resources["StatusGreen"];
+                    plateColour = (Color)Application.Current.Resources["StatusGreen"];
                 }
 
                 if (!vdm.Success)
                 {
-                    plateColour = (Color)App.Current.Resources["StatusRed"];
+                    plateColour = (Color)Application.Current.Resources["StatusRed"];
                 }
             }
 

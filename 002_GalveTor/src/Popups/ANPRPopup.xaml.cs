@@ -9,7 +9,6 @@ using Application = Xamarin.Forms.Application;
 
 namespace GalveTor.Popups
 {
-    [XamlFilePath("Popups/ANPRPopup.xaml")]
     public partial class ANPRPopup : BasePopup
     {
         private readonly PubSub.Hub hub = PubSub.Hub.Default;

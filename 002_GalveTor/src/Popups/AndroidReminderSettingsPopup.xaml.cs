@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace GalveTor.Popups
 {
-    [XamlFilePath("Popups/AndroidReminderSettingsPopup.xaml")]
     public partial class AndroidReminderSettingsPopup : BasePopup
     {
         public AndroidReminderSettingsPopup()

@@ -3,7 +3,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using GalveTor.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -6,20 +6,10 @@ using Xamarin.Forms.Xaml;
 using Plugin.Connectivity;
 using PubSub;
 using Rg.Plugins.Popup.Services;
-using GalveTor.Constants;
-using GalveTor.ContractHandlers;
 using GalveTor.CustomRenderers;
-using GalveTor.Models.Core;
 using GalveTor.Services;
-using GalveTor.Util.UIHelpers;
-using GalveTor.Util;
-using GalveTor.Views;
 using GalveTor.Base;
-using GalveTor.ValidationRules;
 using GalveTor.ViewModels;
-using GalveTor.Models.Services;
-using GalveTor.Database;
-using GalveTor.Extensions;
 using GalveTor.Models.Entities;
 
 namespace GalveTor.Popups {
@@ -137,7 +127,7 @@ namespace GalveTor.Popups {
 
             if (Email.Length > 0 &&
                 Email.Contains("@") &&
-                Password.Length >= GalveTor.Constants.Constants.MINIMUM_PASSWORD_CHARS) {
+                Password.Length >= GalveTor.Constants.MINIMUM_PASSWORD_CHARS) {
 
                 if (await HasNetworkConnection()) {
                     hub.Publish(new ProgressEvent(ProgressEvent.ProgressEventEnum.displaySpinner, "Logging in...", -1.0f));
@@ -164,7 +154,7 @@ namespace GalveTor.Popups {
                 analyticResult = "Invalid email address";
                 await DisplayAlert("GalveTor", "Please enter a valid email address and password to log in", "OK");
             }
-            AnalyticsManager.RegisterEvent(this, GalveTor.Constants.Constants.ANALYTIC_EVENT_PROFILE_USER_LOGIN, new Dictionary<string, string> {
+            AnalyticsManager.RegisterEvent(this, GalveTor.Constants.ANALYTIC_EVENT_PROFILE_USER_LOGIN, new Dictionary<string, string> {
                 { "Result", analyticResult },
                 { "Error", analyticError }
             });
@@ -205,7 +195,7 @@ namespace GalveTor.Popups {
                 analyticResult = "Invalid";
                 await DisplayAlert("GalveTor", "Please enter your email address to reset your password", "OK");
             }
-            AnalyticsManager.RegisterEvent(this, GalveTor.Constants.Constants.ANALYTIC_EVENT_PROFILE_USER_RESET_PASSWORD, new Dictionary<string, string> {
+            AnalyticsManager.RegisterEvent(this, GalveTor.Constants.ANALYTIC_EVENT_PROFILE_USER_RESET_PASSWORD, new Dictionary<string, string> {
                 { "Result", analyticResult },
                 { "Error", analyticError }
             });
@@ -233,8 +223,8 @@ namespace GalveTor.Popups {
         private string ValidateEmailAddress(string _chars) {
             string finalChars = _chars;
 
-            if (finalChars.Length > GalveTor.Constants.Constants.MAXIMUM_EMAIL_CHARS) {
-                finalChars = finalChars.Substring(0, GalveTor.Constants.Constants.MAXIMUM_EMAIL_CHARS);
+            if (finalChars.Length > GalveTor.Constants.MAXIMUM_EMAIL_CHARS) {
+                finalChars = finalChars.Substring(0, GalveTor.Constants.MAXIMUM_EMAIL_CHARS);
             }
 
             return finalChars;

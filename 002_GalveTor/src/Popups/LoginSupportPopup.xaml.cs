@@ -1,24 +1,14 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using GalveTor.ApiContracts.Request;
-using GalveTor.Constants;
 using GalveTor.Models;
-using GalveTor.Models.Core;
 using GalveTor.Services;
-using GalveTor.Util;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using PubSub;
-using GalveTor.Util.UIHelpers;
-using static GalveTor.Base.BaseContentPage;
-using GalveTor.Util.Message;
-using GalveTor.Views;
-using GalveTor.Models.Api.Response;
 using GalveTor.CustomRenderers;
 using GalveTor.Base;
 using GalveTor.ViewModels;
-using GalveTor.Database;
 using GalveTor.Models.Entities;
 
 namespace GalveTor.Popups {

@@ -86,7 +86,7 @@ namespace GalveTor.Popups
 
                 try
                 {
-                    var vdm = await simpleService.Search(regObj.SuggestedReg, loadSmmtDataIfNotCached: false);
+                    var vdm = await simpleService.Search(regObj.SuggestedReg, isRefreshing: false);
 
                     if (vdm.Success)
                     {

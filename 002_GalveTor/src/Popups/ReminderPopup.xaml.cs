@@ -686,7 +686,7 @@ namespace GalveTor.Popups
                 Clipboard.SetTextAsync(this.Vdm.VehicleDetails.Registration);
                 // The storage service is resolved from the Ninject kernel at tap time and handed
                 // to the page.
-                var localStorageService = Ninject.NinjectKernel.Instance.kernel.Get<ILocalStorageService>();
+                var localStorageService = NinjectKernel.Instance.kernel.Get<ILocalStorageService>();
                 await Navigation.PushAsync(new InsuranceQuotePage(this.Vdm, localStorageService));
             });
             // This is logged after DisplayPage returns, outside the callback.

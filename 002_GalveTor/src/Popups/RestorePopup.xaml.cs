@@ -51,13 +51,13 @@ namespace GalveTor.Popups
 
                 // Any page other than a VehicleDetailsPage is cast to VehicleCheckPage, so any
                 // other type throws InvalidCastException.
-                if (page.GetType().Equals(typeof(Pages.VehicleDetailsPage)))
+                if (page.GetType().Equals(typeof(VehicleDetailsPage)))
                 {
-                    ((Pages.VehicleDetailsPage)page).SendEmail("Restore IAP Support", "Vehicle Reg: " + ((Pages.VehicleDetailsPage)page).Vdm.VehicleDetails.Registration + "\n\n" + body);
+                    ((VehicleDetailsPage)page).SendEmail("Restore IAP Support", "Vehicle Reg: " + ((VehicleDetailsPage)page).Vdm.VehicleDetails.Registration + "\n\n" + body);
                 }
                 else
                 {
-                    ((Pages.VehicleCheckPage)page).SendEmail("Restore IAP Support", "Vehicle Reg: " + ((Pages.VehicleCheckPage)page).Vdm.VehicleDetails.Registration + "\n\n" + body);
+                    ((VehicleCheckPage)page).SendEmail("Restore IAP Support", "Vehicle Reg: " + ((VehicleCheckPage)page).Vdm.VehicleDetails.Registration + "\n\n" + body);
                 }
             });
         }

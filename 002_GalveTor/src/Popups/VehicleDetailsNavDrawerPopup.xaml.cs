@@ -91,7 +91,7 @@ namespace GalveTor.Popups
                                                         new Dictionary<string, string> { { "What", "Menu - Tax Car" } });
                 // Only the tax flag is true here. The other menu handlers differ only in which
                 // single flag they set.
-                await Navigation.PushAsync(new ProductsAndServicesPage(vehicleDetailsPage.Vdm, _BuyTaxEnabled: true, _BreakdownCoverEnabled: false, _CarPartsEnabled: false, _CarFinanceEnabled: false, _TempInsuranceEnabled: false, _CarsCheckIfPossible:false));
+                await Navigation.PushAsync(new ProductsAndServicesPage(vehicleDetailsPage.Vdm, _ScrollToGovServices: true, _ScrollToBreakdown: false, _ScrollToCarParts: false, _ScrollToCarFinance: false, _scrollToTempInsurance: false, _scrollToTyres:false));
             });
             hub.Publish<ProgressEvent>(new ProgressEvent(ProgressEvent.ProgressEventEnum.dismissSpinner, ""));
             OnClose(null, null);
@@ -105,7 +105,7 @@ namespace GalveTor.Popups
             {
                 AnalyticsManager.RegisterEvent(this, Constants.ANALYTIC_EVENT_VEHICLE_DETAILS_PAGE_ACTION,
                                                         new Dictionary<string, string> { { "What", "Menu - Breakdown Cover" } });
-                await Navigation.PushAsync(new ProductsAndServicesPage(vehicleDetailsPage.Vdm, _BuyTaxEnabled: false, _BreakdownCoverEnabled: true, _CarPartsEnabled: false, _CarFinanceEnabled: false, _TempInsuranceEnabled: false, _CarsCheckIfPossible: false));
+                await Navigation.PushAsync(new ProductsAndServicesPage(vehicleDetailsPage.Vdm, _ScrollToGovServices: false, _ScrollToBreakdown: true, _ScrollToCarParts: false, _ScrollToCarFinance: false, _scrollToTempInsurance: false, _scrollToTyres: false));
             });
             hub.Publish<ProgressEvent>(new ProgressEvent(ProgressEvent.ProgressEventEnum.dismissSpinner, ""));
             OnClose(null, null);
@@ -119,7 +119,7 @@ namespace GalveTor.Popups
             {
                 AnalyticsManager.RegisterEvent(this, Constants.ANALYTIC_EVENT_VEHICLE_DETAILS_PAGE_ACTION,
                                                         new Dictionary<string, string> { { "What", "Menu - Car Parts" } });
-                await Navigation.PushAsync(new ProductsAndServicesPage(vehicleDetailsPage.Vdm, _BuyTaxEnabled: false, _BreakdownCoverEnabled: false, _CarPartsEnabled: true, _CarFinanceEnabled: false, _TempInsuranceEnabled: false, _CarsCheckIfPossible: false));
+                await Navigation.PushAsync(new ProductsAndServicesPage(vehicleDetailsPage.Vdm, _ScrollToGovServices: false, _ScrollToBreakdown: false, _ScrollToCarParts: true, _ScrollToCarFinance: false, _scrollToTempInsurance: false, _scrollToTyres: false));
             });
             hub.Publish<ProgressEvent>(new ProgressEvent(ProgressEvent.ProgressEventEnum.dismissSpinner, ""));
             OnClose(null, null);
@@ -149,7 +149,7 @@ namespace GalveTor.Popups
             {
                 AnalyticsManager.RegisterEvent(this, Constants.ANALYTIC_EVENT_VEHICLE_DETAILS_PAGE_ACTION,
                                             new Dictionary<string, string> { { "What", "Menu - Temp Insurance" } });
-                await Navigation.PushAsync(new ProductsAndServicesPage(vehicleDetailsPage.Vdm, _BuyTaxEnabled:false, _BreakdownCoverEnabled: false, _CarPartsEnabled: false, _CarFinanceEnabled: false, _TempInsuranceEnabled: true, _CarsCheckIfPossible: false));
+                await Navigation.PushAsync(new ProductsAndServicesPage(vehicleDetailsPage.Vdm, _ScrollToGovServices:false, _ScrollToBreakdown: false, _ScrollToCarParts: false, _ScrollToCarFinance: false, _scrollToTempInsurance: true, _scrollToTyres: false));
             });
             hub.Publish<ProgressEvent>(new ProgressEvent(ProgressEvent.ProgressEventEnum.dismissSpinner, ""));
             OnClose(null, null);
@@ -163,7 +163,7 @@ namespace GalveTor.Popups
             {
                 AnalyticsManager.RegisterEvent(this, Constants.ANALYTIC_EVENT_VEHICLE_DETAILS_PAGE_ACTION,
                                                         new Dictionary<string, string> { { "What", "Menu - Car Finance" } });
-                await Navigation.PushAsync(new ProductsAndServicesPage(vehicleDetailsPage.Vdm, _BuyTaxEnabled: false, _BreakdownCoverEnabled: false, _CarPartsEnabled: false, _CarFinanceEnabled: true, _TempInsuranceEnabled: false, _CarsCheckIfPossible: false));
+                await Navigation.PushAsync(new ProductsAndServicesPage(vehicleDetailsPage.Vdm, _ScrollToGovServices: false, _ScrollToBreakdown: false, _ScrollToCarParts: false, _ScrollToCarFinance: true, _scrollToTempInsurance: false, _scrollToTyres: false));
             });
             hub.Publish<ProgressEvent>(new ProgressEvent(ProgressEvent.ProgressEventEnum.dismissSpinner, ""));
             OnClose(null, null);

@@ -54,7 +54,7 @@ namespace GalveTor.Services
 
             if (logoutResponse.Success)
             {
-                await SimpleService.GetStartupResponse(true);
+                await SimpleService.GetStartupResponse(true, false);
 
                 hub.Publish(new LoginEvent(logoutResponse.IsLoggedIn));
             }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using GalveTor.Models.Constants;
 using GalveTor.Models.Entities;
 using Rg.Plugins.Popup.Pages;
 using PubSub;
@@ -115,7 +114,7 @@ namespace GalveTor.Services
                 Logger.Log(this, "BackupGarage Saved Garage");
 
                 Logger.Log(this, "BackupGarage sending to server");
-                GalveTor.Models.Entities.GarageUploadResponse backupResponse = await SimpleService.BackupGarageToServer(VelmeVikService.Vehicles, false, this.StorageSevice);
+                StartupResponse backupResponse = await SimpleService.BackupGarageToServer(VelmeVikService.Vehicles, false, this.StorageSevice);
                 Dictionary<string, string> dictionary = new Dictionary<string, string>();
                 dictionary.Add("success", backupResponse.Success.ToString());
                 dictionary.Add("isAutoBackup", isAutoBackup.ToString());

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using GalveTor.CustomPages;
 using GalveTor.Popups;
 using Xamarin.Forms;
-using static GalveTor.Common.CommonEnums;
 
 namespace GalveTor.Services
 {

@@ -2,11 +2,7 @@ using Ninject;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using System.Threading.Tasks;
-using GalveTor.CustomPages;
-using GalveTor.CustomPages.Base;
-using GalveTor.CustomPages.Settings;
 using Xamarin.Forms;
-using static GalveTor.Common.CommonEnums;
 
 namespace GalveTor.Services 
 {

@@ -3,11 +3,6 @@ using System.Threading.Tasks;
 using PubSub;
 using Syncfusion.DataSource.Extensions;
 using GalveTor.Base;
-using GalveTor.Services.Interface;
-using GalveTor.Util;
-using GalveTor.Util.UIHelpers;
-using GalveTor.Views;
-using static GalveTor.Base.BaseContentPage;
 using System.Collections.Concurrent;
 using Xamarin.Forms;
 

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using GalveTor.Base;
 using GalveTor.Models.Entities;
-using GalveTor.Pages;
 using GalveTor.Popups;
 using Xamarin.Forms;
 
@@ -711,7 +710,7 @@ namespace GalveTor.Services
 
 					hub.Publish(new ProgressEvent(ProgressEvent.ProgressEventEnum.displaySpinner, "Searching for " + vrm, -1f));
 
-					Vdm = await simpleService.Search(vrm);
+					Vdm = await simpleService.Search(vrm, false);
 					if (!Vdm.Success)
 					{
 						Logger.Log(this, "ProcessIapConsumableEvent VDM not found via VSM API, aborting.");

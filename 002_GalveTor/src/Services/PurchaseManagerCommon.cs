@@ -5,22 +5,12 @@ using System.Threading.Tasks;
 using PubSub;
 using Syncfusion.DataSource.Extensions;
 using GalveTor.Base;
-using GalveTor.Services.Interface;
-using GalveTor.Util;
-using GalveTor.Views;
-using static GalveTor.Base.BaseContentPage;
 using System.Collections.Concurrent;
 using Xamarin.Forms;
 using Newtonsoft.Json.Linq;
-using static GalveTor.Base.BasePage;
-using static GalveTor.Services.ProgressEvent;
 using Newtonsoft.Json;
-using GalveTor.ApiContracts.Request;
-using GalveTor.Models.Api.Response;
-using GalveTor.Models.Api.ResponseContent;
 using GalveTor.Models.Entities;
 using GalveTor.CustomRenderers;
-using GalveTor.Util.UIHelpers;
 using Device = Xamarin.Forms.Device;
 
 namespace GalveTor.Services
@@ -105,7 +95,7 @@ namespace GalveTor.Services
                     storageService.storeBoolean(Constants.STORAGE_KEY_FOR_PREMIUM_IAP_OWNED_BOOL, false);
                     storageService.deleteKey(Constants.STORAGE_KEY_FOR_PREMIUM_RECEIPT_OR_TOKEN);
                     //If a User is looking at My Garage...remove proactively premium data 
-                    Hub.Default.Publish(new IapPremiumPurchaseChangeEvent(false));
+                    Hub.Default.Publish(new IapPremiumPurchaseChangeEvent(false, VehicleCheckTypeEnum.LEGACY_PREMIUM));
 
                     //Feedback to user
                     Logger.Log(this, "Server indicates premium revoked.");
@@ -161,7 +151,7 @@ namespace GalveTor.Services
             storageService.storeBoolean(Constants.STORAGE_KEY_FOR_PREMIUM_IAP_OWNED_BOOL, true);
 
             //If a User is looking at My Garage...remove proactively premium data 
-            hub.Publish(new IapPremiumPurchaseChangeEvent(true));
+            hub.Publish(new IapPremiumPurchaseChangeEvent(true, VehicleCheckTypeEnum.LEGACY_PREMIUM));
 
             if (isUserPurchasing)
             {
@@ -219,10 +209,10 @@ namespace GalveTor.Services
             VelmeVikModel Vdm = VelmeVikService.Instance.GetVdm(vrm);
             if (Vdm == null)
             {
-                if (vrm.Equals(VelmeVikService.Instance.LastSearchedVdm?.VehicleDetails?.Registration))
+                if (vrm.Equals(VelmeVikService.Instance.LastVdm?.VehicleDetails?.Registration))
                 {
                     Logger.Log(this, "ProcessIapConsumableEvent VDM found in Page - vrm=" + vrm);
-                    Vdm = VelmeVikService.Instance.LastSearchedVdm;
+                    Vdm = VelmeVikService.Instance.LastVdm;
                 } else
                 {
                     Logger.Log(this, "ProcessIapConsumableEvent VDM not found (out of band). Searching VSM API...");
@@ -305,7 +295,7 @@ namespace GalveTor.Services
                     Logger.Log(this, "ProcessIapConsumableEvent adding vehicle IAP data to VDM.");
                     Vdm.AddVehicleIAPData(VehicleCheckResponse.VehicleCheck);
                     await VelmeVikService.Instance.EnsureVdmInGarage(Vdm, "PurchaseManagerCommon");
-                    hub.Publish(new IapConsumableEvent(vrm, sku, purchased, consumed, verificationTokenToSendtoServer));
+                    hub.Publish(new IapConsumableEvent(vrm, sku, verificationTokenToSendtoServer, purchased));
 
                     string extraText = purchased ? "Purchase successful for vehicle:\n\n" : "Restore successful for vehicle:\n\n";
                     if (authService.IsLoggedIn())

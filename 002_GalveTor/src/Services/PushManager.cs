@@ -7,7 +7,6 @@ using Ninject;
 using PubSub;
 using Plugin.CrossShovePlugin;
 using Plugin.CrossShovePlugin.Events;
-using GalveTor.Models.CAZ;
 using GalveTor.Models.VDM.VehicleChecks;
 using Xamarin.Forms;
 using static Plugin.CrossShovePlugin.CrossShovePlugin;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Ninject;
 using PubSub;
-using GalveTor.Models.VDM.AutoData;
 using GalveTor.Models.VDM.VehicleChecks;
 using Xamarin.Forms;
 

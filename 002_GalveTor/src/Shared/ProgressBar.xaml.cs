@@ -46,5 +46,10 @@ namespace GalveTor.Shared
             BindableProperty.Create(propertyName: "ProgressFontAttributes", returnType: typeof(FontAttributes), declaringType: typeof(ProgressBar));
 
         public double Level;
+
+        static void OnProgressBarProgressChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((ProgressBar)bindable).Level = (double)newValue;
+        }
     }
 }

@@ -1,4 +1,3 @@
-using Plugin.InAppBilling;
 using System;
 using Xamarin.Forms;
 

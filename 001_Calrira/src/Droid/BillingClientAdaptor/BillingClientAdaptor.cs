@@ -6,7 +6,6 @@ using Android.App;
 using Android.BillingClient.Api;
 using Android.Content;
 using Calrira.Common;
-using Microsoft.Extensions.Logging;
 using Polly;
 using Polly.Retry;
 
@@ -27,7 +26,7 @@ namespace Calrira.Droid.BillingClientAdaptor
 
         private Func<Activity> activityResolver;
 
-        private Context Context => Android.App.Application.Context;
+        private Android.Content.Context Context => Android.App.Application.Context;
 
         public event IBillingClientAdaptor.OnPurchasesUpdatedHandler OnPurchasesUpdated;
 
