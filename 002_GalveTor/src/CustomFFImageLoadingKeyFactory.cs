@@ -8,6 +8,8 @@ namespace GalveTor
     /// </summary>
     public class CustomFFImageLoadingKeyFactory : ICacheKeyFactory
     {
+        public static readonly CustomFFImageLoadingKeyFactory Instance = new CustomFFImageLoadingKeyFactory();
+
         /// <summary>
         /// Gets the key.
         /// </summary>

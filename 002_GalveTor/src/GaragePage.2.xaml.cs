@@ -495,7 +495,7 @@ namespace GalveTor
 
                     if (action.Equals(SELECT_IMAGE))
                     {
-                        PhotoResult result = await PhotoService.ManageVdmPhoto(useCamera: false, _vdm: _vdm);
+                        PhotoResult result = await PhotoService.ManageVdmPhoto(takePhoto: false, vdm: _vdm);
                         AnalyticsManager.RegisterEvent(this, Constants.ANALYTIC_EVENT_GARAGE_PHOTO, new Dictionary<string, string>() { { "What", "Select Photo Success:" + result.Success.ToString() } });
                         if (!result.Success)
                             AlertSendEmail("GalveTor", "Sorry, an error occurred.\n\nPlease email us if you need support.", "Caught Exception", "GaragePage.SelectImage()\n\n" + result.ErrorMessage);
@@ -512,7 +512,7 @@ namespace GalveTor
 
                         if (PermissionStatus.Granted.Equals(status))
                         {
-                            PhotoResult result = await PhotoService.ManageVdmPhoto(useCamera: true, _vdm: _vdm);
+                            PhotoResult result = await PhotoService.ManageVdmPhoto(takePhoto: true, vdm: _vdm);
                             AnalyticsManager.RegisterEvent(this, Constants.ANALYTIC_EVENT_GARAGE_PHOTO, new Dictionary<string, string>() { { "What", "Take Photo Success:" + result.Success.ToString() } });
                             if (!result.Success)
                                 await DisplayAlertPopup("GalveTor", result.ErrorMessage, "OK");
@@ -568,7 +568,7 @@ namespace GalveTor
                 await Utility.DisplayPopup(popup, typeof(GalveTor.Popups.NavigationDrawerPopup), "NavigationDrawerPopup", async () =>
                 {
                     await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(popup);
-                }, checkNetworkConnection: false);        
+                });        
             });
         }
 

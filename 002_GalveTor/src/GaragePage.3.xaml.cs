@@ -217,7 +217,7 @@ namespace GalveTor
             }
 
 
-            StartupResponse SR = await simpleService.GetStartupResponse();
+            StartupResponse SR = await simpleService.GetStartupResponse(false, false);
 
             if (SR == null || !SR.Success || !SR.GarageAutoBackupEnabled)
             {

@@ -574,7 +574,7 @@ namespace GalveTor
 
                         if (await popup.PopupClosedTask)
                         {
-                            await RefreshGarageInternal(null, null);
+                            await RefreshGarageInternal(null, null, false);
                         }
 
                     }

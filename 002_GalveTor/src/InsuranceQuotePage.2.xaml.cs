@@ -81,14 +81,14 @@ namespace GalveTor
                     {
                         if (await DisplayAlertPopup("GalveTor", "To use the Quick Quote service you need to register with Confused.com and add your car insurance details.\n\nDo you want to visit Confused.com to register and add your car insurance details?", "Yes", "No, thanks"))
                         {
-                            await GoToConfused(Constants.CONFUSED_GUEST_REFERRAL);
+                            await GoToConfused(Constants.CONFUSED_GUEST_REFERRAL, false);
                         }
                     }
                     else if (errorMessage.ToLower().Contains("vehicle lookup error"))
                     {
                         if (await DisplayAlertPopup("GalveTor", "Sorry, Confused.com require a few more details for this vehicle.\n\nWould you like to visit Confused.com to complete your quote?", "Yes", "No, thanks"))
                         {
-                            await GoToConfused(Constants.CONFUSED_USER_REFERRAL);
+                            await GoToConfused(Constants.CONFUSED_USER_REFERRAL, false);
                         }
                     }
                     else

@@ -451,7 +451,7 @@ namespace GalveTor {
             if (!string.IsNullOrEmpty(revokePremiumIapReason))
             {
                 AnalyticsManager.RegisterEvent(this, Constants.ANALYTIC_EVENT_RESTORE_PREMIUM_CLICKED, new Dictionary<string, string> { { "Source", "App Start Revoke" }, { "Result", "N/A" } });
-                purchaseManager.HandlePremiumRevoke(revokePremiumIapReason);
+                purchaseManager.HandlePremiumRevoke(revokePremiumIapReason, false, "");
                 StorageService.deleteKey(Constants.STORAGE_KEY_APPSTART_PREM_REVOKED_REASON);
             }
 
@@ -459,7 +459,7 @@ namespace GalveTor {
             RefreshProductInformation();
 
             // Startup Response
-            StartupResponse startupResponse = await simpleService.GetStartupResponse();
+            StartupResponse startupResponse = await simpleService.GetStartupResponse(false, false);
 
             // Check that show promo is true, that the promo campaign is valid and that it is not displaying due to a system messge or startup message
             if (startupResponse != null &&
@@ -552,7 +552,7 @@ namespace GalveTor {
 
             if (vin.Length > 10)
             {
-                await VelmeVikService.Instance.UpdateTccPoliceStolen(Vdm, vin.ToUpper());
+                await VelmeVikService.Instance.UpdateTccPoliceStolen(Vdm, vin.ToUpper(), false);
 
                 OnPropertyChanged("StolenStatusColour");
             }

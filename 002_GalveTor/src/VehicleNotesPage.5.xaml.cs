@@ -12,6 +12,7 @@ using PCLStorage;
 
 using FFImageLoading.Forms;
 using Xamarin.Forms;
+using Switch = Xamarin.Forms.Switch;
 using Xamarin.Forms.Xaml;
 using Version.Plugin;
 using System.Runtime.CompilerServices;

@@ -36,6 +36,16 @@ namespace GalveTor.Controls
             set => SetValue(DisplayDevModeProperty, value);
         }
 
+        // The bar's background colour (VehicleDetailsPage sets it to the page colour).
+        public static readonly BindableProperty StatusColourProperty =
+            BindableProperty.Create(nameof(StatusColour), typeof(Color), typeof(StatusBar), Color.Default,
+            propertyChanged: (bindable, oldValue, newValue) => ((StatusBar)bindable).BackgroundColor = (Color)newValue);
+        public Color StatusColour
+        {
+            get => (Color)GetValue(StatusColourProperty);
+            set => SetValue(StatusColourProperty, value);
+        }
+
         bool _DisplayConnectionStatusError;
         public bool DisplayConnectionStatusError
         {
