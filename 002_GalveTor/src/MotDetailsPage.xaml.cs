@@ -28,6 +28,7 @@ namespace GalveTor
             InitialiseCaroselData();
 
             InitializeComponent();
+            MotDetailsCarouselView.ItemTemplate = new DataTemplate(CreateMotTestView);
 
             MotDetailsCarouselView.CurrentItem = MotDetailCarosel[MotIndex];
 

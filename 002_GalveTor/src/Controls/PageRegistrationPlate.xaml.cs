@@ -15,7 +15,7 @@ namespace GalveTor.Controls
         /// <summary>
         /// The default blue fills the side band behind the icons and "UK" label.
         /// </summary>
-        public static readonly BindableProperty PlateColourProperty = BindableProperty.Create("PlateColour", typeof(Color), typeof(RegistrationPlate), Color.FromHex("#11428F"), BindingMode.TwoWay);
+        public static readonly BindableProperty PlateColourProperty = BindableProperty.Create("PlateColour", typeof(Color), typeof(RegistrationPlate), Color.FromHex("#11428F"), BindingMode.OneWay);
 
 
         public string Registration

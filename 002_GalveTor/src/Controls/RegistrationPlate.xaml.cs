@@ -58,12 +58,12 @@ namespace GalveTor.Controls
         /// Fills both the side band and the 2-unit column beside it, so the band reaches into the
         /// yellow plate.
         /// </summary>
-        public static readonly BindableProperty PlateColourProperty = BindableProperty.Create(nameof(PlateColour), typeof(Color), typeof(RegistrationPlate), Color.FromHex("#11428F"), defaultBindingMode: BindingMode.TwoWay);
+        public static readonly BindableProperty PlateColourProperty = BindableProperty.Create(nameof(PlateColour), typeof(Color), typeof(RegistrationPlate), Color.FromHex("#11428F"), defaultBindingMode: BindingMode.OneWay);
         /// <summary>
         /// These placeholder texts appear only when DisplayDetails is true.
         /// </summary>
-        public static readonly BindableProperty MakeProperty = BindableProperty.Create(nameof(Make), typeof(string), typeof(RegistrationPlate), "MAKE", defaultBindingMode: BindingMode.TwoWay);
-        public static readonly BindableProperty ModelProperty = BindableProperty.Create(nameof(Model), typeof(string), typeof(RegistrationPlate), "MODEL", defaultBindingMode: BindingMode.TwoWay);
+        public static readonly BindableProperty MakeProperty = BindableProperty.Create(nameof(Make), typeof(string), typeof(RegistrationPlate), "MAKE", defaultBindingMode: BindingMode.OneWay);
+        public static readonly BindableProperty ModelProperty = BindableProperty.Create(nameof(Model), typeof(string), typeof(RegistrationPlate), "MODEL", defaultBindingMode: BindingMode.OneWay);
         public static readonly BindableProperty YearProperty = BindableProperty.Create(nameof(Year), typeof(string), typeof(RegistrationPlate), "YEAR", defaultBindingMode: BindingMode.TwoWay);
         public static readonly BindableProperty DisplayDetailsProperty = BindableProperty.Create(nameof(DisplayDetails), typeof(bool), typeof(RegistrationPlate), false, defaultBindingMode: BindingMode.TwoWay);
     }
