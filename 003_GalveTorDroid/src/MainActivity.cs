@@ -396,7 +396,7 @@ namespace GalveTor.Droid
             Device.BeginInvokeOnMainThread(() =>
             {
                 var success = true;
-                if (ProgressEvent.ProgressEventEnum.ToastMsg.Equals(obj.progressEvent))
+                if (ProgressEvent.ProgressEventEnum.displayToast.Equals(obj.progressEvent))
                 {
                     try
                     {
@@ -414,11 +414,11 @@ namespace GalveTor.Droid
                 {
                     try
                     {
-                        if (ProgressEvent.ProgressEventEnum.Progress.Equals(obj.progressEvent))
+                        if (ProgressEvent.ProgressEventEnum.displaySpinner.Equals(obj.progressEvent))
                         {
                             AndHUD.Shared.Show(Xamarin.Essentials.Platform.CurrentActivity, obj.legend, -1, AndroidHUD.MaskType.Black);
                         } 
-                        else if (ProgressEvent.ProgressEventEnum.ProgressWithScreenAutoLock.Equals(obj.progressEvent))
+                        else if (ProgressEvent.ProgressEventEnum.displayInsuranceSpinner.Equals(obj.progressEvent))
                         {
                             // KeepScreenOn set here is cleared only by
                             // ProgressWithScreenAutoLockDismissed; a plain ProgressDismissed
@@ -426,12 +426,12 @@ namespace GalveTor.Droid
                             Xamarin.Essentials.Platform.CurrentActivity.Window.AddFlags(WindowManagerFlags.KeepScreenOn);
                             AndHUD.Shared.Show(Xamarin.Essentials.Platform.CurrentActivity, obj.legend, -1, AndroidHUD.MaskType.Black);
                         }
-                        else if (ProgressEvent.ProgressEventEnum.ProgressWithScreenAutoLockDismissed.Equals(obj.progressEvent))
+                        else if (ProgressEvent.ProgressEventEnum.dismissInsuranceSpinner.Equals(obj.progressEvent))
                         {
                             Xamarin.Essentials.Platform.CurrentActivity.Window.ClearFlags(WindowManagerFlags.KeepScreenOn);
                             AndHUD.Shared.Dismiss(Xamarin.Essentials.Platform.CurrentActivity);
                         }
-                        else if (ProgressEvent.ProgressEventEnum.ProgressDismissed.Equals(obj.progressEvent))
+                        else if (ProgressEvent.ProgressEventEnum.dismissSpinner.Equals(obj.progressEvent))
                         {
                             AndHUD.Shared.Dismiss(Xamarin.Essentials.Platform.CurrentActivity);
                         }

@@ -146,6 +146,9 @@ namespace Android.App
             OnDestroy();
         }
 
+        /// <summary>The app's process ended: its activities are gone without further callbacks.</summary>
+        public static void ClearTask() { lock (stack) stack.Clear(); }
+
         /// <summary>The OS delivering an intent to this running activity.</summary>
         public void DeliverNewIntent(Intent intent) => OnNewIntent(intent);
 

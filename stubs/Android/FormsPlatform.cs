@@ -23,6 +23,7 @@ namespace Xamarin.Forms
     public static class Forms
     {
         public static bool IsInitialized { get; private set; }
+        static Looper looper;
         public static Context Context { get; private set; }
 
         public static void SetFlags(params string[] flags) => Device.SetFlags(flags);
@@ -30,8 +31,10 @@ namespace Xamarin.Forms
         public static void Init(Context activity, Bundle bundle)
         {
             Context = activity;
-            if (IsInitialized) return;
-            Device.PlatformServices = new AndroidPlatformServices(Looper.MainLooper);
+            if (IsInitialized && looper == Looper.MainLooper) return;
+            looper = Looper.MainLooper;
+            Device.PlatformServices = new AndroidPlatformServices(looper);
+            Ticker.SetDefault(null);
             Device.Info = new AndroidDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlowDirection(FlowDirection.LeftToRight);

@@ -24,6 +24,8 @@ namespace AndroidHost
         readonly List<object> dialogs = new List<object>();   // AlertArguments / ActionSheetArguments, oldest first
         List<Page> visiblePages = new List<Page>();
         DateTime commandStartUtc = DateTime.UtcNow;
+        Logcat logcat;
+        TextWriter consoleOut, consoleError;
 
         /// <summary>How long the main loop must stay quiet before the screen counts as settled.</summary>
         public TimeSpan Quiet { get; set; } = TimeSpan.FromMilliseconds(int.TryParse(System.Environment.GetEnvironmentVariable("ANDROID_HOST_QUIET_MS"), out var ms) ? ms : 700);
@@ -31,6 +33,8 @@ namespace AndroidHost
         public TimeSpan MaxWait { get; set; } = TimeSpan.FromSeconds(30);
         public bool IsRunning { get; private set; }
         public string DataDirectory { get; private set; }
+        /// <summary>Where the app's standard output and error go (as on Android, they are not on the screen).</summary>
+        public string LogcatPath => Path.Combine(DataDirectory, "logcat.txt");
 
         /// <summary>Starts the app as Android would and returns the first screen.
         /// Arguments: --set KEY=VALUE (stored in the app's local storage before start; true/false are stored
@@ -67,6 +71,11 @@ namespace AndroidHost
             }
             Directory.CreateDirectory(DataDirectory);
             Context.DataDirectory = DataDirectory;
+            consoleOut = Console.Out;
+            consoleError = Console.Error;
+            logcat = new Logcat(LogcatPath);
+            Console.SetOut(logcat);
+            Console.SetError(logcat);
             Android.OS.Process.Killer = pid => { IsRunning = false; Console.WriteLine("[android] app process ended"); };
 
             using (var ready = new ManualResetEventSlim())
@@ -129,10 +138,23 @@ namespace AndroidHost
         public void Stop()
         {
             if (looper == null) return;
+            try
+            {
+                RunOnMain(() =>
+                {
+                    MessagingCenter.Unsubscribe<Page, AlertArguments>(this, "Xamarin.SendAlert");
+                    MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, "Xamarin.ShowActionSheet");
+                    Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAllAsync(false);
+                    Activity.ClearTask();
+                });
+            }
+            catch (Exception) { }
             IsRunning = false;
             looper.Quit();
             mainThread?.Join(TimeSpan.FromSeconds(5));
             looper = null;
+            Console.SetOut(consoleOut);
+            Console.SetError(consoleError);
         }
 
         string Dispatch(string command)
@@ -282,7 +304,8 @@ namespace AndroidHost
             if (!IsRunning || looper == null) return "(the app has ended)";
             string text = null;
             RunOnMain(() => text = ScreenReader.Read(this).Text(commandStartUtc));
-            return text;
+            var events = logcat.TakeEvents();
+            return events.Count == 0 ? text : text + "\n" + string.Join("\n", events.ConvertAll(e => "*** " + e));
         }
     }
 }

@@ -9,12 +9,16 @@ namespace AndroidHost
         public static int Main(string[] args)
         {
             var host = new Host();
-            Console.WriteLine(host.Start(args));
+            var screen = Console.Out;   // the app's own output goes to the log (Host.LogcatPath)
+            screen.WriteLine(host.Start(args));
+            screen.WriteLine("(app output: " + host.LogcatPath + ")");
             string line;
             while ((line = Console.ReadLine()) != null)
             {
                 if (line.Trim().Length == 0) continue;
-                Console.WriteLine(host.Execute(line));
+                screen.WriteLine();
+                screen.WriteLine("> " + line.Trim());
+                screen.WriteLine(host.Execute(line));
                 if (!host.IsRunning) break;
             }
             host.Stop();

@@ -10,8 +10,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using GalveTor.Services;
 using GalveTor.Base;
-using GalveTor.Common;
-using GalveTor.View.Profile;
 using Xamarin.Forms;
 using Xamarin;
 
