@@ -121,6 +121,7 @@ namespace GalveTor
 					.Add(placeholderFrame)
 					.Add(photoFrame)
 			};
+			AddTapCommand(photoContainer, this, "TapPhoto");
 
 			var nickname = new Label
 			{

@@ -535,6 +535,7 @@ namespace GalveTor
                             " has failed because we were unable to find any information about this vehicle." +
                             "\n\nDo you need support?", "No info for check", "Vehicle: "+Vdm?.VehicleDetails.Registration, false);
                     }
+                    CheckVehicle(isSalvageCheck);
                 }
             );
         }

@@ -155,6 +155,10 @@ namespace Android.App
         /// <summary>The user pressing the device's back key.</summary>
         public void PressBack() => OnBackPressed();
 
+        /// <summary>The user pressing the home key (the app goes to the background) and opening it again from recents.</summary>
+        public void PressHome() { OnPause(); OnStop(); }
+        public void ReturnFromRecents() { OnStart(); OnResume(); }
+
         static void Post(Action action)
         {
             var looper = Looper.MainLooper;
@@ -374,5 +378,21 @@ namespace Android.App
         }
 
         public void Cancel(int id) { lock (Shown) Shown.Remove(id); }
+
+        /// <summary>The user tapping a shown notification (the latest when id is null): it goes and its content intent is sent.
+        /// Returns false when no such notification is showing.</summary>
+        public static bool Open(int? id)
+        {
+            Notification n;
+            lock (Shown)
+            {
+                if (Shown.Count == 0 || (id != null && !Shown.ContainsKey(id.Value))) return false;
+                int key = id ?? Shown.Keys.Last();
+                n = Shown[key];
+                Shown.Remove(key);
+            }
+            n.ContentIntent?.Send();
+            return true;
+        }
     }
 }

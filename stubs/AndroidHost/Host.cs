@@ -1,7 +1,8 @@
 // The Android OS and screen for the console (stands in for the device): creates MainApplication, launches
 // SplashActivity, runs the main-thread loop, tells pages when they appear, shows alerts, and turns the
 // commands below into what a user's finger would do. Tests drive the app through this same class.
-//   tap NAME-or-TEXT | type NAME TEXT | back | screen | push JSON | photo PATH | intent URL | quit
+//   tap NAME-or-TEXT | type NAME TEXT | enter NAME (return key) | back | swipe TEXT (a list row's swipe item) | screen | push JSON | photo PATH | intent URL | home | open | scroll |
+//   notification [ID] (tap a shown notification, the latest by default) | quit
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -172,6 +173,8 @@ namespace AndroidHost
                         return Type(s < 0 ? rest : rest.Substring(0, s), s < 0 ? "" : rest.Substring(s + 1));
                     }
                 case "back": return Back();
+                case "enter": return Enter(rest);
+                case "swipe": return Swipe(rest);
                 case "push":
                     return ((Plugin.CrossShovePlugin.ShovePluginImplementation)Plugin.CrossShovePlugin.CrossShovePlugin.Current).DeliverPush(rest)
                         ? null : "(push not delivered: the app has not registered for push)";
@@ -185,9 +188,33 @@ namespace AndroidHost
                         from.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(rest)));
                         return null;
                     }
+                case "home":
+                    if (Activity.Top == null) return "(no activity is running)";
+                    Activity.Top.PressHome();
+                    return "(the app is in the background)";
+                case "open":
+                    if (Activity.Top == null) return "(no activity is running)";
+                    Activity.Top.ReturnFromRecents();
+                    return null;
+                case "scroll":
+                    {
+                        var sv = FindScrollView(ScreenReader.VisiblePages().LastOrDefault());
+                        if (sv == null) return "(nothing to scroll)";
+                        ((IScrollViewController)sv).SetScrolledPosition(sv.ScrollX, sv.ScrollY + 400);
+                        return null;
+                    }
+                case "notification":
+                    return NotificationManager.Open(int.TryParse(rest, out var nid) ? nid : (int?)null) ? null : "(no such notification is showing)";
                 default:
-                    return "(unknown command: " + verb + "; commands: tap, type, back, screen, push, photo, intent, quit)";
+                    return "(unknown command: " + verb + "; commands: tap, type, enter, back, swipe, screen, push, photo, intent, home, open, scroll, notification, quit)";
             }
+        }
+
+        static ScrollView FindScrollView(Element e)
+        {
+            if (e == null || e is ScrollView) return (ScrollView)e;
+            foreach (var c in ((IElementController)e).LogicalChildren) { var s = FindScrollView(c); if (s != null) return s; }
+            return null;
         }
 
         string Tap(string target)
@@ -206,6 +233,23 @@ namespace AndroidHost
             if (hit == null) return "(nothing to tap matches \"" + target + "\")";
             if (!hit.Enabled) return "(" + hit.Describe() + " is disabled)";
             hit.Act();
+            return null;
+        }
+
+        string Swipe(string target)
+        {
+            var hit = ScreenReader.Read(this).FindSwipe(target);
+            if (hit == null) return "(no swipeable row matches \"" + target + "\")";
+            hit.Act();
+            return null;
+        }
+
+        // The keyboard's return key in an entry (Entry.Completed).
+        string Enter(string name)
+        {
+            var field = ScreenReader.Read(this).FindField(name);
+            if (field?.Enter == null) return "(no entry named \"" + name + "\")";
+            field.Enter();
             return null;
         }
 

@@ -27,11 +27,13 @@ namespace AndroidHost
         {
             public string Name, Placeholder;
             public Action<string> Set;
+            public Action Enter;   // the keyboard's return key (entries only)
         }
 
         readonly List<string> lines = new List<string>();
         readonly List<Actionable> actions = new List<Actionable>();
         readonly List<Field> fields = new List<Field>();
+        readonly List<Actionable> swipes = new List<Actionable>();
         readonly Dictionary<object, string> names = new Dictionary<object, string>(ReferenceEqualityComparer.Instance);
         Host host;
 
@@ -119,8 +121,9 @@ namespace AndroidHost
             foreach (var item in chain.SelectMany(p => p.ToolbarItems).Distinct())
             {
                 var ti = item;
-                lines.Add("toolbar: " + (ti.Text ?? ti.AutomationId));
-                actions.Add(new Actionable { Kind = "toolbar item", Text = ti.Text, Enabled = ti.IsEnabled, Act = () => ((IMenuItemController)ti).Activate() });
+                var tt = ti.Text ?? (ti.IconImageSource as FontImageSource)?.Glyph;
+                lines.Add("toolbar: " + (tt ?? ti.AutomationId));
+                actions.Add(new Actionable { Kind = "toolbar item", Text = tt, Enabled = ti.IsEnabled, Act = () => ((IMenuItemController)ti).Activate() });
             }
             Walk(page, 0);
         }
@@ -150,6 +153,9 @@ namespace AndroidHost
                 ?? actions.LastOrDefault(a => Eq(a.Text))
                 ?? actions.Where(a => a.Text != null && a.Text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0).OrderBy(a => a.Text.Length).FirstOrDefault();
         }
+
+        public Actionable FindSwipe(string target) =>
+            swipes.Where(a => a.Text != null && a.Text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0).OrderBy(a => a.Text.Length).FirstOrDefault();
 
         public Field FindField(string name) =>
             fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase))
@@ -199,10 +205,38 @@ namespace AndroidHost
                 if (taps.Count > 0)
                 {
                     var text = TextWithin(view);
+                    // A tappable picture with no name of its own goes by its first named child (e.g. a logo image).
+                    if (name == null && text.Length == 0) name = ((IElementController)view).LogicalChildren.Select(NameOf).FirstOrDefault(n => n != null);
                     Add(depth, "tappable" + (name != null ? " " + name : "") + (text.Length > 0 ? ": " + text : ""));
                     actions.Add(new Actionable { Kind = "tappable", Name = name, Text = text, Enabled = enabled, Act = () => taps.ForEach(t => t.SendTapped(view)) });
                     depth++;
                 }
+            }
+
+            if (e is SwipeView swipe)
+            {
+                // A swipe on a row reveals its swipe items; the host's "swipe TEXT" swipes and taps the first one.
+                var item = swipe.RightItems.Concat(swipe.LeftItems).OfType<ISwipeItem>().FirstOrDefault();
+                if (item != null)
+                    swipes.Add(new Actionable { Kind = "swipe", Text = TextWithin(swipe.Content), Act = () =>
+                    {
+                        var sc = (ISwipeViewController)swipe;
+                        sc.SendSwipeStarted(new SwipeStartedEventArgs(SwipeDirection.Left));
+                        sc.SendSwipeEnded(new SwipeEndedEventArgs(SwipeDirection.Left, true));
+                        item.OnInvoked();
+                    } });
+            }
+            if (e is Syncfusion.ListView.XForms.SfListView sf && sf.AllowSwiping && Syncfusion.ListView.XForms.Control.Helpers.ListViewHelpers.GetScrollView(sf).Content is Layout<View> rows)
+            {
+                // A row of a Syncfusion list swipes open its RightSwipeTemplate (tap what it reveals next).
+                foreach (var row in rows.Children.GroupBy(r => r.BindingContext).Select(g => g.First()).ToList())
+                    swipes.Add(new Actionable { Kind = "swipe", Text = TextWithin(row), Act = () => sf.SwipeItem(row.BindingContext, Syncfusion.ListView.XForms.SwipeDirection.Left) });
+            }
+            if (e is RefreshView pull && pull.Command != null)
+            {
+                // Pulling the list down ("tap pull to refresh") sets IsRefreshing, which runs the view's Command.
+                Add(depth, "pull to refresh" + (name != null ? " " + name : ""));
+                actions.Add(new Actionable { Kind = "pull", Name = name, Text = "pull to refresh", Enabled = enabled, Act = () => pull.IsRefreshing = true });
             }
 
             switch (e)
@@ -213,6 +247,7 @@ namespace AndroidHost
                     return;
                 case Entry entry:
                     AddField(depth, "entry", name, entry.Placeholder, entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? new string('*', entry.Text.Length) : entry.Text, enabled, t => entry.Text = t);
+                    fields[fields.Count - 1].Enter = entry.SendCompleted;
                     return;
                 case Editor editor:
                     AddField(depth, "editor", name, editor.Placeholder, editor.Text, enabled, t => editor.Text = t);
@@ -222,8 +257,10 @@ namespace AndroidHost
                     actions.Add(new Actionable { Kind = "search button", Name = name, Text = search.Placeholder, Enabled = enabled, Act = () => ((ISearchBarController)search).OnSearchButtonPressed() });
                     return;
                 case Button button:
-                    Add(depth, "button" + (name != null ? " " + name : "") + ": " + button.Text + (enabled ? "" : " (disabled)"));
-                    actions.Add(new Actionable { Kind = "button", Name = name, Text = button.Text, Enabled = enabled, Act = () => ((IButtonController)button).SendClicked() });
+                    // An icon-only button shows its font glyph, which is what the user sees (and can be tapped by).
+                    var btext = string.IsNullOrEmpty(button.Text) && button.ImageSource is FontImageSource glyph ? glyph.Glyph : button.Text;
+                    Add(depth, "button" + (name != null ? " " + name : "") + ": " + btext + (enabled ? "" : " (disabled)"));
+                    actions.Add(new Actionable { Kind = "button", Name = name, Text = btext, Enabled = enabled, Act = () => { var bc = (IButtonController)button; bc.SendPressed(); bc.SendReleased(); bc.SendClicked(); } });
                     return;
                 case ImageButton ib:
                     Add(depth, "image button" + (name != null ? " " + name : ""));
@@ -255,6 +292,15 @@ namespace AndroidHost
                 case ItemsView iv:
                     ReadItemsView(iv, name, depth);
                     return;
+                case TableView tv:
+                    foreach (var section in tv.Root.ToList())
+                    {
+                        if (!string.IsNullOrEmpty(section.Title)) Add(depth, "section: " + section.Title);
+                        foreach (var cell in section.ToList())
+                            if (cell is ViewCell vc && vc.View != null) Walk(vc.View, depth + 1);
+                            else Add(depth + 1, "cell: " + CellText(cell));
+                    }
+                    return;
             }
             foreach (var child in ((IElementController)e).LogicalChildren.ToList()) Walk(child, depth);
         }
@@ -275,6 +321,8 @@ namespace AndroidHost
         void ReadListView(ListView lv, string name, int depth)
         {
             Add(depth, "list" + (name != null ? " " + name : "") + ":");
+            if (lv.Header is View header0) Walk(header0, depth + 1);   // a list's header and footer views scroll with it
+            if (lv.Footer is View footer) Walk(footer, depth + 1);
             var templated = ((ITemplatedItemsView<Cell>)lv).TemplatedItems;
             if (lv.IsGroupingEnabled)
             {
@@ -337,7 +385,12 @@ namespace AndroidHost
                 if (iv is SelectableItemsView siv && siv.SelectionMode != SelectionMode.None)
                 {
                     var it = item;
-                    actions.Add(new Actionable { Kind = "item", Text = text, Act = () => siv.SelectedItem = it });
+                    actions.Add(new Actionable { Kind = "item", Text = text, Act = () =>
+                    {
+                        // With multiple selection a tap ticks or unticks the row.
+                        if (siv.SelectionMode != SelectionMode.Multiple) siv.SelectedItem = it;
+                        else if (!siv.SelectedItems.Remove(it)) siv.SelectedItems.Add(it);
+                    } });
                 }
                 CollectTapsOnly(view);
             }

@@ -476,7 +476,7 @@ namespace GalveTor.Server
                     if (u == null) return Fail("You need to register or log in to get a quick quote: please register with GalveTor first");
                     if (v == null) return Fail("Vehicle lookup error: " + NotFound);
                     var q = u.Quotes.FirstOrDefault(x => x.Reg == v.Vrm && x.Received > DateTime.UtcNow.AddDays(-1));
-                    bool cached = q != null;
+                    bool cached = q != null && q.Received < DateTime.UtcNow.AddMinutes(-2);   // the app polls for 2 minutes after asking
                     if (q == null)
                     {
                         double age = (DateTime.Today - v.FirstRegistered).TotalDays / 365.25;
@@ -494,7 +494,7 @@ namespace GalveTor.Server
                 {
                     string id = Q(c, "quickQuoteId"), reg = VehicleData.Normalise(Q(c, "reg"));
                     var q = store.Db.Users.Values.SelectMany(x => x.Quotes).FirstOrDefault(x => x.Id == id && x.Reg == reg);
-                    return q == null ? Fail("Quote not found") : Reply(QuoteJson(q, true));
+                    return q == null ? Fail("Quote not found") : Reply(QuoteJson(q, false));   // the answer the push announced
                 }
             });
 

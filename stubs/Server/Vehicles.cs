@@ -48,6 +48,8 @@ namespace GalveTor.Server
         public StolenInfo Stolen { get; set; }
         public List<MotTest> MotTests { get; set; } = new();
         public JsonObject Spec { get; set; }
+        public JsonArray Finance { get; set; }   // outstanding finance agreements (advanced checks report them)
+        public JsonArray Salvage { get; set; }   // salvage auction records (salvage checks report them)
 
         public string Vrm => VehicleData.Normalise(Registration);
         IEnumerable<MotTest> Newest => MotTests.OrderByDescending(t => t.Date);
@@ -168,7 +170,8 @@ namespace GalveTor.Server
                     ["PreviousKeepersInformation"] = new JsonObject { ["HasPreviousKeepers"] = Keepers > 1, ["QtyPreviousKeepers"] = Math.Max(0, Keepers - 1), ["V5cLogBookDate"] = VehicleData.D(LastV5cIssued) },
                 },
             };
-            if (level == "SALVAGE") check["SalvageResults"] = new JsonObject { ["Vrm"] = Vrm, ["DateOfCheck"] = VehicleData.D(serverDate), ["Results"] = new JsonArray() };
+            if (level == "SALVAGE") check["SalvageResults"] = new JsonObject { ["Vrm"] = Vrm, ["DateOfCheck"] = VehicleData.D(serverDate), ["Results"] = Salvage?.DeepClone() ?? new JsonArray() };
+            if (level == "ADVANCED") check["Finance"] = new JsonObject { ["IsIncluded"] = true, ["IsOutstanding"] = Finance?.Count > 0, ["QtyOutstanding"] = Finance?.Count ?? 0, ["Details"] = Finance?.DeepClone() ?? new JsonArray() };
             if (dvs && Spec != null)
             {
                 var spec = Spec.DeepClone().AsObject();

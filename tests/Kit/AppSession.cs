@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using GalveTor.Server;
 
 namespace GalveTor.Tests.Kit
@@ -15,6 +16,7 @@ namespace GalveTor.Tests.Kit
 
         public AppSession(params string[] extraArgs)
         {
+            ResetAppStatics();
             var root = Path.Combine(Path.GetTempPath(), "galvetor-tests", Guid.NewGuid().ToString("N"));
             Data = Path.Combine(root, "app");
             Server = GalveTorServer.Start(0, Path.Combine(root, "server"));
@@ -25,6 +27,28 @@ namespace GalveTor.Tests.Kit
 
         // Runs one host command (tap, type, back, push, photo, intent, screen) and returns the screen after it.
         public string Do(string command) => Screen = Host.Execute(command);
+
+        // The app keeps its pages, flags and garage in statics that outlive a session inside the test process
+        // (a later session would open on the old navigation stack): put them back as a new process finds them.
+        public static void ResetAppStatics()
+        {
+            foreach (var name in new[] { "navPage", "homePage", "garagePage", "vehicleNotesPage", "motHistoryPage", "mileageDataPage", "vehicleCheckPage", "vehicleDetailsPage", "mainTabbedPage" })
+                typeof(GalveTorApp).GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static).SetValue(null, null);
+            GalveTorApp.IsNewAppVersion = GalveTorApp.IsFirstUse = GalveTorApp.IsAppPageSet = false;
+            BaseContentPage.HasDisplayedStartupMessage = false;
+            Constants.MAXIMUM_REG_CHARS = 7;
+            var lazy = (Lazy<VelmeVikService>)typeof(VelmeVikService).GetField("lazy", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            if (lazy.IsValueCreated) lazy.Value.Vehicles.Clear();
+            const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance;
+            if (GalveTor.Droid.MainActivity.IsKernelBindingsDone)
+            {
+                var factory = Ninject.ResolutionExtensions.Get<GalveTor.Services.IObjectFactory>(NinjectKernel.Instance.kernel);
+                factory.GetType().GetField("cachedConstructedPurchaseManager", any).SetValue(factory, null);
+                GalveTor.Droid.Services.ObjectFactoryAndroid.calrira = null;
+            }
+            var alarms = typeof(Android.App.AlarmManager).GetField("Instance", any).GetValue(null);
+            alarms.GetType().GetField("alarms", any).SetValue(alarms, null);
+        }
 
         public void Dispose()
         {

@@ -11,6 +11,7 @@ namespace GalveTor.Tests.Start
         public void Start_ShowsHomePageWithRegistrationEntry()
         {
             var data = Path.Combine(Path.GetTempPath(), "galvetor-start-" + Guid.NewGuid().ToString("N"));
+            Kit.AppSession.ResetAppStatics();
             var host = new AndroidHost.Host();
             try
             {

@@ -39,7 +39,7 @@ namespace Rg.Plugins.Popup.Services
             var animation = animate && page.IsAnimationEnabled ? page.Animation : null;
             animation?.Preparing(page.Content, page);
             if (page.Parent == null)
-                page.Parent = Application.Current;
+                page.Parent = Application.Current.MainPage; // as on Android: the popup navigates with the main page's stack
             page.SendAppearing();
             if (animation != null)
                 await animation.Appearing(page.Content, page);
@@ -93,7 +93,7 @@ namespace Rg.Plugins.Popup.Services
             }
             page.SendDisappearing();
             animation?.Disposing(page.Content, page);
-            if (page.Parent == Application.Current)
+            if (page.Parent == Application.Current.MainPage)
                 page.Parent = null;
         }
     }

@@ -1,0 +1,32 @@
+using GalveTor.Tests.Kit;
+using Xunit;
+
+namespace GalveTor.Tests.Jobs.Home
+{
+    // Jobs 27, 37-42 (jobs.md §3, §5): the info page and the release notes.
+    public class InfoJobTests
+    {
+        const string InfoIcon = "\uF05A";
+
+        [Fact]
+        public void Info_ShowsVersion_ReleaseNotesAndPremium()
+        {
+            using var app = HomeSession.Start();
+            Assert.Contains("Version 1.0.0 Build", app.Do("tap " + InfoIcon));
+            Assert.Contains("=== VersionPage", app.Do("tap Release history"));
+            Assert.Contains("PremiumUpgradePage", app.Do("tap Premium"));
+        }
+
+        [Fact]
+        public void Info_LogsByEmail_CopyInstallId_ShareAndLinks()
+        {
+            using var app = HomeSession.Start();
+            app.Do("tap " + InfoIcon);
+            app.Do("tap Send logs");
+            Assert.Contains("subject:GalveTor - Log Data", app.Do("tap Send Email"));
+            Assert.Contains("copied to clipboard", app.Do("tap Install id"));
+            Assert.Contains("[share] title:GalveTor", app.Do("tap Share the app"));
+            Assert.Contains("[open] https://www.galvetor.example/privacy", app.Do("tap Privacy policy"));
+        }
+    }
+}

@@ -1,0 +1,207 @@
+using GalveTor.Tests.Jobs.Account;
+using GalveTor.Tests.Kit;
+using Xunit;
+
+namespace GalveTor.Tests.Jobs.Vehicle
+{
+    // The vehicle tabs (jobs.md §10-11) run as a user drives them: LM16KTR has MOT failures and
+    // advisories, YX74NPD has no MOT history, WR13VLP has a mileage anomaly.
+    public class VehicleJobTests
+    {
+        [Fact] // 79, 81: the summary tab opens after a search; road tax shows the calculated rate
+        public void Summary_ThenRoadTax_ShowsRate()
+        {
+            using var app = VehicleKit.Start();
+            var s = VehicleKit.Search(app, "LM16KTR");
+            Assert.Contains("tabs: [VehicleDetailsPage] MOT History", s);
+            Assert.DoesNotContain("error occurred", s);
+            Assert.Contains("Rate: £160", app.Do("tap Road tax"));
+        }
+
+        [Fact] // 79 on an EV without MOT history; 96 shows no data and 97 offers the DVSA check
+        public void VehicleWithoutMot_ShowsNoMotData_CheckOnlineOpensDvsa()
+        {
+            using var app = VehicleKit.Start();
+            Assert.DoesNotContain("error occurred", VehicleKit.Search(app, "YX74NPD"));
+            Assert.Contains("No MOT Data", app.Do("tap MOT History"));
+            Assert.Contains("[open] https://www.check-mot-history.example/", app.Do("tap Check Online"));
+        }
+
+        [Fact] // 82: MOT details carousel; book a service
+        public void Mot_OpensDetailsCarousel()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            var s = app.Do("tap MOT");
+            Assert.Contains("=== MotDetailsPage", s);
+            Assert.Contains("Offside front brake pipe excessively corroded", s);
+            Assert.Contains("[open] https://www.whocanfixmycar.example/", app.Do("tap Book MOT / Service"));
+        }
+
+        [Fact] // 83 (premium and login gate: nothing opens), 84 (vehicle-check page)
+        public void StolenCheck_StopsAtGate_VehicleCheckOpens()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            var s = app.Do("tap Stolen check");
+            Assert.Contains("=== VehicleDetailsPage", s);
+            Assert.DoesNotContain("popup over", s);
+            Assert.Contains("=== VehicleCheckPage", app.Do("tap Vehicle check"));
+        }
+
+        [Fact] // 85: unpaid purchase of a detailed spec ends cancelled with the app's message
+        public void DetailedSpec_Unpaid_EndsCancelled()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            Assert.Contains("Purchase Detailed Spec?", app.Do("tap DetailedVehicleSpecButton"));
+            Assert.Contains("has been cancelled", app.Do("tap OK"));
+        }
+
+        [Fact] // 86: restore offers the restore code sheet
+        public void RestorePurchase_OffersRestoreCode()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            Assert.Contains("Use Restore Code", app.Do("tap Restore purchase"));
+            Assert.Contains("=== RestorePopup", app.Do("tap Use Restore Code"));
+            app.Do("type RestoreCodeText X3PL8W4N");
+            var s = app.Do("tap Submit");   // the restored check shows the status panel (79)
+            Assert.Contains("Taxed", s);
+            Assert.Contains("Expires: 02 May 2027", s);
+        }
+
+        [Fact] // 117: a member's quick quote (logged in), shown on the quote page
+        public void InsuranceQuote_Member_ShowsQuote()
+        {
+            using var app = VehicleKit.Start();
+            AccountKit.LoggedIn(app, "quote10@example.net", "Pass!word9");
+            for (int i = 0; i < 4 && !app.Screen.StartsWith("=== HomePage"); i++) app.Do("back");
+            VehicleKit.Search(app, "LM16KTR");
+            app.Do("tap Insurance quote");
+            app.Do("type Email quote10@example.net");
+            app.Do("tap ConfusedMemberGetQuoteButton");
+            app.Do("tap Get Quote");
+            var s = app.Do("screen");
+            for (int i = 0; i < 20 && !s.Contains("Quotes from £"); i++) { System.Threading.Thread.Sleep(500); s = app.Do("screen"); }   // the app polls after 5 s
+            Assert.Contains("Quotes from £", s);
+        }
+
+        [Fact] // 87, 117 with the harmless mistake (no e-mail), 119 guest referral
+        public void InsuranceQuote_WithoutEmailIsRefused_GuestGoesToPartner()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            Assert.Contains("=== InsuranceQuotePage", app.Do("tap Insurance quote"));
+            Assert.Contains("Please enter your Confused.com email address.", app.Do("tap ConfusedMemberGetQuoteButton"));
+            app.Do("tap OK");
+            Assert.Contains("[open] https://www.confused.example/car-insurance", app.Do("tap Get a quote as a guest"));
+        }
+
+        [Fact] // 118: a quote announced by push is collected by its id when the quote page shows
+        public void InsuranceQuote_DeliveredByPush_IsCollected()
+        {
+            using var app = VehicleKit.Start();
+            AccountKit.LoggedIn(app, "push10@example.net", "Pass!word9");
+            for (int i = 0; i < 4 && !app.Screen.StartsWith("=== HomePage"); i++) app.Do("back");
+            VehicleKit.Search(app, "LM16KTR");
+            app.Do("tap MOT History");
+            app.Do("tap LM16 KTR");                      // to the garage: the app registers for push
+            app.Do("tap VehicleDetailsPage");
+            app.Do("tap Insurance quote");
+            app.Do("type Email push10@example.net");
+            app.Do("tap ConfusedMemberGetQuoteButton");
+            app.Do("tap Get Quote");
+            Assert.Contains("notify you when it is ready", app.Screen);
+            app.Do("tap OK");
+            var id = System.Text.RegularExpressions.Regex.Match(System.IO.File.ReadAllText(System.IO.Path.Combine(app.Server.StateDir, "db.json")), "\"Id\":\\s*\"([^\"]+)\",\\s*\"Reg\":\\s*\"LM16KTR\"").Groups[1].Value;
+            var s = app.Do("push {\"title\":\"Quick Quote\",\"message\":\"Ready\",\"type\":\"confused-quickquote\",\"success\":\"true\",\"reg\":\"LM16KTR\",\"id\":\"" + id + "\"}");
+            Assert.Contains("Quotes from £", s);
+        }
+
+        [Fact] // 120: a reminder notification's popup leads to the products page
+        public void ReminderPopup_TaxVehicle_OpensProductsPage()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            app.Do("tap MOT History");
+            app.Do("tap LM16 KTR");                      // in the garage: its reminders can fire
+            var intent = new Android.Content.Intent(Android.App.Application.Context, typeof(GalveTor.Droid.LocalNotificationReceiver));
+            intent.PutExtra("id", "1");
+            intent.PutExtra("title", "GalveTor");
+            intent.PutExtra("message", "LM16KTR tax due in 5 days");
+            intent.PutExtra(Constants.NOTIFICATION_KEY_TYPE, ((int)NotificationTypeEnum.ReminderForTax).ToString());
+            intent.PutExtra(Constants.NOTIFICATION_KEY_VRM, "LM16KTR");
+            new GalveTor.Droid.LocalNotificationReceiver().OnReceive(Android.App.Application.Context, intent);
+            Assert.Contains("Tax Reminder", app.Do("notification"));
+            Assert.Contains("=== ProductsAndServicesPage", app.Do("tap Tax vehicle"));
+        }
+
+        [Fact] // 88: external checks copy the registration first
+        public void ExternalChecks_CopyRegistrationThenOpen()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            var s = app.Do("tap Insurance check");
+            Assert.Contains("[clipboard] LM16KTR", s);
+            Assert.Contains("[open] https://www.askmid.example/", s);
+            Assert.Contains("[open] https://www.ulez-check.example/", app.Do("tap ULEZ check"));
+        }
+
+        [Fact] // 89, 121: products and services page and its links
+        public void ProductsAndServices_OpensLinks()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            Assert.Contains("=== ProductsAndServicesPage", app.Do("tap Products and services"));
+            Assert.Contains("[open] https://www.gov.uk/vehicle-tax", app.Do("tap Tax your vehicle"));
+        }
+
+        [Fact] // 90 tyres, 91 share
+        public void Tyres_AndShare()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            Assert.Contains("=== TyreDataPage", app.Do("tap Tyres"));
+            app.Do("back");
+            Assert.Contains("[share] title:GalveTor subject: uri:https://www.galvetor.example/search/LM16KTR", app.Do("tap ShareButton"));
+        }
+
+        [Fact] // 93 drawer to the insurance page, 94 promo popup, 95 premium upsell
+        public void Drawer_Promo_PremiumUpsell()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            Assert.Contains("=== VehicleDetailsNavDrawerPopup", app.Do("tap Menu"));
+            Assert.Contains("=== InsuranceQuotePage", app.Do("tap Car insurance"));
+            app.Do("back");
+            app.Do("tap Menu");
+            Assert.Contains("=== PromoPopup", app.Do("tap winter-checks"));
+            Assert.Contains("[open] https://www.galvetor.example/winter", app.Do("tap View"));
+            Assert.Contains("=== PremiumUpgradePage", app.Do("tap Premium features"));
+        }
+
+        [Fact] // 96 statistics, 97 per-test detail
+        public void MotHistory_InsightsAndTestDetail()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "LM16KTR");
+            app.Do("tap MOT History");
+            var s = app.Do("tap MOT Data Insights");
+            Assert.Contains("No. of MOTs: 10", s);
+            Assert.Contains("Fail: 2", s);
+            Assert.Contains("=== MotDetailsPage \"MOT History\"", app.Do("tap Fail Test Date:   28 Apr 2026"));
+        }
+
+        [Fact] // 97b mileage table and anomaly, 97c row to MOT detail
+        public void Mileage_ShowsDiscrepancy_RowOpensMotDetail()
+        {
+            using var app = VehicleKit.Start();
+            VehicleKit.Search(app, "WR13VLP");
+            var s = app.Do("tap MileageDataPage");
+            Assert.Contains("Mileage discrepancy", s);
+            Assert.Contains("55,210 -26,260", s);
+            Assert.Contains("=== MotDetailsPage \"Mileage Data\"", app.Do("tap 17 Jun 2025"));
+        }
+    }
+}
