@@ -39,6 +39,8 @@ namespace GalveTor.Tests.Kit
             Constants.MAXIMUM_REG_CHARS = 7;
             var lazy = (Lazy<VelmeVikService>)typeof(VelmeVikService).GetField("lazy", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             if (lazy.IsValueCreated) lazy.Value.Vehicles.Clear();
+            foreach (var name in new[] { "httpCache", "lastStartupResponse", "lastAuthCookie", "lastBaseServiceUrl" })
+                typeof(SimpleService).GetField(name, BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
             const BindingFlags any = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance;
             if (GalveTor.Droid.MainActivity.IsKernelBindingsDone)
             {

@@ -7,9 +7,7 @@ using System.Text.RegularExpressions;
 using Android.BillingClient.Api;
 using GalveTor.Tests.CalriraTests;
 using GalveTor.Tests.Kit;
-using GalveTor.Services;
 using Newtonsoft.Json;
-using Ninject;
 
 namespace GalveTor.Tests.Jobs.Account
 {
@@ -74,7 +72,7 @@ namespace GalveTor.Tests.Jobs.Account
         public static string CloseMarketingPrompts(AppSession app)
         {
             var s = app.Do("screen");
-            for (int i = 0; i < 4 && s.Contains("=== MarketingPreferencesPopup"); i++)
+            for (int i = 0; i < 60 && s.Contains("=== MarketingPreferencesPopup"); i++)
                 s = app.Do("back");
             return s;
         }
@@ -119,12 +117,8 @@ namespace GalveTor.Tests.Jobs.Account
             }
             finally
             {
-                // The app keeps its purchase manager and pages for the process: give the next session
-                // a new manager on the unpaid store and tell the kept pages premium has gone.
                 PlayStore.Current = new PlayStore();
                 CalriraTestKit.NewConfigHome();
-                NinjectKernel.Instance.kernel.Rebind<IObjectFactory>().To<GalveTor.Droid.Services.ObjectFactoryAndroid>().InSingletonScope();
-                PubSub.Hub.Default.Publish(new IapPremiumPurchaseChangeEvent(false, VehicleCheckTypeEnum.LIFETIME_PREMIUM));
             }
         }
     }

@@ -52,8 +52,11 @@ namespace GalveTor.Tests.Jobs.Premium
                 app.Do("tap Premium features");
                 app.Do("tap Lifetime");
                 var screen = app.Do("tap Upgrade to premium");
-                System.IO.File.WriteAllText("/tmp/jobs14-p57.txt", screen);
                 Assert.Contains("PremiumUpgradedPopup", screen);
+                app.Do("tap Sign up");                       // the sign-up tab, then its button
+                app.Do("type EmailEntry sam.buyer@example.com");
+                app.Do("type PasswordEntry Secret123!");
+                Assert.Contains("An email has been sent to", app.Do("tap Sign up"));
             }
             finally
             {

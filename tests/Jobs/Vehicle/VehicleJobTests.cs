@@ -76,7 +76,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
         {
             using var app = VehicleKit.Start();
             AccountKit.LoggedIn(app, "quote10@example.net", "Pass!word9");
-            for (int i = 0; i < 4 && !app.Screen.StartsWith("=== HomePage"); i++) app.Do("back");
+            for (int i = 0; i < 4 && !app.Screen.Contains("=== HomePage"); i++) app.Do("back");
             VehicleKit.Search(app, "LM16KTR");
             app.Do("tap Insurance quote");
             app.Do("type Email quote10@example.net");
@@ -103,7 +103,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
         {
             using var app = VehicleKit.Start();
             AccountKit.LoggedIn(app, "push10@example.net", "Pass!word9");
-            for (int i = 0; i < 4 && !app.Screen.StartsWith("=== HomePage"); i++) app.Do("back");
+            for (int i = 0; i < 4 && !app.Screen.Contains("=== HomePage"); i++) app.Do("back");
             VehicleKit.Search(app, "LM16KTR");
             app.Do("tap MOT History");
             app.Do("tap LM16 KTR");                      // to the garage: the app registers for push
