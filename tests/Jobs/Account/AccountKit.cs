@@ -105,40 +105,7 @@ namespace GalveTor.Tests.Jobs.Account
             return (bool)Newtonsoft.Json.Linq.JObject.Parse(reply)["Success"];
         }
 
-        // Runs body with a Play Store where the user already owns lifetime premium and with Calrira's
-        // store in a fresh folder; puts the unpaid store back after.
-        public static void AsPremiumUser(Action body)
-        {
-            CalriraTestKit.NewConfigHome();
-            PlayStore.Current = new LifetimePremiumStore();
-            try
-            {
-                body();
-            }
-            finally
-            {
-                PlayStore.Current = new PlayStore();
-                CalriraTestKit.NewConfigHome();
-            }
-        }
-    }
-
-    internal class LifetimePremiumStore : PlayStore
-    {
-        public LifetimePremiumStore()
-        {
-            var token = Guid.NewGuid().ToString("N");
-            var time = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-            Owned.Add(new KeyValuePair<string, Purchase>(BillingClient.SkuType.Inapp, new Purchase
-            {
-                OrderId = "GPA." + token.Substring(0, 8),
-                PurchaseToken = token,
-                PurchaseState = Android.BillingClient.Api.PurchaseState.Purchased,
-                PurchaseTime = time,
-                Signature = "test-signature",
-                Products = new List<string> { "premium.lifetime" },
-                OriginalJson = JsonConvert.SerializeObject(new { orderId = "GPA." + token.Substring(0, 8), productId = "premium.lifetime", purchaseTime = time, purchaseState = 0, purchaseToken = token, quantity = 1, acknowledged = false })
-            }));
-        }
+        // Runs body as a user who already owns lifetime premium (the notes kit's store); unpaid again after.
+        public static void AsPremiumUser(Action body) => Notes.NotesKit.AsPremiumUser(body);
     }
 }
