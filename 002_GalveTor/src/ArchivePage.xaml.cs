@@ -202,6 +202,7 @@ namespace GalveTor
             });
 
             InitializeComponent();
+            ArchiveList.RightSwipeTemplate = new DataTemplate(LoadDataTemplate);
 
             hub.Subscribe<ToggleVehicleInGarageEvent>(this, LocalHandleToggleVehicleInGarageEvent);
 
@@ -237,7 +238,7 @@ namespace GalveTor
         {
             if (!toggleVehicleInGarageEvent.IsInGarage)
             {
-                Vehicles.Remove(VelmeVikService.Instance.LastVdm);
+                Vehicles.Remove(toggleVehicleInGarageEvent.Vdm);
             }
         }
 

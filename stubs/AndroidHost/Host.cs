@@ -1,7 +1,7 @@
 // The Android OS and screen for the console (stands in for the device): creates MainApplication, launches
 // SplashActivity, runs the main-thread loop, tells pages when they appear, shows alerts, and turns the
 // commands below into what a user's finger would do. Tests drive the app through this same class.
-//   tap NAME-or-TEXT | type NAME TEXT | enter NAME (return key) | back | swipe TEXT (a list row's swipe item) | screen | push JSON | photo PATH | intent URL | home | open | scroll |
+//   tap NAME-or-TEXT | type NAME TEXT | enter NAME (return key) | back | swipe TEXT (a list row's swipe item) | drag TEXT to TEXT (a row held and dropped on another) | screen | push JSON | photo PATH | intent URL | home | open | scroll |
 //   notification [ID] (tap a shown notification, the latest by default) | quit
 using System;
 using System.Collections.Generic;
@@ -175,6 +175,7 @@ namespace AndroidHost
                 case "back": return Back();
                 case "enter": return Enter(rest);
                 case "swipe": return Swipe(rest);
+                case "drag": return Drag(rest);
                 case "push":
                     return ((Plugin.CrossShovePlugin.ShovePluginImplementation)Plugin.CrossShovePlugin.CrossShovePlugin.Current).DeliverPush(rest)
                         ? null : "(push not delivered: the app has not registered for push)";
@@ -206,7 +207,7 @@ namespace AndroidHost
                 case "notification":
                     return NotificationManager.Open(int.TryParse(rest, out var nid) ? nid : (int?)null) ? null : "(no such notification is showing)";
                 default:
-                    return "(unknown command: " + verb + "; commands: tap, type, enter, back, swipe, screen, push, photo, intent, home, open, scroll, notification, quit)";
+                    return "(unknown command: " + verb + "; commands: tap, type, enter, back, swipe, drag, screen, push, photo, intent, home, open, scroll, notification, quit)";
             }
         }
 
@@ -241,6 +242,18 @@ namespace AndroidHost
             var hit = ScreenReader.Read(this).FindSwipe(target);
             if (hit == null) return "(no swipeable row matches \"" + target + "\")";
             hit.Act();
+            return null;
+        }
+
+        string Drag(string rest)
+        {
+            var ends = rest.Split(new[] { " to " }, 2, StringSplitOptions.None);
+            var reader = ScreenReader.Read(this);
+            var from = reader.FindDrag(ends[0]);
+            var to = ends.Length < 2 ? default : reader.FindDrag(ends[1]);
+            if (from.List == null || to.List != from.List) return "(no rows in drag mode match \"" + rest + "\")";
+            var items = from.List.DataSource.DisplayItems.ToList();
+            from.List.DragDropController.MoveItem(items.IndexOf(from.Item), items.IndexOf(to.Item));
             return null;
         }
 

@@ -34,6 +34,7 @@ namespace AndroidHost
         readonly List<Actionable> actions = new List<Actionable>();
         readonly List<Field> fields = new List<Field>();
         readonly List<Actionable> swipes = new List<Actionable>();
+        readonly List<(string Text, Syncfusion.ListView.XForms.SfListView List, object Item)> drags = new List<(string, Syncfusion.ListView.XForms.SfListView, object)>();
         readonly Dictionary<object, string> names = new Dictionary<object, string>(ReferenceEqualityComparer.Instance);
         Host host;
 
@@ -157,6 +158,10 @@ namespace AndroidHost
         public Actionable FindSwipe(string target) =>
             swipes.Where(a => a.Text != null && a.Text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0).OrderBy(a => a.Text.Length).FirstOrDefault();
 
+        /// <summary>A row of a list in drag mode (DragStartMode other than None) whose text contains target.</summary>
+        public (string Text, Syncfusion.ListView.XForms.SfListView List, object Item) FindDrag(string target) =>
+            drags.Where(d => d.Text.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0).OrderBy(d => d.Text.Length).FirstOrDefault();
+
         public Field FindField(string name) =>
             fields.FirstOrDefault(f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase))
             ?? fields.FirstOrDefault(f => f.Placeholder != null && f.Placeholder.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0);
@@ -232,6 +237,9 @@ namespace AndroidHost
                 foreach (var row in rows.Children.GroupBy(r => r.BindingContext).Select(g => g.First()).ToList())
                     swipes.Add(new Actionable { Kind = "swipe", Text = TextWithin(row), Act = () => sf.SwipeItem(row.BindingContext, Syncfusion.ListView.XForms.SwipeDirection.Left) });
             }
+            if (e is Syncfusion.ListView.XForms.SfListView dl && dl.DragStartMode != Syncfusion.ListView.XForms.DragStartMode.None && Syncfusion.ListView.XForms.Control.Helpers.ListViewHelpers.GetScrollView(dl).Content is Layout<View> dragRows)
+                foreach (var row in dragRows.Children.GroupBy(r => r.BindingContext).Select(g => g.First()).ToList())
+                    drags.Add((TextWithin(row), dl, row.BindingContext));
             if (e is RefreshView pull && pull.Command != null)
             {
                 // Pulling the list down ("tap pull to refresh") sets IsRefreshing, which runs the view's Command.

@@ -89,7 +89,7 @@ namespace GalveTor.Tests.Jobs.Garage
             Assert.DoesNotContain("LM16 KTR", found);
         }
 
-        // 70, 77, 78 paid: statistics, reminders due and the sort orders of the drawer.
+        // 69, 70, 77, 78 paid: statistics, reminders due, the sort orders of the drawer and the manual order.
         [Fact]
         public void Premium_StatisticsRemindersAndSort()
         {
@@ -115,6 +115,9 @@ namespace GalveTor.Tests.Jobs.Garage
                 Assert.Equal(new[] { "PX21", "LM16", "GN09" }, Order(SortBy(app, "Year (New - Old)")));
                 Assert.Equal(new[] { "PX21", "GN09", "LM16" }, Order(SortBy(app, "Make (A - Z)")));
                 Assert.Equal("GN09", Order(SortBy(app, "SORN Vehicles First"))[0]);
+                app.Do("tap SortButton");                  // 69: manual order
+                app.Do("drag LM16 KTR to GN09 HBW");
+                Assert.Equal("LM16", Order(app.Do("tap SortButton"))[0]);
             });
         }
 
@@ -143,6 +146,61 @@ namespace GalveTor.Tests.Jobs.Garage
                 app.Do("tap OK");
                 app.Do("swipe PX21"); app.Do(More);
                 Assert.Contains("no free text notes", app.Do("tap View Free Text Notes"));
+            });
+        }
+
+        // 75-76 paid: archived vehicles are listed, reordered, opened, updated, shared, deleted and put back in the garage.
+        [Fact]
+        public void Premium_ArchivedVehicles()
+        {
+            const string ArchiveMore = "tap \uf105";
+            NotesKit.AsPremiumUser(() =>
+            {
+                using var app = GarageWith("LM16KTR", "LM16 KTR", "PX21ZTO", "PX21 ZTO");
+                foreach (var reg in new[] { "LM16", "PX21" }) { app.Do("swipe " + reg); app.Do(More); app.Do("tap Archive Vehicle"); app.Do("tap Archive Vehicle"); }
+                app.Do(Menu);
+                var archive = app.Do("tap Archived vehicles");
+                Assert.Contains("LM16KTR VAUXHALL ASTRA SRI", archive);
+                Assert.Contains("PX21ZTO BMW 320D M SPORT", archive);
+                app.Do("tap SortButton");
+                app.Do("drag PX21ZTO to LM16KTR");
+                var sorted = app.Do("tap SortButton");
+                Assert.True(sorted.IndexOf("PX21ZTO") < sorted.IndexOf("LM16KTR"));
+
+                app.Do("swipe LM16KTR"); app.Do(ArchiveMore);
+                Assert.Contains("Vehicle Updated", app.Do("tap Update Tax & MOT"));
+                app.Do("tap OK");
+                app.Do("swipe LM16KTR"); app.Do(ArchiveMore);
+                Assert.Contains("[share] title:GalveTor subject: uri:https://www.galvetor.example/garage/LM16KTR?utm_source=app&utm_medium=share&utm_content=archive", app.Do("tap Share Vehicle"));
+                Assert.Contains("=== VehicleDetailsPage ===", app.Do("tap LM16KTR"));
+                app.Do("back");
+
+                var photo = Path.Combine(app.Data, "car.png");
+                File.WriteAllBytes(photo, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
+                app.Do("photo " + photo);
+                app.Do("tap " + FontAwesome.FontAwesomeIcons.Car);
+                app.Do("tap Select Image");
+                app.Do("tap VehiclePhoto");
+                Assert.Contains("=== ViewImagePopup ===", app.Do("tap View Image"));
+                app.Do("tap Close");
+
+                app.Do("swipe LM16KTR"); app.Do(ArchiveMore); app.Do("tap Add Nickname");
+                app.Do("tap Edit");
+                app.Do("type Notes Cambelt done at 60k");
+                app.Do("tap Edit");
+                app.Do("back");
+                app.Do("swipe LM16KTR"); app.Do(ArchiveMore);
+                var notes = app.Do("tap View Free Text Notes");
+                Assert.Contains("=== VehicleNotesPopup ===", notes);
+                Assert.Contains("Cambelt done at 60k", notes);
+                app.Do("back");
+
+                app.Do("swipe PX21ZTO");
+                Assert.Contains("Delete vehicle from Archive?", app.Do(Bin));
+                Assert.DoesNotContain("PX21ZTO", app.Do("tap Yes"));
+                app.Do("swipe LM16KTR"); app.Do(ArchiveMore); app.Do("tap Unarchive Vehicle");
+                Assert.Contains("Archive Empty", app.Do("tap Yes"));
+                Assert.Contains("LM16 KTR UK VAUXHALL", app.Do("back"));
             });
         }
 

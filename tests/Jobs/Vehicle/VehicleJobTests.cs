@@ -110,12 +110,14 @@ namespace GalveTor.Tests.Jobs.Vehicle
             app.Do("tap VehicleDetailsPage");
             app.Do("tap Insurance quote");
             app.Do("type Email push10@example.net");
-            app.Do("tap ConfusedMemberGetQuoteButton");
-            app.Do("tap Get Quote");
-            Assert.Contains("notify you when it is ready", app.Screen);
+            var s = app.Do("tap ConfusedMemberGetQuoteButton");   // registered for push: no "Get Quote" question
+            for (int i = 0; i < 20 && !s.Contains("notify you when it is ready"); i++) { System.Threading.Thread.Sleep(500); s = app.Screen; }
+            Assert.Contains("notify you when it is ready", s);
             app.Do("tap OK");
-            var id = System.Text.RegularExpressions.Regex.Match(System.IO.File.ReadAllText(System.IO.Path.Combine(app.Server.StateDir, "db.json")), "\"Id\":\\s*\"([^\"]+)\",\\s*\"Reg\":\\s*\"LM16KTR\"").Groups[1].Value;
-            var s = app.Do("push {\"title\":\"Quick Quote\",\"message\":\"Ready\",\"type\":\"confused-quickquote\",\"success\":\"true\",\"reg\":\"LM16KTR\",\"id\":\"" + id + "\"}");
+            string id = "";
+            for (int i = 0; i < 20 && id == ""; i++, System.Threading.Thread.Sleep(500))   // the quote request runs in the background
+                id = System.Text.RegularExpressions.Regex.Match(System.IO.File.ReadAllText(System.IO.Path.Combine(app.Server.StateDir, "db.json")), "\"Id\":\\s*\"([^\"]+)\",\\s*\"Reg\":\\s*\"LM16KTR\"").Groups[1].Value;
+            s = app.Do("push {\"title\":\"Quick Quote\",\"message\":\"Ready\",\"type\":\"confused-quickquote\",\"success\":\"true\",\"reg\":\"LM16KTR\",\"id\":\"" + id + "\"}");
             Assert.Contains("Quotes from £", s);
         }
 
