@@ -111,7 +111,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             app.Do("tap Insurance quote");
             app.Do("type Email push10@example.net");
             var s = app.Do("tap ConfusedMemberGetQuoteButton");   // registered for push: no "Get Quote" question
-            for (int i = 0; i < 20 && !s.Contains("notify you when it is ready"); i++) { System.Threading.Thread.Sleep(500); s = app.Screen; }
+            for (int i = 0; i < 20 && !s.Contains("notify you when it is ready"); i++) { System.Threading.Thread.Sleep(500); s = app.Do("screen"); }
             Assert.Contains("notify you when it is ready", s);
             app.Do("tap OK");
             string id = "";
