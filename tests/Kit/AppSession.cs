@@ -17,8 +17,6 @@ namespace GalveTor.Tests.Kit
         public AppSession(params string[] extraArgs)
         {
             ResetAppStatics();
-            // The app waits on tasks synchronously in places, and its server runs in this process: keep threads ready for both.
-            System.Threading.ThreadPool.SetMinThreads(64, 64);
             var root = Path.Combine(Path.GetTempPath(), "galvetor-tests", Guid.NewGuid().ToString("N"));
             Data = Path.Combine(root, "app");
             Server = GalveTorServer.Start(0, Path.Combine(root, "server"));
