@@ -551,6 +551,11 @@ namespace GalveTor
 
                 FormattedVehicleReg = Utility.FormatUKNumberPlate(unformattedReg);
             }
+            else
+            {
+                UnformattedVehicleReg = string.Empty;
+                SearchBtnIsValid = false;
+            }
         }
 
         internal void ClearVehicleReg()

@@ -19,7 +19,7 @@ namespace GalveTor
         ReminderMotFailure = 10,
         RoadTaxDue = 11,
         InsuranceDue = 12,
-        // A scheduled reminder's tap reaches ReminderPopup (NotificationHelper's MotDue..InsuranceDue cases), which reads ReminderFor* types.
+        // Every scheduled reminder's tap reaches ReminderPopup (NotificationHelper's ReminderPopup case group), which reads ReminderFor* types.
         ReminderForMot = MotDue,
         ReminderForTax = RoadTaxDue,
         ReminderForInsurance = InsuranceDue,

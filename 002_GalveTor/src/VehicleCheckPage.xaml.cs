@@ -528,7 +528,7 @@ namespace GalveTor
             Device.BeginInvokeOnMainThread(
                 () =>
                 {
-                    if (Vdm.LatestCheck == null || !Vdm.LatestCheck.CheckPassed) {
+                    if (isSalvageCheck ? Vdm.VdmSalvageResults == null : Vdm.LatestCheck == null || !Vdm.LatestCheck.CheckPassed) {
                         AlertSendEmail(
                             "Sorry, an error occurred",
                             "The check for " + Vdm?.VehicleDetails.Registration +

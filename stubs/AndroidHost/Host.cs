@@ -58,19 +58,19 @@ namespace AndroidHost
             }
 
             // The app's files (and Calrira's store, which goes to the config folder) must land in real folders.
-            if (data != null)
-            {
-                DataDirectory = Path.GetFullPath(data);
-                System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(DataDirectory, "config")).FullName);
-            }
-            else
+            if (data == null)
             {
                 var config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
                 if (string.IsNullOrEmpty(config)) config = Path.Combine(System.Environment.GetEnvironmentVariable("HOME") ?? ".", ".config");
-                Directory.CreateDirectory(config);
-                DataDirectory = Path.Combine(config, "galvetor-android");
+                data = Path.Combine(config, "galvetor-android");
             }
-            Directory.CreateDirectory(DataDirectory);
+            DataDirectory = Path.GetFullPath(data);
+            var appConfig = Directory.CreateDirectory(Path.Combine(DataDirectory, "config")).FullName;
+            System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appConfig);
+            // The app's documents folder (SpecialFolder.MyDocuments) is the XDG documents folder named in the config folder's
+            // user-dirs.dirs: it lies under the data folder, so a run writes nothing in the directory it is started from.
+            File.WriteAllText(Path.Combine(appConfig, "user-dirs.dirs"),
+                "XDG_DOCUMENTS_DIR=\"" + Directory.CreateDirectory(Path.Combine(DataDirectory, "documents")).FullName + "\"\n");
             Context.DataDirectory = DataDirectory;
             consoleOut = Console.Out;
             consoleError = Console.Error;

@@ -123,8 +123,9 @@ namespace AndroidHost
             {
                 var ti = item;
                 var tt = ti.Text ?? (ti.IconImageSource as FontImageSource)?.Glyph;
-                lines.Add("toolbar: " + (tt ?? ti.AutomationId));
-                actions.Add(new Actionable { Kind = "toolbar item", Text = tt, Enabled = ti.IsEnabled, Act = () => ((IMenuItemController)ti).Activate() });
+                if (string.IsNullOrEmpty(tt)) continue;   // an icon with no glyph (size 0, transparent) shows nothing
+                lines.Add("toolbar: " + tt);
+                actions.Add(new Actionable { Kind = "toolbar item", Name = NameOf(ti), Text = tt, Enabled = ti.IsEnabled, Act = () => ((IMenuItemController)ti).Activate() });
             }
             Walk(page, 0);
         }

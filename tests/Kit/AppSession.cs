@@ -26,7 +26,18 @@ namespace GalveTor.Tests.Kit
         }
 
         // Runs one host command (tap, type, back, push, photo, intent, screen) and returns the screen after it.
-        public string Do(string command) => Screen = Host.Execute(command);
+        // Adding a vehicle opens the Android reminder-reliability prompt until its disclaimer is confirmed: the
+        // user closes it and confirms, as on a phone.
+        public string Do(string command)
+        {
+            Screen = Host.Execute(command);
+            if (Screen.Contains("=== AndroidReminderSettingsPopup ==="))
+            {
+                Host.Execute("tap Close");
+                Screen = Host.Execute("tap I Confirm");
+            }
+            return Screen;
+        }
 
         // The app keeps its pages, flags and garage in statics that outlive a session inside the test process
         // (a later session would open on the old navigation stack): put them back as a new process finds them.

@@ -208,6 +208,18 @@ namespace GalveTor.Services
                                     case NotificationTypeEnum.ReminderMotFailure:
                                     case NotificationTypeEnum.RoadTaxDue:
                                     case NotificationTypeEnum.InsuranceDue:
+                                    case NotificationTypeEnum.ReminderForBreakdown:
+                                    case NotificationTypeEnum.ReminderForCambelt:
+                                    case NotificationTypeEnum.ReminderForWarranty:
+                                    case NotificationTypeEnum.ReminderForCustom:
+                                    case NotificationTypeEnum.ReminderForCustom1:
+                                    case NotificationTypeEnum.ReminderForCustom2:
+                                    case NotificationTypeEnum.ReminderForCustom3:
+                                    case NotificationTypeEnum.ReminderForCustom4:
+                                    case NotificationTypeEnum.ReminderForCustom5:
+                                    case NotificationTypeEnum.ReminderForCustom6:
+                                    case NotificationTypeEnum.ReminderForCustom7:
+                                    case NotificationTypeEnum.ReminderForCustom8:
                                         ReminderPopup ReminderPopup = new ReminderPopup(title, message, vrm, type, dateIsoStr, localVdm);
 
                                         Device.BeginInvokeOnMainThread(async () =>

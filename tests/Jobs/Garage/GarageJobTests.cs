@@ -81,7 +81,9 @@ namespace GalveTor.Tests.Jobs.Garage
             app.Do(Menu);
             app.Do("tap Settings");
             Assert.Contains("switch SwitchDisplaySearch: on", app.Do("tap SwitchDisplaySearch"));
-            Assert.Contains("Search shows the garage search bar", app.Do("tap Help"));
+            var help = app.Do("tap Help");
+            Assert.Contains("Search shows the garage search bar", help);
+            Assert.Contains("Expanded view shows the photo and nickname", help);
             app.Do("back");
             app.Do("tap Close");
             var found = app.Do("type Search BMW");
@@ -185,9 +187,9 @@ namespace GalveTor.Tests.Jobs.Garage
                 app.Do("tap Close");
 
                 app.Do("swipe LM16KTR"); app.Do(ArchiveMore); app.Do("tap Add Nickname");
-                app.Do("tap Edit");
+                app.Do("tap EditSaveToolbarButton");
                 app.Do("type Notes Cambelt done at 60k");
-                app.Do("tap Edit");
+                app.Do("tap EditSaveToolbarButton");
                 app.Do("back");
                 app.Do("swipe LM16KTR"); app.Do(ArchiveMore);
                 var notes = app.Do("tap View Free Text Notes");

@@ -13,6 +13,8 @@ namespace GalveTor.Tests.Jobs.Home
             Assert.Contains("entry VehicleRegText: \"LM16KTR\"", app.Do("type VehicleRegText lm16 ktr"));
             var screen = app.Do("tap SearchButton");
             Assert.Contains("tabs: [VehicleDetailsPage]", screen);
+            app.Do("back");                                                 // the app clears the entry
+            Assert.Contains("Vehicle registration is too short", app.Do("enter VehicleRegText"));
         }
 
         [Fact]

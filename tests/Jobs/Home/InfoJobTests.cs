@@ -24,6 +24,10 @@ namespace GalveTor.Tests.Jobs.Home
             app.Do("tap " + InfoIcon);
             app.Do("tap Send logs");
             Assert.Contains("subject:GalveTor - Log Data", app.Do("tap Send Email"));
+            Assert.Contains("subject:GalveTor - Feedback", app.Do("tap Send feedback"));
+            app.Do("tap App launch settings");                              // the server's generic intent
+            Assert.Contains("APPLICATION_DETAILS_SETTINGS", app.Do("tap OK"));
+            app.Do("tap OK");
             Assert.Contains("copied to clipboard", app.Do("tap Install id"));
             Assert.Contains("[share] title:GalveTor", app.Do("tap Share the app"));
             Assert.Contains("[open] https://www.galvetor.example/privacy", app.Do("tap Privacy policy"));

@@ -12,6 +12,13 @@ namespace GalveTor.Tests.Jobs.Notes
         public void MotAndTaxReminders_FreeUser_SetClearAndScheduleLocalNotifications()
         {
             using var app = NotesKit.Start();
+            app.Do("type VehicleRegText LM16KTR");
+            app.Do("tap SearchButton");
+            var searched = app.Do("tap VehicleNotesPage");                 // not in the garage, nothing saved
+            Assert.DoesNotContain("button: Call", searched);
+            Assert.DoesNotContain("button: Website", searched);
+            Assert.DoesNotContain("toolbar:", searched);                    // a free user has no edit
+            app.Do("back");
             var s = NotesKit.OpenNotesOfGarageVehicle(app, "LM16KTR", "LM16 KTR");
             Assert.Contains("switch SwitchMot: on", s);
             Assert.Contains("date MotDatePicker: 2027-05-02", s);
@@ -62,11 +69,11 @@ namespace GalveTor.Tests.Jobs.Notes
             {
                 using var app = NotesKit.Start();
                 NotesKit.OpenNotesOfGarageVehicle(app, "LM16KTR", "LM16 KTR");
-                app.Do("tap Edit");
+                app.Do("tap EditSaveToolbarButton");
                 app.Do("type start 71420");
                 app.Do("type limit 8000");
                 app.Do("type InsuranceContactNoEntry 01234567890");
-                Assert.Contains("label: 79,420", app.Do("tap Edit")); // 71,420 at policy start + 8,000 allowed
+                Assert.Contains("label: 79,420", app.Do("tap EditSaveToolbarButton")); // 71,420 at policy start + 8,000 allowed
                 Assert.Contains("tel:01234567890", app.Do("tap Call"));
             });
         }

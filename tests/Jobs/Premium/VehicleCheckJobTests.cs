@@ -10,6 +10,7 @@ namespace GalveTor.Tests.Jobs.Premium
         static HomeBoundSession OpenCheckPage(string reg = "LM16KTR")
         {
             var app = new HomeBoundSession();
+            if (app.Screen.Contains("purchase interrupted")) app.Do("tap OK");   // a premium user's start (no purchase server)
             app.Do("type VehicleRegText " + reg);
             app.Do("tap SearchButton");
             app.Do("tap Vehicle check");
@@ -107,21 +108,30 @@ namespace GalveTor.Tests.Jobs.Premium
         public void FinanceCallAndSalvageImages_FromRestoredChecks()
         {
             using var app = OpenCheckPage("WR13VLP");
+            RestoreWithCode(app, "S7LV2WRQ");           // salvage check with one auction record, no vehicle check yet
+            Assert.Contains("CAT N", app.Screen);
+            Assert.DoesNotContain("error occurred", app.Screen);
+            Assert.Contains("[open] https://auctions.example/lot/WR13VLP", app.Do("tap View Vehicle Images"));
             RestoreWithCode(app, "F9NC4WRX");           // advanced check with outstanding finance
             Assert.Contains("NORTHWAY MOTOR FINANCE", app.Screen);
             Assert.Contains("[open] tel:01632960123", app.Do("tap 01632960123"));
-            RestoreWithCode(app, "S7LV2WRQ");           // salvage check with one auction record
-            Assert.Contains("CAT N", app.Screen);
-            Assert.Contains("[open] https://auctions.example/lot/WR13VLP", app.Do("tap View Vehicle Images"));
+            app.Do("back");
+            app.Do("back");
+            app.Do("type VehicleRegText PX21ZTO");
+            app.Do("tap SearchButton");
+            Assert.DoesNotContain("Salvage Report Details", app.Do("tap Vehicle check"));   // another vehicle's page
         }
 
-        [Fact]
+        [Fact] // a premium user's check page offers the discounted level; the example is the advanced one
         public void ExampleReport_ShowsSampleCheck()
         {
-            using var app = OpenCheckPage();
-            var screen = app.Do("tap Example report");
-            Assert.Contains("=== ExampleVehicleCheckPage", screen);
-            Assert.Contains("Written off: True", screen);
+            Jobs.Notes.NotesKit.AsPremiumUser(() =>
+            {
+                using var app = OpenCheckPage();
+                var screen = app.Do("tap Example report");
+                Assert.Contains("=== ExampleVehicleCheckPage", screen);
+                Assert.Contains("Written off: True", screen);
+            });
         }
 
         [Fact]

@@ -8,8 +8,10 @@ namespace GalveTor.Tests.Jobs.Startup
     // Start-up and background jobs (notes/jobs.md §2), each run from the program's start as a user drives it.
     public class StartupJobTests
     {
-        // Adds LM16KTR to the garage as a user does: search, MOT History tab, tap the registration.
-        static readonly string[] AddLm16ktr = { "type VehicleRegText LM16KTR", "tap SearchButton", "tap MOT History", "tap LM16 KTR" };
+        // Adds LM16KTR to the garage as a user does: search, MOT History tab, tap the registration; the first vehicle
+        // brings the reminder-reliability prompt, which the user closes and confirms.
+        static readonly string[] AddToGarage = { "type VehicleRegText LM16KTR", "tap SearchButton", "tap MOT History", "tap LM16 KTR" };
+        static readonly string[] AddLm16ktr = With(AddToGarage, "tap Close", "tap I Confirm");
 
         static string[] With(string[] first, params string[] more) { var all = new string[first.Length + more.Length]; first.CopyTo(all, 0); more.CopyTo(all, first.Length); return all; }
 
@@ -30,6 +32,7 @@ namespace GalveTor.Tests.Jobs.Startup
             var logFile = File.ReadAllText(Path.Combine(s.Data, "files", "logs", "logs.txt"));
             Assert.Contains("GET url:dev/autostart/launch", logFile);                   // E28 sent, base URL redacted
             Assert.DoesNotContain(s.Server.BaseUrl, logFile);
+            Assert.True(Directory.Exists(Path.Combine(s.Data, "documents", "vsimagecache")));   // the image cache stays in the app's folder
         }
 
         [Fact] // row 3: a new version replaces the stored one
@@ -93,9 +96,9 @@ namespace GalveTor.Tests.Jobs.Startup
                 "push {\"title\":\"Odd\",\"message\":\"x\",\"type\":\"no-such-type\",\"reg\":\"LM16KTR\"}",
                 "push {\"title\":\"MOT result\",\"subtitle\":\"PX21ZTO passed\",\"type\":\"dvsa-mot-update\",\"success\":\"true\",\"reg\":\"PX21ZTO\"}")));
             Assert.Contains("not registered", screens[1]);
-            Assert.Contains("alert: Hello — Plain push", screens[6]);
-            Assert.DoesNotContain("*** alert", screens[8]);
-            Assert.Contains("This vehicle is not currently saved in your garage", screens[9]);
+            Assert.Contains("alert: Hello — Plain push", screens[8]);
+            Assert.DoesNotContain("*** alert", screens[10]);
+            Assert.Contains("This vehicle is not currently saved in your garage", screens[11]);
         }
 
         [Fact] // row 14
@@ -118,6 +121,32 @@ namespace GalveTor.Tests.Jobs.Startup
             var screen = s.Run(new[] { "screen", "notification" })[2];
             Assert.Contains("=== ReminderPopup", screen);
             Assert.Contains("MOT Reminder", screen);
+
+            // A test-format registration (TESTHHMM) gets every reminder at that time today: its breakdown reminder.
+            var prefs = Path.Combine(s.Data, "shared_prefs", "GalveTor.json");
+            File.WriteAllText(prefs, File.ReadAllText(prefs).Replace("LM16KTR", "TEST2359"));
+            s.Run(new[] { "home" });                                      // saving the garage schedules them
+            alarms = JsonNode.Parse(File.ReadAllText(file)).AsArray();
+            foreach (var alarm in alarms)
+                if (alarm["Extras"]["notificationType"].ToString() == "103") alarm["TriggerAtMillis"] = 0;
+            File.WriteAllText(file, alarms.ToJsonString());
+            screen = s.Run(new[] { "screen", "notification" })[2];
+            Assert.Contains("Breakdown Reminder", screen);
+            Assert.DoesNotContain("Loading...", screen);
+        }
+
+        [Fact] // rows 72, 40: adding a vehicle brings the reminder-reliability prompt, whose buttons open the settings
+        public void ReminderReliabilityPrompt_OpensSettings_UntilConfirmed()
+        {
+            using var s = new StartupSession();
+            var screens = s.Run(With(AddToGarage, "tap App Launch Settings", "tap OK", "tap OK", "tap Battery Saving Settings", "tap OK",
+                "tap Close", "tap I Confirm", "back", "tap MyGarageButton"));
+            Assert.Contains("=== AndroidReminderSettingsPopup", screens[4]);
+            Assert.Contains("act=android.settings.APPLICATION_DETAILS_SETTINGS", screens[6]);
+            Assert.Contains("act=android.settings.REQUEST_IGNORE_BATTERY_OPTIMIZATIONS", screens[9]);
+            Assert.Equal("true", s.Stored(Constants.STORAGE_KEY_FOR_BATTERY_SAVINGS_DISCLAIMER_AGREED));
+            Assert.Contains("LM16 KTR", screens[13]);
+            Assert.DoesNotContain("AndroidReminderSettingsPopup", screens[13]);
         }
 
         [Fact] // row 18: a garage refresh saves with auto backup, which stops at the premium gate (unpaid)

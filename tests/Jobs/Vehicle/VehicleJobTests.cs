@@ -15,6 +15,8 @@ namespace GalveTor.Tests.Jobs.Vehicle
             var s = VehicleKit.Search(app, "LM16KTR");
             Assert.Contains("tabs: [VehicleDetailsPage] MOT History", s);
             Assert.DoesNotContain("error occurred", s);
+            Assert.Contains("label: Tax due: 01 Jun 2027", s);
+            Assert.Contains("label: Expires: 02 May 2027", s);
             Assert.Contains("Rate: £160", app.Do("tap Road tax"));
         }
 
@@ -202,6 +204,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             VehicleKit.Search(app, "WR13VLP");
             var s = app.Do("tap MileageDataPage");
             Assert.Contains("Mileage discrepancy", s);
+            Assert.Contains("33,240 miles below average (average 92,170 miles)", s);   // 13 years at 7,090 against 58,930
             Assert.Contains("55,210 -26,260", s);
             Assert.Contains("=== MotDetailsPage \"Mileage Data\"", app.Do("tap 17 Jun 2025"));
         }
