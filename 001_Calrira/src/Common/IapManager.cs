@@ -303,13 +303,13 @@ namespace Calrira.Common
         {
             var preSyncPurchases = Purchases();
             var preSyncTokens = preSyncPurchases.Select(x => x.PurchaseToken).ToList();
-            logger.LogInformation($"sending {preSyncTokens.Count} purchases for synching");
+            logger?.LogInformation($"sending {preSyncTokens.Count} purchases for synching");
 
             var response = await bcsClient.SyncPurchases(userId, preSyncTokens, reassociate);
             var updatedTokens = response.purchaseTokens;
             var alreadyAssociated = response.alreadyAssociated;
 
-            logger.LogInformation($"updating persisted purchases count={updatedTokens.Count}");
+            logger?.LogInformation($"updating persisted purchases count={updatedTokens.Count}");
 
             purchaseCache.ReplaceAllPurchases(updatedTokens);
             var postSyncPurchases = purchaseCache.Purchases();
@@ -403,7 +403,7 @@ namespace Calrira.Common
         {
             if (string.IsNullOrEmpty(userId))
             {
-                this.logger.LogInformation("UserId must be provided");
+                this.logger?.LogInformation("UserId must be provided");
                 throw new ArgumentException("UserId must be provided", nameof(userId));
             }
 
@@ -411,7 +411,7 @@ namespace Calrira.Common
             {
                 // so not worry about threading, only a single user is ever logged in at the same time.
                 LoggedInUserId = userId;
-                this.logger.LogInformation($"Chnage in logged in user - synching purchases. reassociate={reassociate}");
+                this.logger?.LogInformation($"Chnage in logged in user - synching purchases. reassociate={reassociate}");
 
                 var alreadyAssociated = await SyncPurchasesToUser(userId, reassociate);
                 return alreadyAssociated;
@@ -424,10 +424,10 @@ namespace Calrira.Common
         {
             if (LoggedInUserId != null)
             {
-                this.logger.LogInformation($"Logging out: {LoggedInUserId}");
+                this.logger?.LogInformation($"Logging out: {LoggedInUserId}");
 
                 LoggedInUserId = null;
-                this.logger.LogInformation("Removing any purchase");
+                this.logger?.LogInformation("Removing any purchase");
 
 
                 // so not worry about threading, only a single user is ever logged in at the same time.

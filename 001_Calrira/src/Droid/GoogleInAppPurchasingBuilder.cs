@@ -295,21 +295,21 @@ namespace Calrira.Droid
                 if (kvStore.TryGetValue<string>(Constants.STORAGE_TOKEN_UNIQUE_INSTALL_ID, out string uid))
                 {
                     uniqueInstallId = uid;
-                    logger.LogInformation("using self allocated installId: " + uniqueInstallId);
+                    logger?.LogInformation("using self allocated installId: " + uniqueInstallId);
                 }
                 else
                 {
                     uniqueInstallId = Guid.NewGuid().ToString();
-                    logger.LogInformation("self allocating installId: " + uniqueInstallId);
+                    logger?.LogInformation("self allocating installId: " + uniqueInstallId);
                     kvStore.Set(Constants.STORAGE_TOKEN_UNIQUE_INSTALL_ID, uniqueInstallId);
                 }
             }
             else
             {
-                logger.LogInformation("using app assigned installId: " + uniqueInstallId);
+                logger?.LogInformation("using app assigned installId: " + uniqueInstallId);
             }
 
-            logger.LogInformation($"Building Google In App Manager:\n baseUrl={this.serverBaseUrl}");
+            logger?.LogInformation($"Building Google In App Manager:\n baseUrl={this.serverBaseUrl}");
 
             var httpClient = new HttpClientImplementation(new System.Net.Http.HttpClient());
             var platformPurchaseConverter = new PlatformPurchaseConverter();
@@ -362,7 +362,7 @@ namespace Calrira.Droid
                 }
                 else
                 {
-                    logger.LogInformation("Moving oldPath to newPath");
+                    logger?.LogInformation("Moving oldPath to newPath");
                     // copy and delete ..
                     File.Copy(oldPath, newPath);
                     File.Delete(oldPath);
@@ -375,7 +375,7 @@ namespace Calrira.Droid
             string filesDirRoot = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
             string filesDir = Path.Combine(filesDirRoot, "billingsom");
 
-            logger.LogInformation("Calrira Storage Dir=" + filesDir);
+            logger?.LogInformation("Calrira Storage Dir=" + filesDir);
             System.IO.Directory.CreateDirectory(filesDir);
 
             StorageDirPatch1(this.packageName, filesDir);
