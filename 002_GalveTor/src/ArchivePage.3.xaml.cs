@@ -87,7 +87,7 @@ namespace GalveTor
                                 else
                                 {
                                     var info = Settingsveh.DepartmentList.Where(i => i.Id == model1.DepartmentID).FirstOrDefault();
-                                    return info.DepartmentTitle;
+                                    return info?.DepartmentTitle ?? "Unknown department";
                                 }
                             }
                         });
@@ -130,8 +130,8 @@ namespace GalveTor
                                 }
                                 else
                                 {
-                                    var info = Settingsveh.TypeList.Where(i => i.TypeID == Convert.ToInt32(model1.VehicleType)).FirstOrDefault();
-                                    return info.TypeTitle;
+                                    var info = Int32.TryParse(Convert.ToString(model1.VehicleType), out int typeId) ? Settingsveh.TypeList.Where(i => i.TypeID == typeId).FirstOrDefault() : null;
+                                    return info?.TypeTitle ?? "Unknown type";
                                 }
                             }
                         });
