@@ -93,7 +93,7 @@ namespace GalveTor
                 {
                     // We have a backup date/time string
                     HaveBackupDateTime = true;
-                    LastBackupString = "Last backup: " + LastBackupDateTime.ToString("dd MMM yyyy a\\t HH:mm");
+                    LastBackupString = "Last backup: " + LastBackupDateTime.ToLocalTime().ToString("dd MMM yyyy a\\t HH:mm");
                 }
                 else
                 {
@@ -129,7 +129,7 @@ namespace GalveTor
                             DateTime LastBackupDateTime = DateTime.UtcNow;
                             VelmeVikService.Instance.StoreBackupMetadata(LastBackupDateTime, null);
                             // Note - Utc time is used here since it will be converted to local time on the server
-                            LastBackupString = "Last backup: " + LastBackupDateTime.ToUniversalTime().ToString("dd MMM yyyy a\\t HH:mm");
+                            LastBackupString = "Last backup: " + LastBackupDateTime.ToLocalTime().ToString("dd MMM yyyy a\\t HH:mm");
                             HaveBackupDateTime = true;
 
                             AnalyticResult = "Success";
