@@ -399,7 +399,7 @@ namespace GalveTor
             catch ( Exception e )
             {
                 AnalyticsManager.HandleException( Constants.EXCEPTION_SUMMARY_PROBLEM_LOADING_CUSTOM_POP_UP, this, e );
-                return await DisplayPromptAsync( alertTitle, alertMessage, null, null, placeholder, length, keyboard, "" );
+                return await DisplayPromptAsync( alertTitle, alertMessage, acceptButtonText ?? "OK", "Cancel", placeholder, length, keyboard, initialValue ?? "" );
             }
         }
 
