@@ -114,12 +114,18 @@ namespace GalveTor.Behaviours {
     }
 
     private void Timer_Elapsed(object state) {
+      lock (this._syncObject) {
+        if (this._isReleased) {
+          return;
+        }
+
+        this.LongPress = true;
+
+        // The timer callback runs off the UI thread, so the command is marshalled back to it.
+        Device.BeginInvokeOnMainThread(this.InvokeCommand);
+      }
+
       this.DeInitializeTimer();
-
-      this.LongPress = true;
-
-      // The timer callback runs off the UI thread, so the command is marshalled back to it.
-      Device.BeginInvokeOnMainThread(this.InvokeCommand);
     }
 
     private void Button_Pressed(object sender, EventArgs e) {
@@ -128,13 +134,15 @@ namespace GalveTor.Behaviours {
     }
 
     private void Button_Released(object sender, EventArgs e) {
-      this._isReleased = true;
+      lock (this._syncObject) {
+        this._isReleased = true;
+      }
 
       this.DeInitializeTimer();
 
-      // Clearing the flag here readies the next press.
+      // Clearing the flag after the queued long-press command readies the next press.
       if (this.LongPress) {
-        this.LongPress = false;
+        Device.BeginInvokeOnMainThread(() => this.LongPress = false);
 
         return;
       }
