@@ -86,7 +86,18 @@ namespace GalveTor.Controls
             // without waiting for a change event.
             DisplayConnectionStatusError = NetworkStability.Current.Status == NetworkStatus.None;
             DisplayConnectionStatusPoor = NetworkStability.Current.Status == NetworkStatus.Poor;
-            NetworkStability.Current.NetworkStabilityChanged += Current_NetworkStabilityChanged;
+            // The shared monitor holds the bar only weakly, so the bar of a closed page can be
+            // collected; the handler removes itself once its bar is gone.
+            var bar = new WeakReference<StatusBar>(this);
+            NetworkStabilityChangedEventHandler handler = null;
+            handler = (sender, ev) =>
+            {
+                if (bar.TryGetTarget(out StatusBar target))
+                    target.Current_NetworkStabilityChanged(sender, ev);
+                else
+                    NetworkStability.Current.NetworkStabilityChanged -= handler;
+            };
+            NetworkStability.Current.NetworkStabilityChanged += handler;
 
             InitializeComponent();
 
