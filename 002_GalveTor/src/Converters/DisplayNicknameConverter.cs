@@ -9,7 +9,7 @@ namespace GalveTor.Converters
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // True for a non-empty nickname; the placeholder converter returns the inverse.
-            return !(value as string).Equals(string.Empty);
+            return !string.IsNullOrEmpty(value as string);
         }
     }
 }
