@@ -8,8 +8,8 @@ namespace GalveTor.Converters
     {
         public override object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // True only for an empty nickname, so the placeholder shows instead.
-            return (value as string).Equals(string.Empty);
+            // True for a missing or empty nickname, so the placeholder shows instead.
+            return string.IsNullOrEmpty(value as string);
         }
     }
 }
