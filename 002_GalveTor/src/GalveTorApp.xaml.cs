@@ -29,6 +29,7 @@ namespace GalveTor
         public static bool IsAppPageSet = false;
         public readonly Hub hub = Hub.Default;
         public static bool IsAppVisible = false;
+        private static int resumeCount = 0;
         public static bool IsFirstUse = false;
         public static bool IsNewAppVersion = false;
         public static bool SuppressRestoreMessages = false;
@@ -307,13 +308,19 @@ namespace GalveTor
 
         protected override async void OnSleep()
         {
-            // IsAppVisible turns false only after the garage save completes.
+            // IsAppVisible turns false only after the garage save completes, unless the app
+            // resumed in the meantime.
+            var resumeCountAtSleep = resumeCount;
             await VelmeVikService.Instance.SaveGarage(false, false, false);
-            IsAppVisible = false;
+            if (resumeCount == resumeCountAtSleep)
+            {
+                IsAppVisible = false;
+            }
         }
 
         protected override async void OnResume()
         {
+            resumeCount++;
             IsAppVisible = true;
 #pragma warning disable
             // Exceptions are caught here because async void would otherwise let them escape
