@@ -57,6 +57,8 @@ namespace GalveTor
                     await Task.Delay(500);
                     Device.BeginInvokeOnMainThread(async () =>
                     {
+                      try
+                      {
                         if (DisplayGarageElements)
                         {
                             bool IsPremium = await HasPremium();
@@ -82,6 +84,12 @@ namespace GalveTor
                                 });
                             }
                         }
+                      }
+                      catch (Exception ex)
+                      {
+                        AnalyticsManager.HandleException(Constants.EXCEPTION_SUMMARY_GARAGE_ON_APPEARING, this, ex);
+                        AlertSendEmail("GalveTor", "Sorry, an error occurred\n\nPlease email us if you need support", "Caught Exception", "GaragePage.OnAppearing()\n\n" + ex.Message);
+                      }
                     }); // end of "Begin Invoke"
                 });
             }
