@@ -157,7 +157,7 @@ namespace GalveTor
 
         public VelmeVikModel OldestVehicle
         {
-            get => Vehicles.OrderBy(arg => Utility.SafeParseYear(arg.VehicleDetails?.Year)).ToList().ElementAt(0);
+            get => Vehicles.OrderBy(arg => Utility.SafeParseYear(arg.VehicleDetails?.Year)).ToList().ElementAtOrDefault(0);
             set => SetField(ref _OldestVehicle, value);
         }
 
@@ -169,6 +169,11 @@ namespace GalveTor
 
                 // orders the collection ascending by year
                 var orderedList = Vehicles.OrderBy(arg => Utility.SafeParseYear(arg.VehicleDetails?.Year)).ToList();
+
+                if (orderedList.Count == 0)
+                {
+                    return result;
+                }
 
                 // takes the first item in the collection (the earliest date)
                 var oldestVehicle = orderedList[0];
@@ -199,7 +204,7 @@ namespace GalveTor
 
         public VelmeVikModel NewestVehicle
         {
-            get => Vehicles.OrderByDescending(arg => Utility.SafeParseYear(arg.VehicleDetails?.Year)).ToList().ElementAt(0);
+            get => Vehicles.OrderByDescending(arg => Utility.SafeParseYear(arg.VehicleDetails?.Year)).ToList().ElementAtOrDefault(0);
             set => SetField(ref _NewestVehicle, value);
         }
 
@@ -211,6 +216,11 @@ namespace GalveTor
 
                 // orders the collection descending by year
                 var orderedList = Vehicles.OrderByDescending(arg => Utility.SafeParseYear(arg.VehicleDetails?.Year)).ToList();
+
+                if (orderedList.Count == 0)
+                {
+                    return result;
+                }
 
                 // takes the first item in the collection (the latest date)
                 var oldestVehicle = orderedList[0];
