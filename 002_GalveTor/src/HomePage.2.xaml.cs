@@ -44,6 +44,10 @@ namespace GalveTor
                     //if successful found the vehicle
                     if ("".Equals(vdm.VehicleDetails.Registration))
                     {
+                        if (!isANPRSearch)
+                        {
+                            hub.Publish(new ProgressEvent(ProgressEvent.ProgressEventEnum.dismissSpinner, "", -1));
+                        }
                         await DisplayAlertPopup("No Vehicle Details", COMMON_FORMATTING_MESSAGE);
                     }
                     else
@@ -334,11 +338,7 @@ namespace GalveTor
                 // this requires entering a new reg the whole purpose is to get a reg and have it added to the garage. Autofix should prompt printscan notification.
                 else if (NOTIFY.Equals(UnformattedVehicleReg))
                 {
-                    string fname = "TEST" + DateTime.Now.TimeOfDay.Hours.ToString() + DateTime.Now.AddMinutes(2).TimeOfDay.Minutes.ToString();
-                    if (fname.Length == 7)
-                    {
-                        fname = fname.Insert(6, "0");
-                    }
+                    string fname = "TEST" + DateTime.Now.AddMinutes(2).ToString("HHmm");
                     UnformattedVehicleReg = fname;
 
                     SearchButtonClicked(null, null, false);
