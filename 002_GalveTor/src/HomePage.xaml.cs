@@ -141,25 +141,9 @@ namespace GalveTor
             authService = _authService;
             profilePage = new ProfilePage(_authService, _backupService, _storageService, simpleService);
 
-            ANPRLongPressCommand = new Command(async () =>
-            {
-                if (anprInAction)
-                    return;
+            ANPRLongPressCommand = new Command(async () => await RunANPRClicked(true));
 
-                anprInAction = true;
-                await ANPRClicked(true);
-                anprInAction = false;
-            });
-
-            ANPRShortPressCommand = new Command(async () =>
-            {
-                if (anprInAction)
-                    return;
-
-                anprInAction = true;
-                await ANPRClicked(false);
-                anprInAction = false;
-            });
+            ANPRShortPressCommand = new Command(async () => await RunANPRClicked(false));
 
             if (authService.IsLoggedIn())
             {
@@ -309,12 +293,13 @@ namespace GalveTor
         private void FlashLogoLightsAnimation()
         {
             Animation childAnimation1 = new Animation(v => ImageLogoLights.Opacity = v, 0, 1);
-            Animation childAnimation2 = new Animation(v => ImageLogoLights.Opacity = v, 0, 1);
+            Animation childAnimation2 = new Animation(v => ImageLogoLights.Opacity = v, 1, 0);
+            Animation childAnimation3 = new Animation(v => ImageLogoLights.Opacity = v, 0, 1);
 
             // Set each animation timing in percentage. 0% (0.0) - 100% (1).
             ParentLogoAnimation.Add(0.5, 0.6667, childAnimation1);
             ParentLogoAnimation.Add(0.6667, 0.8334, childAnimation2);
-            ParentLogoAnimation.Add(0.8334, 1.0, childAnimation1);
+            ParentLogoAnimation.Add(0.8334, 1.0, childAnimation3);
         }
 
         private async void DisplayNewVersionPopup()
@@ -389,6 +374,30 @@ namespace GalveTor
                 AnalyticsManager.HandleException(Constants.EXCEPTION_SUMMARY_ERROR_SEARCHING, this, ex);
                 AlertSendEmail("GalveTor", "Sorry, an error occurred\n\nPlease email us if you need support",
                    "Caught Exception", "HomePage.SearchButtonClicked()\n\n" + ex.Message);
+            }
+        }
+
+        // One ANPR run at a time; the guard is cleared, and the spinner dismissed, also when the run fails.
+        private async Task RunANPRClicked(bool IsLongPress)
+        {
+            if (anprInAction)
+                return;
+
+            anprInAction = true;
+            try
+            {
+                await ANPRClicked(IsLongPress);
+            }
+            catch (Exception ex)
+            {
+                hub.Publish(new ProgressEvent(ProgressEvent.ProgressEventEnum.dismissSpinner));
+                AnalyticsManager.HandleException(Constants.EXCEPTION_SUMMARY_ERROR_SEARCHING, this, ex);
+                AlertSendEmail("GalveTor", "Sorry, an error occurred\n\nPlease email us if you need support",
+                   "Caught Exception", "HomePage.ANPRClicked()\n\n" + ex.Message);
+            }
+            finally
+            {
+                anprInAction = false;
             }
         }
 
