@@ -21,7 +21,7 @@ namespace GalveTor
 
                     if (response.Cached)
                     {
-                        double daysRemaining = (response.Received.AddDays(10) - response.Received).TotalDays;
+                        int daysRemaining = (int)Math.Ceiling((response.Received.AddDays(10) - DateTime.Now).TotalDays);
                         await DisplayAlertPopup("GalveTor", "This quote is still valid.\n\nYou can search for a new quote for this car in " + daysRemaining + " days.", "OK");
                         return;
                     }
