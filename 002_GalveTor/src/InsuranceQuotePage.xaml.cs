@@ -301,6 +301,7 @@ namespace GalveTor
 
         private SimpleService SimpleService;
         private ILocalStorageService StorageService = null;
+        private bool subscriptionsPaused = false;
 
         #endregion
 
@@ -372,11 +373,23 @@ namespace GalveTor
             }
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (subscriptionsPaused)
+            {
+                hub.Subscribe<ToggleVehicleInGarageEvent>(this, HandleToggleVehicleInGarageEvent);
+                hub.Subscribe<ConfusedPushEvent>(this, HandleConfusedPushEvent);
+                subscriptionsPaused = false;
+            }
+        }
+
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
             hub.Unsubscribe<ToggleVehicleInGarageEvent>(this);
             hub.Unsubscribe<ConfusedPushEvent>(this);
+            subscriptionsPaused = true;
         }
 
         #region List helpers
@@ -424,7 +437,7 @@ namespace GalveTor
                 // needed this hack to handle the mileage "50000+" mapping ...
                 if (Vdm.PVD.InsuranceData.ConfusedMileage == 50000)
                 {
-                    MileageSelectedIndex = MileageList.Count;
+                    MileageSelectedIndex = MileageList.Count - 1;
                 }
                 else
                 {
@@ -579,6 +592,7 @@ namespace GalveTor
                     {
                         await GoToConfused(Constants.CONFUSED_USER_REFERRAL, true);
                     }
+                    enableQuoteButtons(true);
                     return;
                 }
 
@@ -630,6 +644,10 @@ namespace GalveTor
                     {
                         GetConfusedQuote();
                     });
+                }
+                else
+                {
+                    enableQuoteButtons(true);
                 }
             }
             else
