@@ -1,5 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using Xamarin.Forms;
 using Syncfusion.DataSource;
 using Syncfusion.DataSource.Extensions;
@@ -15,13 +16,15 @@ namespace GalveTor {
                     string numbers = reg.Replace(LeaseMileageExcessCharge.Text, "");
                     if (numbers.Length > 8)
                         numbers = numbers.Substring(0, 8);
-                    if (double.TryParse(numbers, out double tempDbl)) {
+                    if (double.TryParse(numbers, NumberStyles.Float, CultureInfo.InvariantCulture, out double tempDbl)) {
 						Vdm.PVD.LeaseMileageData.ExcessOdometerCharge = tempDbl;
 						if (numbers.Length > 0) {
                             LeaseMileageExcessCharge.Text = numbers;
                         } else {
                             LeaseMileageExcessCharge.Text = "";
                         }
+                    } else if (numbers.Length > 0 && e.OldTextValue != null) {
+                        LeaseMileageExcessCharge.Text = e.OldTextValue;
                     } else {
                         LeaseMileageExcessCharge.Text = "";
 						Vdm.PVD.LeaseMileageData.ExcessOdometerCharge = null;
@@ -117,7 +120,7 @@ namespace GalveTor {
         private void FormatFinancialStrings(bool editing) {
             if (editing) {
                 if (Vdm.PVD.LeaseMileageData.ExcessOdometerCharge != null) {
-                    LeaseMileageExcessCharge.Text = string.Format( "{0:0.00}", Vdm.PVD.LeaseMileageData.ExcessOdometerCharge.Value);
+                    LeaseMileageExcessCharge.Text = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", Vdm.PVD.LeaseMileageData.ExcessOdometerCharge.Value);
                 } else {
                     LeaseMileageExcessCharge.Text = "";
                 }
