@@ -66,7 +66,7 @@ namespace GalveTor
                     var EndOfLease = ((DateTime)Vdm.PVD.LeaseMileageData.LeaseStartDate).AddMonths(Vdm.PVD.LeaseMileageData.LengthOfLeaseMonths);
                     var StartTime = new LocalDate(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
                     var EndTime = new LocalDate(EndOfLease.Year, EndOfLease.Month, EndOfLease.Day);
-                    period = Period.Between(StartTime, EndTime, PeriodUnits.YearMonthDay);
+                    period = EndTime >= StartTime ? Period.Between(StartTime, EndTime, PeriodUnits.YearMonthDay) : Period.Zero;
                 }
                 return period;
             }
@@ -189,6 +189,7 @@ namespace GalveTor
             get
             {
                 int PredictedMileageCalculation = 0;
+                double dailyRate = 0;
 
                 PredictedMileageLabel.TextColor = Color.Black;
 
@@ -209,10 +210,10 @@ namespace GalveTor
                             {
                                 // Predicted mileage per day
                                 var dailyAverage = Vdm.PVD.LeaseMileageData.OdometerDifference ?? Vdm.PVD.LeaseMileageData.CurrentOdometer ?? 0;
-                                PredictedMileageCalculation = dailyAverage / (Period.Between(Start, Now, PeriodUnits.Days).Days);
+                                dailyRate = (double)dailyAverage / (Period.Between(Start, Now, PeriodUnits.Days).Days);
                             }
                         }
-                        if (PredictedMileageCalculation > 0)
+                        if (dailyRate > 0)
                         {
                             // Predicted Mileage to end date
                             var EndOfLease = ((DateTime)Vdm.PVD.LeaseMileageData.LeaseStartDate).AddMonths(Vdm.PVD.LeaseMileageData.LengthOfLeaseMonths);
@@ -222,7 +223,7 @@ namespace GalveTor
 
                             if (daysOfLease.Days > 0)
                             {
-                                PredictedMileageCalculation *= daysOfLease.Days;
+                                PredictedMileageCalculation = (int)(dailyRate * daysOfLease.Days);
                                 if (PredictedMileageCalculation <= TotalMileageAllowance)
                                 {
                                     PredictedMileageLabel.TextColor = Color.Green;
