@@ -108,7 +108,7 @@ namespace GalveTor
 			{
 				if (CalculateAverageMileage(out long mileage, out int year))
 				{
-					if (IsMotorbike)
+					if (IsMotorbike || IsTrike)
 					{
 						if (Vdm.VehicleMotData[0].OdometerOriginal != null)
 						{
@@ -165,7 +165,7 @@ namespace GalveTor
 			{
 				if (CalculateAverageMileage(out long mileage, out int year))
 				{
-					if (IsMotorbike)
+					if (IsMotorbike || IsTrike)
 					{
 						if (Vdm.VehicleMotData[0].OdometerOriginal != null)
 						{
@@ -221,7 +221,7 @@ namespace GalveTor
 			{
 				if(CalculateAverageMileage(out long mileage, out int year))
 				{
-					if (IsMotorbike)
+					if (IsMotorbike || IsTrike)
 					{
 						if (Vdm.VehicleMotData[0].OdometerOriginal != null)
 						{
@@ -484,6 +484,19 @@ namespace GalveTor
             }
         }
 
+        private bool IsOdometerDrop(int i)
+        {
+            if (i == 0)
+                return false;
+            double current = GraphAndTableMotData[i].GraphMotData.Odometer;
+            double previous = GraphAndTableMotData[i - 1].GraphMotData.Odometer;
+            if (GraphAndTableMotData[i].GraphMotData.OdometerOriginal != null)
+                current = current / Constants.MILES_TO_KMS;
+            if (GraphAndTableMotData[i - 1].GraphMotData.OdometerOriginal != null)
+                previous = previous / Constants.MILES_TO_KMS;
+            return current < previous;
+        }
+
         private void InitMileageGraph()
 		{
 			MileageChartEntry.Clear();
@@ -523,12 +536,12 @@ namespace GalveTor
 			
 			for (int i = 0; i < GraphAndTableMotData.Count; i++)
 			{
-				if (i > 0 && GraphAndTableMotData[i].GraphMotData.Odometer < GraphAndTableMotData[i - 1].GraphMotData.Odometer)
+				if (IsOdometerDrop(i))
 				{
 					MileageDiscrepancy = true;
 				}
 				MileageGraphColors.Add(GetColorValues(i,
-					i > 0 && GraphAndTableMotData[i].GraphMotData.Odometer < GraphAndTableMotData[i - 1].GraphMotData.Odometer,
+					IsOdometerDrop(i),
 					i > 0 && GraphAndTableMotData[i].GraphMotData.OdometerOriginal != null,
 					GraphAndTableMotData[i].IsSalvage));
 				MileageChartEntry.Add(new SfGraphEntry(GraphAndTableMotData[i].GraphMotData.TestDate.Year.ToString(), String.Format("{0:N0}", GraphAndTableMotData[i].GraphMotData.Odometer)));                
