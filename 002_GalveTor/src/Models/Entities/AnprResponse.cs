@@ -21,7 +21,7 @@ namespace GalveTor.Models.Entities
 
         public override string ToString()
         {
-            return String.Format($"[AnprResponse: Success={Success}, ServiceMessage={ServiceMessage}, List{List}");
+            return $"[AnprResponse: Success={Success}, ServiceMessage={ServiceMessage}, List{List}";
         }
     }
 }
