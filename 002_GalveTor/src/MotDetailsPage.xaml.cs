@@ -32,11 +32,17 @@ namespace GalveTor
 
             MotDetailsCarouselView.CurrentItem = MotDetailCarosel[MotIndex];
 
-            // The subscription is made only here, so once OnDisappearing removes it, this page
-            // instance gets no more garage events even if it reappears.
-            hub.Subscribe<ToggleVehicleInGarageEvent>(this, HandleToggleVehicleInGarageEvent);
+            // The subscription is made in OnAppearing and removed in OnDisappearing, so this page
+            // instance gets garage events whenever it is visible.
 
             BindingContext = this;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            hub.Subscribe<ToggleVehicleInGarageEvent>(this, HandleToggleVehicleInGarageEvent);
         }
 
         protected override void OnDisappearing()
