@@ -444,9 +444,11 @@ namespace GalveTor
         private void InitialiseFailAdvisoryChartData()
         {
             FailChart.Series.Clear();
+            FailChart.ChartBehaviors.Clear();
             FailChartData.Clear();
 
             AdvisoryChart.Series.Clear();
+            AdvisoryChart.ChartBehaviors.Clear();
             AdvisoryChartData.Clear();
 
             for (int i = Vdm.VehicleMotData.Count - 1; i >= 0; i--)
