@@ -129,6 +129,12 @@ namespace GalveTor.Popups
             homePage = null;
         }
 
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            DisableAnimateStolenText();
+        }
+
 
         private void AnimateStolenText()
         {
