@@ -98,7 +98,10 @@ namespace GalveTor.Popups {
 
         public bool DisplayLogin {
             get { return _DisplayLogin; }
-            set { SetField (ref _DisplayLogin, value); }
+            set {
+                SetField (ref _DisplayLogin, value);
+                OnPropertyChanged (nameof (DisplayPasswordCriteriaPanel));
+            }
         }
 
         public bool IsLoggedIn {
