@@ -93,7 +93,7 @@ namespace GalveTor.Popups
 			OnClose(null, null);
         }
 
-		void HandleShareTapped(object sender, System.EventArgs e)
+		async void HandleShareTapped(object sender, System.EventArgs e)
 		{
 			try
 			{
@@ -105,7 +105,7 @@ namespace GalveTor.Popups
 				};
 
 				shareContent.Title = "GalveTor";
-				Share.RequestAsync(shareContent);
+				await Share.RequestAsync(shareContent);
 			}
 			catch (System.Exception)
 			{
