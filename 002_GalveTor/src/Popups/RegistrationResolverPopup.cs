@@ -120,6 +120,8 @@ namespace GalveTor.Popups
                     hub.Publish(new ProgressEvent(ProgressEvent.ProgressEventEnum.displaySpinner, "Loading " + vdmSuggestion.Vdm.VehicleDetails.Registration, -1f));
                 });
                 await System.Threading.Tasks.Task.Delay(250);
+                if (homePage == null)
+                    return;
 
                 homePage.HandleRegistrationResolver(vdmSuggestion.Vdm, IsANPR);
 
