@@ -122,13 +122,11 @@ namespace GalveTor.Popups
                         if (Vdm.PVD.TaxDueDate != null)
                         {
                             DisplayTaxVehicleButton = true;
-                            // TimeSpan.Days keeps only whole days, truncated toward zero, and
-                            // DateTime.Now includes the time of day. Example: due at midnight, now
-                            // 15:00 two calendar days earlier. The span is 1 day 9 hours, so days
-                            // is 1 and the text says "tomorrow". Any span strictly between -24 and
-                            // +24 hours gives 0, so "due today" also covers up to a day past the
-                            // due instant.
-                            days = ((DateTime)Vdm.PVD.TaxDueDate - DateTime.Now).Days;
+                            // Both dates are reduced to calendar days before subtracting, so days
+                            // counts calendar days. Example: due at midnight tomorrow, now 15:00
+                            // today, gives 1 and the text says "tomorrow". A due date before today
+                            // gives a negative value.
+                            days = (((DateTime)Vdm.PVD.TaxDueDate).Date - DateTime.Today).Days;
                             // This is an int comparison, the same as days == 0.
                             if (0.Equals(days))
                             {
@@ -144,8 +142,8 @@ namespace GalveTor.Popups
                             }
                             else
                             {
-                                // Reached only when days is -1 or less, that is, at least a full
-                                // day after the due instant.
+                                // Reached only when days is -1 or less, that is, when the due
+                                // date is before today.
                                 msg = "Tax expired on ";
                             }
                             // The date is shown as a two-digit day, an abbreviated month name and
@@ -162,7 +160,7 @@ namespace GalveTor.Popups
                         if (Vdm.PVD.MotDueDate != null)
                         {
                             DisplayBookMOTButton = true;
-                            days = ((DateTime)Vdm.PVD.MotDueDate - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.MotDueDate).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = "MOT due today on ";
@@ -189,7 +187,7 @@ namespace GalveTor.Popups
                         if (Vdm.PVD.InsuranceData.RenewalDate != null)
                         {
                             DisplayInsuranceQuoteButton = true;
-                            days = ((DateTime)Vdm.PVD.InsuranceData.RenewalDate - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.InsuranceData.RenewalDate).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = "Insurance due today on ";
@@ -216,7 +214,7 @@ namespace GalveTor.Popups
                         if (Vdm.PVD.BreakdownData.RenewalDate != null)
                         {
                             DisplayBreakdownQuoteButton = true;
-                            days = ((DateTime)Vdm.PVD.BreakdownData.RenewalDate - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.BreakdownData.RenewalDate).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = "Breakdown due today on ";
@@ -243,7 +241,7 @@ namespace GalveTor.Popups
                         if (Vdm.PVD.ServiceData.ServiceDueDate != null)
                         {
                             DisplayBookServiceButton = true;
-                            days = ((DateTime)Vdm.PVD.ServiceData.ServiceDueDate - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.ServiceData.ServiceDueDate).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = "Service due today on ";
@@ -270,7 +268,7 @@ namespace GalveTor.Popups
                         if (Vdm.PVD.ServiceData.CambeltDueDate != null)
                         {
                             DisplayBookServiceButton = true;
-                            days = ((DateTime)Vdm.PVD.ServiceData.CambeltDueDate - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.ServiceData.CambeltDueDate).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = "Cambelt due today on ";
@@ -297,7 +295,7 @@ namespace GalveTor.Popups
                         if (Vdm.PVD.WarrantyData.RenewalDate != null)
                         {
                             DisplayVehicleDetailsButton = true;
-                            days = ((DateTime)Vdm.PVD.WarrantyData.RenewalDate - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.WarrantyData.RenewalDate).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = "Warranty due today on ";
@@ -333,7 +331,7 @@ namespace GalveTor.Popups
                                 ReminderTitle = Vdm.PVD.CustomReminderText + " Reminder";
                             }
                             DisplayVehicleDetailsButton = true;
-                            days = ((DateTime)Vdm.PVD.CustomReminderDueDate - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.CustomReminderDueDate).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = Vdm.PVD.CustomReminderText + " due today on ";
@@ -364,7 +362,7 @@ namespace GalveTor.Popups
                                 ReminderTitle = Vdm.PVD.CustomReminderData.CustomReminderText1 + " Reminder";
                             }
                             DisplayVehicleDetailsButton = true;
-                            days = ((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate1 - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate1).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = Vdm.PVD.CustomReminderData.CustomReminderText1 + " due today on ";
@@ -392,7 +390,7 @@ namespace GalveTor.Popups
                                 ReminderTitle = Vdm.PVD.CustomReminderData.CustomReminderText2 + " Reminder";
                             }
                             DisplayVehicleDetailsButton = true;
-                            days = ((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate2 - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate2).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = Vdm.PVD.CustomReminderData.CustomReminderText2 + " due today on ";
@@ -420,7 +418,7 @@ namespace GalveTor.Popups
                                 ReminderTitle = Vdm.PVD.CustomReminderData.CustomReminderText3 + " Reminder";
                             }
                             DisplayVehicleDetailsButton = true;
-                            days = ((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate3 - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate3).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = Vdm.PVD.CustomReminderData.CustomReminderText3 + " due today on ";
@@ -448,7 +446,7 @@ namespace GalveTor.Popups
                                 ReminderTitle = Vdm.PVD.CustomReminderData.CustomReminderText4 + " Reminder";
                             }
                             DisplayVehicleDetailsButton = true;
-                            days = ((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate4 - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate4).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = Vdm.PVD.CustomReminderData.CustomReminderText4 + " due today on ";
@@ -476,7 +474,7 @@ namespace GalveTor.Popups
                                 ReminderTitle = Vdm.PVD.CustomReminderData.CustomReminderText5 + " Reminder";
                             }
                             DisplayVehicleDetailsButton = true;
-                            days = ((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate5 - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate5).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = Vdm.PVD.CustomReminderData.CustomReminderText5 + " due today on ";
@@ -504,7 +502,7 @@ namespace GalveTor.Popups
                                 ReminderTitle = Vdm.PVD.CustomReminderData.CustomReminderText6 + " Reminder";
                             }
                             DisplayVehicleDetailsButton = true;
-                            days = ((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate6 - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate6).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = Vdm.PVD.CustomReminderData.CustomReminderText6 + " due today on ";
@@ -532,7 +530,7 @@ namespace GalveTor.Popups
                                 ReminderTitle = Vdm.PVD.CustomReminderData.CustomReminderText7 + " Reminder";
                             }
                             DisplayVehicleDetailsButton = true;
-                            days = ((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate7 - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate7).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = Vdm.PVD.CustomReminderData.CustomReminderText7 + " due today on ";
@@ -560,7 +558,7 @@ namespace GalveTor.Popups
                                 ReminderTitle = Vdm.PVD.CustomReminderData.CustomReminderText8 + " Reminder";
                             }
                             DisplayVehicleDetailsButton = true;
-                            days = ((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate8 - DateTime.Now).Days;
+                            days = (((DateTime)Vdm.PVD.CustomReminderData.CustomReminderDueDate8).Date - DateTime.Today).Days;
                             if (0.Equals(days))
                             {
                                 msg = Vdm.PVD.CustomReminderData.CustomReminderText8 + " due today on ";
