@@ -201,5 +201,11 @@ namespace GalveTor.Popups
         {
             return true;
         }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            this.AbortAnimation("SirenAnimation");
+        }
     }
 }
