@@ -48,7 +48,7 @@ namespace GalveTor
 			this.ScrollToTyres = _scrollToTyres;
 			this.ScrollToTempInsurance = _scrollToTempInsurance;
 
-			if(Xamarin.Forms.Device.RuntimePlatform.Equals("Android") && (!this.ScrollToGovServices && !this.ScrollToCarParts && !this.ScrollToBreakdown && !this.ScrollToCarFinance && !this.ScrollToTyres))
+			if(Xamarin.Forms.Device.RuntimePlatform.Equals("Android") && (!this.ScrollToGovServices && !this.ScrollToCarParts && !this.ScrollToBreakdown && !this.ScrollToCarFinance && !this.ScrollToTyres && !this.ScrollToTempInsurance))
             {
 				Title = "Vehicle Details";
             }
@@ -67,6 +67,8 @@ namespace GalveTor
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
+			hub.Unsubscribe<ToggleVehicleInGarageEvent>(this);
+			hub.Subscribe<ToggleVehicleInGarageEvent>(this, this.HandleToggleVehicleInGarageEvent);
 			FrameToScrollTo = null;
 
 			if(ScrollToBreakdown)
