@@ -222,6 +222,7 @@ namespace GalveTor
                     if (vdm.VehicleDetails.Registration == "")
                     {
                         //Nothing found
+                        hub.Publish(new ProgressEvent(ProgressEvent.ProgressEventEnum.dismissSpinner, "", -1));
                         await DisplayAlertPopup(
                             "Vehicle Not Found",
                             "There was an error loading the details for this vehicle.  If you need support please email us",
@@ -296,13 +297,13 @@ namespace GalveTor
                 // The sender is the SwipeItemView, whose CommandParameter is the row's model.
                 VelmeVikService.Instance.DeleteFromSearchHistory((SearchHistoryModel)((SwipeItemView)sender).CommandParameter);
 
+                // This reloads the page's copy from the service and resets the visible list and
+                // the empty state.
+                InitialiseSearchHistory();
                 if (SearchHistorySearchBar.Text.Length > 0)
                 {
                     SearchBar_OnTextChanged(null, new TextChangedEventArgs(SearchHistorySearchBar.Text, SearchHistorySearchBar.Text));
                 }
-                // This reloads the page's copy from the service and resets the visible list and
-                // the empty state.
-                InitialiseSearchHistory();
             }
         }
         /// <summary>
@@ -386,6 +387,10 @@ namespace GalveTor
             // This runs on every path, including cancel and an empty selection, so the page always
             // matches the service.
             InitialiseSearchHistory();
+            if (SearchHistorySearchBar.Text.Length > 0)
+            {
+                SearchBar_OnTextChanged(null, new TextChangedEventArgs(SearchHistorySearchBar.Text, SearchHistorySearchBar.Text));
+            }
         }
         /// <summary>
         /// The select button toggles multi-select mode. Red styling marks it as active.
