@@ -142,7 +142,7 @@ namespace GalveTor.Services
             if (reportToAppCenter)
             {
                 Crashes.TrackError(e, dictionary);
-                Analytics.TrackEvent("Exception - " + summary, _dictionary);
+                Analytics.TrackEvent("Exception - " + summary, dictionary);
             }
         }
 
@@ -210,7 +210,7 @@ namespace GalveTor.Services
 
                     var value = dictionary[key];
 
-                    sb.Append("{'" + key + "':'" + value + "}");
+                    sb.Append("{'" + key + "':'" + value + "'}");
                 }
 
                 sb.Append("]");
