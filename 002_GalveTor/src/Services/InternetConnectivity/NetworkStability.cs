@@ -31,6 +31,8 @@ namespace GalveTor.Services.InternetConnectivity
 		private bool showBannerEnabled;
 
 		private int monitorIntervalMs;
+		private int numSamples;
+		private string pingUrl;
 
 		public NetworkStability()
 		{
@@ -75,7 +77,10 @@ namespace GalveTor.Services.InternetConnectivity
 						&& this.jitterUpperThresholdMs == jitterUpperThresholdMs
 						&& this.errorRateLowerThresholdPercentage == errorRateLowerThresholdPercentage
 						&& this.errorRateUpperThresholdPercentage == errorRateUpperThresholdPercentage
-						&& this.showBannerEnabled == showBannerEnabled;
+						&& this.showBannerEnabled == showBannerEnabled
+						&& this.monitorIntervalMs == monitorIntervalMs
+						&& this.numSamples == numSamples
+						&& this.pingUrl == pingUrl;
 
 			if (!networkMonitorEnabled || !unchangedThresholds)
 			{
@@ -89,6 +94,8 @@ namespace GalveTor.Services.InternetConnectivity
 				this.errorRateUpperThresholdPercentage = errorRateUpperThresholdPercentage;
 				this.showBannerEnabled = showBannerEnabled;
 				this.monitorIntervalMs = monitorIntervalMs;
+				this.numSamples = numSamples;
+				this.pingUrl = pingUrl;
 				networkMonitorEnabled = true;
 
 				httpPing = new HttpPing(pingUrl, monitorIntervalMs);
@@ -226,10 +233,11 @@ namespace GalveTor.Services.InternetConnectivity
 						Logger.LogDebug("Stopping...");
 
 						cancellationTokenSource.Cancel();
+						var cts = cancellationTokenSource;
 
 						runningTask.ContinueWith((task) =>
 						{
-							cancellationTokenSource.Dispose();
+							cts.Dispose();
 							RefreshStatus();
 							Logger.LogDebug("Stopped.");
 						});
@@ -292,12 +300,12 @@ namespace GalveTor.Services.InternetConnectivity
 				newStatus = NetworkStatus.Good;
 			}
 			else if ((averageLatency >= latencyLowerThresholdMs && averageLatency < latencyUpperThresholdMs) ||
-						(jitter > jitterLowerThresholdMs && jitter < jitterUpperThresholdMs) ||
+						(jitter >= jitterLowerThresholdMs && jitter < jitterUpperThresholdMs) ||
 						(errorRate >= errorRateLowerThresholdPercentage && errorRate < errorRateUpperThresholdPercentage))
 			{
 				newStatus = NetworkStatus.Poor;
 			}
-			else if (averageLatency >= latencyUpperThresholdMs || jitter > jitterUpperThresholdMs || errorRate > errorRateUpperThresholdPercentage)
+			else if (averageLatency >= latencyUpperThresholdMs || jitter >= jitterUpperThresholdMs || errorRate >= errorRateUpperThresholdPercentage)
 			{
 				newStatus = NetworkStatus.None;
 			}
