@@ -197,6 +197,8 @@ namespace GalveTor.Services
 
                                 Logger.Log(typeof(NotificationHelper), "HandleLocalNotification display new style of local notification - matched an entry in the garage debug:" + debug);
 
+                                GalveTorApp.GetCurrentPage().hub.Publish(new ProgressEvent(ProgressEvent.ProgressEventEnum.dismissSpinner, "", -1));
+
                                 switch (type)
                                 {
 
