@@ -118,7 +118,7 @@ namespace GalveTor.Services
 
             await CrossMedia.Current.Initialize();
 
-            if ((takePhoto && !CrossMedia.Current.IsCameraAvailable) || !CrossMedia.Current.IsTakePhotoSupported || (!takePhoto && !CrossMedia.Current.IsPickPhotoSupported))
+            if ((takePhoto && (!CrossMedia.Current.IsCameraAvailable || !CrossMedia.Current.IsTakePhotoSupported)) || (!takePhoto && !CrossMedia.Current.IsPickPhotoSupported))
             {
                 Logger.Log(_this, "PhotoService - aborted takePhoto:" + takePhoto.ToString() + " IsCameraAvailable:" + CrossMedia.Current.IsCameraAvailable.ToString() +
                                        " IsTakePhotoSupported:" + CrossMedia.Current.IsTakePhotoSupported.ToString() + " IsPickPhotoSupported:" + CrossMedia.Current.IsPickPhotoSupported.ToString());
@@ -224,6 +224,7 @@ namespace GalveTor.Services
             {
                 AnalyticsManager.HandleException(Constants.EXCEPTION_SUMMARY_FIXING_PHOTO_PATHS, _this, e, new Dictionary<string, string>() { { "Path", newBaseFolder == null ? "null" : newBaseFolder.Path } });
                 Logger.Log(_this, "FixPhotoPaths error e:" + e.Message);
+                return;
             }
 
             char pathSeparator = featureService.GetFilePathSeparator();
