@@ -217,7 +217,7 @@ namespace GalveTor.Services
         List<ConfusedPushEvent> existingEvents = GetConfusedPushEvents(storageService);
 
         // Remove existing of this VRM
-        existingEvents.RemoveAll(obj => obj.Reg.Equals(confusedEvent.Reg));
+        existingEvents.RemoveAll(obj => object.Equals(obj.Reg, confusedEvent.Reg));
 
         // Add the new event
         existingEvents.Add(confusedEvent);
@@ -235,7 +235,7 @@ namespace GalveTor.Services
         List<ConfusedPushEvent> existingEvents = GetConfusedPushEvents(storageService);
 
         // Remove existing of this VRM
-        existingEvents.RemoveAll(obj => obj.Reg.Equals(reg));
+        existingEvents.RemoveAll(obj => object.Equals(obj.Reg, reg));
         string json = JsonConvert.SerializeObject(existingEvents);
         storageService.storeString(Constants.STORAGE_KEY_FOR_CONFUSED_PUSH_EVENTS, json);
       }
