@@ -121,7 +121,7 @@ namespace GalveTor {
             try
             {
 
-                ProcessCookies();
+                await ProcessCookies();
 
                 List<KeyValuePair<string, string>> namedValues = new List<KeyValuePair<string, string>> { };
                 Task<HttpResponseMessage> responseTask = null;
@@ -336,7 +336,7 @@ namespace GalveTor {
         /// BASE_SERVICE_URL has changed. While there is no auth cookie, lastAuthCookie stays null
         /// and the rebuild runs on every call.
         /// </summary>
-        private async void ProcessCookies()
+        private async Task ProcessCookies()
         {
             // make sure existing cookies are up to date
             String authCookieValue = authService.getAuthCookie();
@@ -583,7 +583,7 @@ namespace GalveTor {
 
         public async Task<VehicleCheckAutoRestoreResponse> AutoRestoreVehicleCheckByEmail(string vrm, string email)
         {
-            string vehicleCheckAutoRestoreUrl = Constants.BASE_SERVICE_URL + "/rest/vehicleCheck/user?vrm=" + vrm + "&email=" + email + "&isApp=true&appid=" + new KeyFactory().GetGalveTorAppKey();
+            string vehicleCheckAutoRestoreUrl = Constants.BASE_SERVICE_URL + "/rest/vehicleCheck/user?vrm=" + vrm + "&email=" + Uri.EscapeDataString(email) + "&isApp=true&appid=" + new KeyFactory().GetGalveTorAppKey();
             return await PerformGenericHttp<VehicleCheckAutoRestoreResponse>(vehicleCheckAutoRestoreUrl, CreateEmptyStringPostPayload(), GET, false, "Unable to obtain report history by VRM and Email combo vrm:'"+vrm+"' email:'"+email+"'", false);
         }
 
@@ -1201,6 +1201,8 @@ namespace GalveTor {
             var purchaseManager = await NinjectKernel.Instance.kernel.Get<IObjectFactory>().GetPurchaseManager();
 
             await startupResponseSemaphore.WaitAsync();
+            try
+            {
 
             // refetch if forced or no shove
             if (lastStartupResponse == null | forceUpdate)
@@ -1297,7 +1299,11 @@ namespace GalveTor {
                 Logger.Log(this, string.Format("StartupResponse returned cached pseudo:{0}", lastStartupResponse?.Auth?.IsPseudo));
             }
 
-            startupResponseSemaphore.Release();
+            }
+            finally
+            {
+                startupResponseSemaphore.Release();
+            }
 
             return lastStartupResponse;
         }
@@ -1352,7 +1358,7 @@ namespace GalveTor {
 
         public async Task<BaseServerResponse> RequestPasswordReset(String emailAddress)
         {
-            return await PerformGenericHttp<BaseServerResponse>(Constants.BASE_SERVICE_URL + "/rest/requestPasswordReset?appid=" + new KeyFactory().GetGalveTorAppKey() + "&email=" + emailAddress, CreateEmptyStringPostPayload(), POST, false, "Unable to request password reset:", false);
+            return await PerformGenericHttp<BaseServerResponse>(Constants.BASE_SERVICE_URL + "/rest/requestPasswordReset?appid=" + new KeyFactory().GetGalveTorAppKey() + "&email=" + Uri.EscapeDataString(emailAddress), CreateEmptyStringPostPayload(), POST, false, "Unable to request password reset:", false);
         }
 
 
@@ -1368,7 +1374,7 @@ namespace GalveTor {
         public async Task<ConfusedResponse> RequestConfusedQuote(String vehicleReg, String emailAddress, String pushToken)
         {
             string platform = await getAppStorePlatformAsString(true);
-            return await PerformGenericHttp<ConfusedResponse>(string.Format("{0}/rest/confused?appid={1}&shouldFormatPrices=true&reg={2}&email={3}&pushToken={4}&pushPlatform={5}&pushDebug={6}&isShove=true", Constants.BASE_SERVICE_URL, new KeyFactory().GetGalveTorAppKey(), vehicleReg, emailAddress, pushToken, platform, IsDebugMode()), CreateEmptyStringPostPayload(), GET, false, "Unable to request quote: ", false);
+            return await PerformGenericHttp<ConfusedResponse>(string.Format("{0}/rest/confused?appid={1}&shouldFormatPrices=true&reg={2}&email={3}&pushToken={4}&pushPlatform={5}&pushDebug={6}&isShove=true", Constants.BASE_SERVICE_URL, new KeyFactory().GetGalveTorAppKey(), vehicleReg, Uri.EscapeDataString(emailAddress), pushToken, platform, IsDebugMode()), CreateEmptyStringPostPayload(), GET, false, "Unable to request quote: ", false);
 
         }
 
