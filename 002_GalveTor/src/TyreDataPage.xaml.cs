@@ -10,8 +10,13 @@ namespace GalveTor
         {
             Vdm = _vdm;
             InitializeComponent();
-            hub.Subscribe<ToggleVehicleInGarageEvent>(this, HandleToggleVehicleInGarageEvent);
             BindingContext = this;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            hub.Subscribe<ToggleVehicleInGarageEvent>(this, HandleToggleVehicleInGarageEvent);
         }
 
         protected override void OnDisappearing()
