@@ -32,7 +32,10 @@ namespace GalveTor
             var result = long.MaxValue;
             if (year != null)
             {
-                long.TryParse(year, out result);
+                if (!long.TryParse(year, out result))
+                {
+                    result = long.MaxValue;
+                }
             }
 
             return result;
