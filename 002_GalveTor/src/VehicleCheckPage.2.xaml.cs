@@ -133,66 +133,66 @@ namespace GalveTor
             {
                 //At this point, the user is premium, so he sees discounted prices
                 var basic = products.Where(p => p.ProductId == "basicvehiclecheck.discounted").FirstOrDefault();
-                this.BasicCheckDiscountedPriceString = basic.LocalisedPrice ?? "";
+                this.BasicCheckDiscountedPriceString = basic?.LocalisedPrice ?? "";
 
-                this.BasicCheckPriceString = "Basic Check  " + basic.LocalisedPrice;
-                this.BasicCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(basic.ProductId);
+                this.BasicCheckPriceString = "Basic Check  " + basic?.LocalisedPrice;
+                if (basic != null) this.BasicCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(basic.ProductId);
 
                 var basicFull = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.basicvehiclecheck").FirstOrDefault();
-                this.BasicCheckFullPriceString = basicFull.LocalisedPrice ?? "";
+                this.BasicCheckFullPriceString = basicFull?.LocalisedPrice ?? "";
 
                 var adv = products.Where(p => p.ProductId == "advancedvehiclecheck.discounted").FirstOrDefault();
-                this.AdvancedCheckDiscountedPriceString = adv.LocalisedPrice ?? "";
-                this.AdvancedCheckPriceString = "Advanced Check  " + adv.LocalisedPrice;
-                this.AdvancedCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(adv.ProductId);
+                this.AdvancedCheckDiscountedPriceString = adv?.LocalisedPrice ?? "";
+                this.AdvancedCheckPriceString = "Advanced Check  " + adv?.LocalisedPrice;
+                if (adv != null) this.AdvancedCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(adv.ProductId);
 
                 var advFull = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.advancedvehiclecheck").FirstOrDefault();
-                this.AdvancedCheckFullPriceString = advFull.LocalisedPrice ?? "";
+                this.AdvancedCheckFullPriceString = advFull?.LocalisedPrice ?? "";
 
 
 
                 var salvage = products.Where(p => p.ProductId == "salvagevehiclecheck.discounted").FirstOrDefault();
-                this.SalvageCheckDiscountedPriceString = salvage.LocalisedPrice ?? "";
-                this.SalvageCheckPriceString = "Salvage Check  " + salvage.LocalisedPrice;
-                this.SalvageCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(salvage.ProductId);
+                this.SalvageCheckDiscountedPriceString = salvage?.LocalisedPrice ?? "";
+                this.SalvageCheckPriceString = "Salvage Check  " + salvage?.LocalisedPrice;
+                if (salvage != null) this.SalvageCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(salvage.ProductId);
 
                 var salFull = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.salvagevehiclecheck").FirstOrDefault();
-                this.SalvageCheckFullPriceString = salFull.LocalisedPrice ?? "";
+                this.SalvageCheckFullPriceString = salFull?.LocalisedPrice ?? "";
 
             }
             else
             {
                 //At this point, the user is not premium, so he sees full prices
                 var basicFull = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.basicvehiclecheck").FirstOrDefault();
-                this.BasicCheckFullPriceString = basicFull.LocalisedPrice ?? "";
+                this.BasicCheckFullPriceString = basicFull?.LocalisedPrice ?? "";
 
-                this.BasicCheckPriceString = "Basic Check  " + basicFull.LocalisedPrice;
-                this.BasicCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(basicFull.ProductId);
+                this.BasicCheckPriceString = "Basic Check  " + basicFull?.LocalisedPrice;
+                if (basicFull != null) this.BasicCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(basicFull.ProductId);
 
                 var basic = products.Where(p => p.ProductId == "basicvehiclecheck.discounted").FirstOrDefault();
-                this.BasicCheckDiscountedPriceString = basic.LocalisedPrice ?? "";
+                this.BasicCheckDiscountedPriceString = basic?.LocalisedPrice ?? "";
 
                 var advFull = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.advancedvehiclecheck").FirstOrDefault();
-                this.AdvancedCheckFullPriceString = advFull.LocalisedPrice ?? "";
-                this.AdvancedCheckPriceString = "Advanced Check  " + advFull.LocalisedPrice;
-                this.AdvancedCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(advFull.ProductId);
+                this.AdvancedCheckFullPriceString = advFull?.LocalisedPrice ?? "";
+                this.AdvancedCheckPriceString = "Advanced Check  " + advFull?.LocalisedPrice;
+                if (advFull != null) this.AdvancedCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(advFull.ProductId);
 
                 var adv = products.Where(p => p.ProductId == "advancedvehiclecheck.discounted").FirstOrDefault();
-                this.AdvancedCheckDiscountedPriceString = adv.LocalisedPrice ?? "";
+                this.AdvancedCheckDiscountedPriceString = adv?.LocalisedPrice ?? "";
 
 
 
                 var salFull = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.salvagevehiclecheck").FirstOrDefault();
-                this.SalvageCheckFullPriceString = salFull.LocalisedPrice ?? "";
-                this.SalvageCheckPriceString = "Salvage Check  " + salFull.LocalisedPrice;
-                this.SalvageCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(salFull.ProductId);
+                this.SalvageCheckFullPriceString = salFull?.LocalisedPrice ?? "";
+                this.SalvageCheckPriceString = "Salvage Check  " + salFull?.LocalisedPrice;
+                if (salFull != null) this.SalvageCheckLevel = VehicleCheckTypeEnumMethods.ConvertAppStoreSkuToVehicleCheckTypeEnum(salFull.ProductId);
 
                 var salvage = products.Where(p => p.ProductId == "salvagevehiclecheck.discounted").FirstOrDefault();
-                this.SalvageCheckDiscountedPriceString = salvage.LocalisedPrice ?? "";
+                this.SalvageCheckDiscountedPriceString = salvage?.LocalisedPrice ?? "";
             }
 
             var detailedSpec = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.detailedvehiclespec").FirstOrDefault();
-            this.DetailedVehicleSpecFullPriceString = detailedSpec.LocalisedPrice ?? "";
+            this.DetailedVehicleSpecFullPriceString = detailedSpec?.LocalisedPrice ?? "";
 
         }
 

@@ -500,25 +500,25 @@ namespace GalveTor {
             if (HasPremiumIAP)
             {
                 Product discountedDvsProductInfo = products.Where(p => p.ProductId == "detailedvehiclespec.discounted").FirstOrDefault();
-                DetailedVehicleSpecDiscountedPriceString = discountedDvsProductInfo.LocalisedPrice ?? "";
+                DetailedVehicleSpecDiscountedPriceString = discountedDvsProductInfo?.LocalisedPrice ?? "";
 
-                DetailedVehicleSpecPriceString = "Detailed Spec  " + discountedDvsProductInfo.LocalisedPrice;
-                DetailedSpecLevel = discountedDvsProductInfo.ProductId.ConvertAppStoreSkuToVehicleCheckTypeEnum();
+                DetailedVehicleSpecPriceString = "Detailed Spec  " + discountedDvsProductInfo?.LocalisedPrice;
+                if (discountedDvsProductInfo != null) DetailedSpecLevel = discountedDvsProductInfo.ProductId.ConvertAppStoreSkuToVehicleCheckTypeEnum();
 
                 Product fullPriceDvsProductInfo = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.detailedvehiclespec").FirstOrDefault();
-                DetailedVehicleSpecFullPriceString = fullPriceDvsProductInfo.LocalisedPrice ?? "";
+                DetailedVehicleSpecFullPriceString = fullPriceDvsProductInfo?.LocalisedPrice ?? "";
                 
             }
             else
             {
                 Product discountedDvsProductInfo = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.detailedvehiclespec").FirstOrDefault();
-                DetailedVehicleSpecFullPriceString = discountedDvsProductInfo.LocalisedPrice ?? "";
+                DetailedVehicleSpecFullPriceString = discountedDvsProductInfo?.LocalisedPrice ?? "";
 
-                DetailedVehicleSpecPriceString = "Detailed Spec  " + discountedDvsProductInfo.LocalisedPrice;
-                DetailedSpecLevel = discountedDvsProductInfo.ProductId.ConvertAppStoreSkuToVehicleCheckTypeEnum();
+                DetailedVehicleSpecPriceString = "Detailed Spec  " + discountedDvsProductInfo?.LocalisedPrice;
+                if (discountedDvsProductInfo != null) DetailedSpecLevel = discountedDvsProductInfo.ProductId.ConvertAppStoreSkuToVehicleCheckTypeEnum();
 
                 Product fullPriceDvsProductInfo = products.Where(p => p.ProductId == "detailedvehiclespec.discounted").FirstOrDefault();
-                DetailedVehicleSpecDiscountedPriceString = fullPriceDvsProductInfo.LocalisedPrice ?? "";
+                DetailedVehicleSpecDiscountedPriceString = fullPriceDvsProductInfo?.LocalisedPrice ?? "";
             }
         }
 
