@@ -307,7 +307,7 @@ namespace GalveTor {
                         if (DateTime.Compare(Vdm.CalculatedTax.TaxDate.Value, DateTime.Today) >= 0)
                         {
                             string strTaxDueDate = String.Format("Tax due: {0:dd MMM yyyy}", Vdm.CalculatedTax.TaxDate.Value);
-                            string strTaxStatusTitle = (Vdm.CalculatedTax.TaxDate.Value - DateTime.Today.AddDays(1)).Days.ToString();
+                            string strTaxStatusTitle = (Vdm.CalculatedTax.TaxDate.Value - DateTime.Today).Days.ToString();
                             strTaxStatusTitle = strTaxStatusTitle.Insert(0, " • ");
                             strTaxStatusTitle = strTaxStatusTitle.Insert(strTaxStatusTitle.Length, " days");
                             strTaxDueDate += strTaxStatusTitle;
@@ -329,7 +329,7 @@ namespace GalveTor {
                         if (DateTime.Compare(Vdm.VehicleDetails.TaxDueDate.Value, DateTime.Today) >= 0)
                         {
                             string strTaxDueDate = String.Format("Tax due: {0:dd MMM yyyy}", Vdm.VehicleDetails.TaxDueDate.Value);
-                            string strTaxStatusTitle = (Vdm.VehicleDetails.TaxDueDate.Value - DateTime.Today.AddDays(1)).Days.ToString();
+                            string strTaxStatusTitle = (Vdm.VehicleDetails.TaxDueDate.Value - DateTime.Today).Days.ToString();
                             strTaxStatusTitle = strTaxStatusTitle.Insert(0, " • ");
                             strTaxStatusTitle = strTaxStatusTitle.Insert(strTaxStatusTitle.Length, " days");
                             strTaxDueDate += strTaxStatusTitle;
@@ -369,7 +369,7 @@ namespace GalveTor {
                             if (DateTime.Compare(Vdm.VehicleDetails.TaxDueDate.Value, DateTime.Today) >= 0)
                             {
                                 string strTaxDueDate = String.Format("Tax due: {0:dd MMM yyyy}", Vdm.VehicleDetails.TaxDueDate.Value);
-                                string strTaxStatusTitle = (Vdm.VehicleDetails.TaxDueDate.Value - DateTime.Today.AddDays(1)).Days.ToString();
+                                string strTaxStatusTitle = (Vdm.VehicleDetails.TaxDueDate.Value - DateTime.Today).Days.ToString();
                                 strTaxStatusTitle = strTaxStatusTitle.Insert(0, " • ");
                                 strTaxStatusTitle = strTaxStatusTitle.Insert(strTaxStatusTitle.Length, " days");
                                 strTaxDueDate += strTaxStatusTitle;
