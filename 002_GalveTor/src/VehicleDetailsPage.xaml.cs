@@ -452,7 +452,7 @@ namespace GalveTor
                 }
                 else if (Vdm.VehicleDetails.NoMotResultsReturnedByDvla)
                 {
-                    check = true;
+                    check = !DueMotDate.HasValue || DateTime.Compare(DueMotDate.Value, DateTime.Today) >= 0;
                 }
                 else if (DueMotDate.HasValue)
                 {
