@@ -382,11 +382,11 @@ namespace GalveTor
                     CustomDateSelected(CustomDatePicker1, null);
                     if (string.IsNullOrEmpty(Vdm.PVD.CustomReminderData.CustomReminderText1))
                     {
-                        CustomLabel.Text = "Custom 2";
+                        CustomLabel1.Text = "Custom 2";
                     }
                     else
                     {
-                        CustomLabel.Text = Vdm.PVD.CustomReminderData.CustomReminderText1;
+                        CustomLabel1.Text = Vdm.PVD.CustomReminderData.CustomReminderText1;
                     }
                 }
                 else
@@ -400,11 +400,11 @@ namespace GalveTor
                     CustomDateSelected(CustomDatePicker2, null);
                     if (string.IsNullOrEmpty(Vdm.PVD.CustomReminderData.CustomReminderText2))
                     {
-                        CustomLabel.Text = "Custom 3";
+                        CustomLabel2.Text = "Custom 3";
                     }
                     else
                     {
-                        CustomLabel.Text = Vdm.PVD.CustomReminderData.CustomReminderText2;
+                        CustomLabel2.Text = Vdm.PVD.CustomReminderData.CustomReminderText2;
                     }
                 }
                 else
@@ -418,11 +418,11 @@ namespace GalveTor
                     CustomDateSelected(CustomDatePicker3, null);
                     if (string.IsNullOrEmpty(Vdm.PVD.CustomReminderData.CustomReminderText3))
                     {
-                        CustomLabel.Text = "Custom 4";
+                        CustomLabel3.Text = "Custom 4";
                     }
                     else
                     {
-                        CustomLabel.Text = Vdm.PVD.CustomReminderData.CustomReminderText3;
+                        CustomLabel3.Text = Vdm.PVD.CustomReminderData.CustomReminderText3;
                     }
                 }
                 else
@@ -436,11 +436,11 @@ namespace GalveTor
                     CustomDateSelected(CustomDatePicker4, null);
                     if (string.IsNullOrEmpty(Vdm.PVD.CustomReminderData.CustomReminderText4))
                     {
-                        CustomLabel.Text = "Custom 5";
+                        CustomLabel4.Text = "Custom 5";
                     }
                     else
                     {
-                        CustomLabel.Text = Vdm.PVD.CustomReminderData.CustomReminderText4;
+                        CustomLabel4.Text = Vdm.PVD.CustomReminderData.CustomReminderText4;
                     }
                 }
                 else
@@ -454,11 +454,11 @@ namespace GalveTor
                     CustomDateSelected(CustomDatePicker5, null);
                     if (string.IsNullOrEmpty(Vdm.PVD.CustomReminderData.CustomReminderText5))
                     {
-                        CustomLabel.Text = "Custom 6";
+                        CustomLabel5.Text = "Custom 6";
                     }
                     else
                     {
-                        CustomLabel.Text = Vdm.PVD.CustomReminderData.CustomReminderText5;
+                        CustomLabel5.Text = Vdm.PVD.CustomReminderData.CustomReminderText5;
                     }
                 }
                 else
@@ -472,11 +472,11 @@ namespace GalveTor
                     CustomDateSelected(CustomDatePicker6, null);
                     if (string.IsNullOrEmpty(Vdm.PVD.CustomReminderData.CustomReminderText6))
                     {
-                        CustomLabel.Text = "Custom 7";
+                        CustomLabel6.Text = "Custom 7";
                     }
                     else
                     {
-                        CustomLabel.Text = Vdm.PVD.CustomReminderData.CustomReminderText6;
+                        CustomLabel6.Text = Vdm.PVD.CustomReminderData.CustomReminderText6;
                     }
                 }
                 else
@@ -490,11 +490,11 @@ namespace GalveTor
                     CustomDateSelected(CustomDatePicker7, null);
                     if (string.IsNullOrEmpty(Vdm.PVD.CustomReminderData.CustomReminderText7))
                     {
-                        CustomLabel.Text = "Custom 8";
+                        CustomLabel7.Text = "Custom 8";
                     }
                     else
                     {
-                        CustomLabel.Text = Vdm.PVD.CustomReminderData.CustomReminderText7;
+                        CustomLabel7.Text = Vdm.PVD.CustomReminderData.CustomReminderText7;
                     }
                 }
                 else
@@ -508,11 +508,11 @@ namespace GalveTor
                     CustomDateSelected(CustomDatePicker8, null);
                     if (string.IsNullOrEmpty(Vdm.PVD.CustomReminderData.CustomReminderText8))
                     {
-                        CustomLabel.Text = "Custom 9";
+                        CustomLabel8.Text = "Custom 9";
                     }
                     else
                     {
-                        CustomLabel.Text = Vdm.PVD.CustomReminderData.CustomReminderText8;
+                        CustomLabel8.Text = Vdm.PVD.CustomReminderData.CustomReminderText8;
                     }
                 }
                 else
