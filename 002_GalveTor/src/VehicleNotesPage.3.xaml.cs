@@ -516,7 +516,7 @@ namespace GalveTor
 
         private void HandleNumberInput(object sender, TextChangedEventArgs e)
         {
-            if (!IsEditingDisabled && ((Entry)sender).Text.Length > 0)
+            if (!IsEditingDisabled && !string.IsNullOrEmpty(((Entry)sender).Text))
             {
                 Regex regex;
                 if (sender.Equals(InsuranceContactNoEntry) || sender.Equals(BreakdownContactNoEntry))
