@@ -272,6 +272,9 @@ namespace GalveTor
                 Vdm.PVD.BreakdownData.PolicyNo = "";
                 Vdm.PVD.BreakdownData.ContactNo = "";
                 Vdm.PVD.BreakdownData.Cost = null;
+                Vdm.PVD.BreakdownData.ProviderUrl = "";
+
+                BreakdownCost.Text = "";
             }
 
             if (ClearServiceDetails.Equals(sender))
