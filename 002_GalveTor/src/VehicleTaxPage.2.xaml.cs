@@ -219,7 +219,7 @@ namespace GalveTor
                                 TotalCostSinglePaymentTwelveMonths = PricesHGVA0[0];
                                 rateToReturn = PricesHGVA0[0];
                             }
-                            else if (Vdm.VehicleDetails.VehicleTypeApproval.ToUpper().Contains("N2") || (Vdm.VehicleDetails.RevenueWeight > 7500 && Vdm.VehicleDetails.RevenueWeight <= 11999))
+                            else if (Vdm.VehicleDetails.VehicleTypeApproval.ToUpper().Contains("N3") || (Vdm.VehicleDetails.RevenueWeight > 7500 && Vdm.VehicleDetails.RevenueWeight <= 11999))
                             {
                                 SinglePaymentSixMonths = PricesHGVB0[4];
                                 SinglePaymentTwelveMonths = PricesHGVB0[0];
