@@ -87,6 +87,8 @@ namespace GalveTor
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            hub.Unsubscribe<ToggleVehicleInGarageEvent>(this, null);
+            hub.Subscribe<ToggleVehicleInGarageEvent>(this, HandleToggleVehicleInGarageEvent);
 
             if (IsRegisteredMarch2001ToMarch2017 && IsNotHistoricExempt && IsCar && !IsElectric)
             {
