@@ -328,7 +328,7 @@ namespace GalveTor {
                 } else {
                     PVD.NextReminderDueColour = ((Color)Application.Current.Resources["StatusGreen"]).ToHex();
                 }
-                var daysleft = nextReminder.Item1.Value - DateTime.Now;
+                var daysleft = nextReminder.Item1.Value.Date - DateTime.Now.Date;
                 var days = daysleft.Days;
                 if (days >= 0) {
                     PVD.NextReminderDueDaysLeft = days + "-days";
