@@ -30,6 +30,8 @@ namespace GalveTor
 
         private static SemaphoreSlim notificationSemaphore = new SemaphoreSlim(1, 1);
 
+        private static readonly Random notificationRandom = new Random();
+
         private IFeatureService featureService;
         private ILocalStorageService localStorageService;
         private ISimpleLocalNotificationService localNotificationService;
@@ -432,7 +434,7 @@ namespace GalveTor
             {
                 if (existingVehicle.LastUpdated != null)
                 {
-                    var difference = DateTime.Now - existingVehicle.LastUpdated;
+                    var difference = DateTime.UtcNow - existingVehicle.LastUpdated;
                     if (difference.Value.TotalSeconds < Constants.VEHICLE_UPDATE_THRESHOLD_IN_SECONDS)
                     {
                         return existingVehicle;
@@ -470,9 +472,10 @@ namespace GalveTor
 
                 updatedVehicle.PVD = existingVehicle.PVD;
 
-                if (updatedVehicle?.Police != null)
+                if (updatedVehicle.Police == null && existingVehicle?.Police != null)
                 {
-                    existingVehicle.Police = updatedVehicle?.Police;
+                    updatedVehicle.Police = existingVehicle.Police;
+                    updatedVehicle.LastStolenCheckDateTime = existingVehicle.LastStolenCheckDateTime;
                 }
                 return updatedVehicle;
             }
@@ -501,7 +504,7 @@ namespace GalveTor
                     {
                         if (loopVdm.LastUpdated != null)
                         {
-                            var lastUpdated = DateTime.Now - (DateTime)loopVdm.LastUpdated;
+                            var lastUpdated = DateTime.UtcNow - (DateTime)loopVdm.LastUpdated;
                             if ((IsMOTDue(loopVdm) == false) && (IsTaxDue(loopVdm) == false) && (loopVdm.VehicleDetails.Taxed) && (loopVdm.VehicleDetails.IsSorn != true) && (!(((loopVdm.VehicleDetails.MotExpiryDate != null) && (loopVdm.VehicleDetails.MotExpiryDate < DateTime.Now)) || ((loopVdm.VehicleDetails.MotExpiryDateDvsa != null) && (loopVdm.VehicleDetails.MotExpiryDateDvsa < DateTime.Now)))))
                             {
                                 if (lastUpdated.TotalDays <= 6)
@@ -636,10 +639,10 @@ namespace GalveTor
                     UpdateVehicle.ExtendedVehicleInformation = vdmExisting.LatestCheck.DetailedInfo;
                 }
             }
-            if (UpdateVehicle?.DetailedVehicleSpec?.Other?.GalveTorInternalSource != null)
+            if (vdmExisting?.DetailedVehicleSpec?.Other?.GalveTorInternalSource != null)
             {
                 UpdateVehicle.IsExtendedAvailable = false;
-                UpdateVehicle.DetailedVehicleSpec = UpdateVehicle.DetailedVehicleSpec;
+                UpdateVehicle.DetailedVehicleSpec = vdmExisting.DetailedVehicleSpec;
             }
             if (vdmExisting.IsVehicleSalvageChecked)
             {
@@ -850,8 +853,7 @@ namespace GalveTor
             {
                 when = SnapToHour(originalDateTime, 7);
                 // add a random delay to notifications so if many set up at same time, user will (normally) get notifications spaced out over this timespan
-                var rand = new Random();
-                double rando = rand.NextDouble();
+                double rando = notificationRandom.NextDouble();
                 when = when.AddMinutes(rando * 60 * 5);
             }
             else
@@ -884,6 +886,8 @@ namespace GalveTor
             hasPremiumIap = purchaseManager.HasAnyPremium();
 
             await notificationSemaphore.WaitAsync();
+            try
+            {
             localNotificationService.DeleteNotifications();
 
             List<NotificationData> notifications = new List<NotificationData>();
@@ -1067,7 +1071,11 @@ namespace GalveTor
             {
                 await localNotificationService.CreateNotifications(notificationBatch);
             }
-            notificationSemaphore.Release();
+            }
+            finally
+            {
+                notificationSemaphore.Release();
+            }
         }
 
         private DateTime SnapToHour(DateTime when, int hour)
