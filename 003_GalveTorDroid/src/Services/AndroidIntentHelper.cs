@@ -40,9 +40,14 @@ namespace GalveTor.Droid.Services
                 var ntObj = intent.Extras.GetString(Constants.NOTIFICATION_KEY_TYPE);
                 Logger.Log(typeof(AndroidIntentHelper), $"HandleIntentReceived detected type:{ntObj}");
 
-                // The type extra must be a decimal integer matching a NotificationTypeEnum value,
-                // since Int32.Parse throws on null or other text.
-                var type = (NotificationTypeEnum)Int32.Parse(ntObj);
+                // The type extra must be a decimal integer matching a NotificationTypeEnum value;
+                // an intent whose type extra is missing or not numeric is ignored.
+                if (!Int32.TryParse(ntObj, out var ntValue))
+                {
+                    Logger.Log(typeof(AndroidIntentHelper), $"HandleIntentReceived ignored intent with unreadable type:{ntObj}");
+                    return;
+                }
+                var type = (NotificationTypeEnum)ntValue;
                 Logger.Log(typeof(AndroidIntentHelper), $"HandleIntentReceived with notification type:{type}");
 
                 var title = intent.Extras.GetString("title", "No Title");
