@@ -34,6 +34,8 @@ namespace GalveTor.Droid.Services
         public async static void OpenAutoStartSettings(BaseContentPage page)
         {
             var response = await new SimpleService().GetStartupResponse(false, false);
+            if (response == null || !response.Success || response.AutoStartConfig == null)
+                return;
             var autoStartConfig = response.AutoStartConfig;
             Activity context = Xamarin.Essentials.Platform.CurrentActivity;
 
@@ -93,7 +95,7 @@ namespace GalveTor.Droid.Services
                                 displayedGenericIntentMessage = true;
                             }
                         }
-                        else if (intentFromServer.Package != null && intentFromServer.Package.ToLower().IndexOf("actionmanagepplicationssettings") != -1)
+                        else if (intentFromServer.Package != null && (intentFromServer.Package.ToLower().IndexOf("actionmanagepplicationssettings") != -1 || intentFromServer.Package.ToLower().IndexOf("actionmanageapplicationssettings") != -1))
                         {
                             Logger.Log(typeof(AutoStartHelper), @"OpenAutoStartSettings Generic - ActionManageApplicationsSettings reached");
 
