@@ -37,6 +37,8 @@ namespace GalveTor.Tests.Jobs.Home
             Assert.Equal("Registration, Make, Model, Year, Search Date", csv[0]);
             Assert.StartsWith("PX21ZTO,BMW,320D M SPORT,2021,", csv[1]);
             Assert.Equal(2, csv.Length);
+            app.Do("swipe PX21");
+            Assert.DoesNotContain("LM16 KTR", app.Do("tap Yes"));              // the filter stays on after a delete
         }
 
         [Fact]

@@ -75,6 +75,10 @@ namespace GalveTor.Tests.Jobs.Notes
                 app.Do("type InsuranceContactNoEntry 01234567890");
                 Assert.Contains("label: 79,420", app.Do("tap EditSaveToolbarButton")); // 71,420 at policy start + 8,000 allowed
                 Assert.Contains("tel:01234567890", app.Do("tap Call"));
+                app.Do("tap EditSaveToolbarButton");
+                app.Do("type BreakdownCost 50");
+                app.Do("tap ClearBreakdownDetails");
+                Assert.Contains("entry BreakdownCost: \"\"", app.Do("tap Yes"));     // the cost is cleared with the rest
             });
         }
 
@@ -102,6 +106,8 @@ namespace GalveTor.Tests.Jobs.Notes
                 Assert.Contains($"PredictedMileageLabel: {predicted:N0} miles", s);
                 Assert.Contains($"PredictedExcessMileageLabel: {predicted - 20000:N0} miles", s);
                 Assert.Contains($"PredictedExcessCostLabel: {(predicted - 20000) * 0.10:C}", s);
+                s = app.Do("type CurrentLeaseMileage 4050");                      // 30.5 a day
+                Assert.Contains($"PredictedMileageLabel: {(int)(30.5 * (start.AddMonths(24) - start).Days):N0} miles", s);
 
                 s = app.Do("type CurrentLeaseMileage ");
                 Assert.Contains("MileageLabel: 0 miles", s);

@@ -121,6 +121,7 @@ namespace GalveTor.Tests.Jobs.Startup
             var screen = s.Run(new[] { "screen", "notification" })[2];
             Assert.Contains("=== ReminderPopup", screen);
             Assert.Contains("MOT Reminder", screen);
+            Assert.Contains("MOT due in " + (new DateTime(2027, 5, 2) - DateTime.Today).Days + " days on 02 May 2027", screen);
 
             // A test-format registration (TESTHHMM) gets every reminder at that time today: its breakdown reminder.
             var prefs = Path.Combine(s.Data, "shared_prefs", "GalveTor.json");

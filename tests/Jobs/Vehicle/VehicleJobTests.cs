@@ -15,7 +15,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             var s = VehicleKit.Search(app, "LM16KTR");
             Assert.Contains("tabs: [VehicleDetailsPage] MOT History", s);
             Assert.DoesNotContain("error occurred", s);
-            Assert.Contains("label: Tax due: 01 Jun 2027", s);
+            Assert.Contains("label: Tax due: 01 Jun 2027 • " + (new System.DateTime(2027, 6, 1) - System.DateTime.Today).Days + " days", s);
             Assert.Contains("label: Expires: 02 May 2027", s);
             Assert.Contains("Rate: £160", app.Do("tap Road tax"));
         }
@@ -83,6 +83,8 @@ namespace GalveTor.Tests.Jobs.Vehicle
             app.Do("tap Insurance quote");
             app.Do("type Email quote10@example.net");
             app.Do("tap ConfusedMemberGetQuoteButton");
+            app.Do("tap Cancel");                                  // the buttons work again after a cancel
+            Assert.Contains("Get Quote", app.Do("tap ConfusedMemberGetQuoteButton"));
             app.Do("tap Get Quote");
             var s = app.Do("screen");
             for (int i = 0; i < 20 && !s.Contains("Quotes from £"); i++) { System.Threading.Thread.Sleep(500); s = app.Do("screen"); }   // the app polls after 5 s
