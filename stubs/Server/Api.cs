@@ -51,7 +51,7 @@ namespace GalveTor.Server
 
         public void Map(WebApplication app)
         {
-            // E1 app start: settings, the session's auth (a pseudo account for a new install), version checks.
+            // App start: settings, the session's auth (a pseudo account for a new install), version checks.
             app.MapPost("/rest/appStart", async (HttpContext c) =>
             {
                 var f = await Form(c);
@@ -105,7 +105,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E2 free vehicle lookup.
+            // Free vehicle lookup.
             app.MapGet("/rest/velmeVik", (HttpContext c) =>
             {
                 string reg = VehicleData.Normalise(Q(c, "reg"));
@@ -129,7 +129,7 @@ namespace GalveTor.Server
                 return v == null ? Fail(NotFound, new JsonObject { ["VehicleDetails"] = new JsonObject { ["Registration"] = reg } }) : Reply(v.VelmeVikJson());
             });
 
-            // E3 police stolen check, by registration or VIN.
+            // Police stolen check, by registration or VIN.
             app.MapGet("/rest/velmeVik/stolen", (HttpContext c) =>
             {
                 if (Settings["StolenDisabled"]?.GetValue<bool>() == true) return Fail((string)Settings["StolenDisabledMessage"] ?? "Stolen checks are disabled");
@@ -138,7 +138,7 @@ namespace GalveTor.Server
                 return v == null ? Fail(NotFound) : Ok(new JsonObject { ["Police"] = v.PoliceJson(v.FindVinMatch(vin)) });
             });
 
-            // E4 is a paid check or detailed spec available for this vehicle.
+            // Is a paid check or detailed spec available for this vehicle.
             app.MapGet("/rest/isVehicleCheckAvailable", (HttpContext c) =>
             {
                 var v = data.Find(Q(c, "reg"));
@@ -148,11 +148,11 @@ namespace GalveTor.Server
                 return Ok(new JsonObject { ["IsAvailable"] = available, ["DvsAvailability"] = dvs });
             });
 
-            // E5
+            // Is the salvage check enabled.
             app.MapGet("/rest/isSalvageCheckEnabled", () =>
                 Settings["SalvageDisabled"]?.GetValue<bool>() == true ? Fail((string)Settings["SalvageDisabledMessage"] ?? "Salvage checks are disabled") : Ok());
 
-            // E6 paid check delivery: needs a purchase token this server can verify; the billing stand-in issues none.
+            // Paid check delivery: needs a purchase token this server can verify; the billing stand-in issues none.
             app.MapPost("/rest/vehicleCheck", async (HttpContext c) =>
             {
                 string token = (await Body(c)).Trim();
@@ -160,7 +160,7 @@ namespace GalveTor.Server
                 return Fail(token.Length == 0 ? "Purchase token missing" : SignatureFailed);
             });
 
-            // E7 earlier checks for a registration: by Google order code, Apple order id, e-mail, or the logged-in account's e-mail.
+            // Earlier checks for a registration: by Google order code, Apple order id, e-mail, or the logged-in account's e-mail.
             app.MapGet("/rest/vehicleCheck/user", (HttpContext c) =>
             {
                 string vrm = VehicleData.Normalise(Q(c, "vrm")), gpa = Q(c, "gpaCode"), apple = Q(c, "appleOrderId"), email = Q(c, "email");
@@ -185,7 +185,7 @@ namespace GalveTor.Server
                 return Ok(new JsonObject { ["Email"] = email, ["Data"] = list });
             });
 
-            // E8 restore by the restore code of an earlier order.
+            // Restore by the restore code of an earlier order.
             app.MapPost("/rest/vehicleCheck/restore", (HttpContext c) =>
             {
                 string vrm = VehicleData.Normalise(Q(c, "reg")), code = VehicleData.Normalise(Q(c, "restoreCode"));
@@ -193,7 +193,7 @@ namespace GalveTor.Server
                 return o == null ? Fail("Invalid restore code") : Ok(new JsonObject { ["VehicleCheck"] = data.Find(o.Registration).CheckJson(o.Level, o.Date, o.OrderCode) });
             });
 
-            // E9/E10 VIN verification with a limited number of attempts per account (or install) and registration.
+            // VIN verification with a limited number of attempts per account (or install) and registration.
             app.MapMethods("/rest/vehicleCheck/vin", new[] { "GET", "POST" }, (HttpContext c) =>
             {
                 var v = data.Find(Q(c, "reg"));
@@ -215,7 +215,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E11 log in.
+            // Log in.
             app.MapPost("/rest/login", async (HttpContext c) =>
             {
                 var f = await Form(c);
@@ -232,7 +232,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E12 register: the account is verified by the link in the mail the stand-in writes to state/mail/.
+            // Register: the account is verified by the link in the mail the stand-in writes to state/mail/.
             app.MapPost("/rest/register", async (HttpContext c) =>
             {
                 var f = await Form(c);
@@ -286,7 +286,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E13 log out: ends this session (logging out twice is no error).
+            // Log out: ends this session (logging out twice is no error).
             app.MapPost("/rest/logout", (HttpContext c) =>
             {
                 lock (store.Gate)
@@ -297,7 +297,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E14 log out the account's other sessions.
+            // Log out the account's other sessions.
             app.MapPost("/rest/logoutOtherDevices", (HttpContext c) =>
             {
                 lock (store.Gate)
@@ -310,7 +310,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E15 forgotten password: a reset link goes to the stand-in's mail folder.
+            // Forgotten password: a reset link goes to the stand-in's mail folder.
             app.MapPost("/rest/requestPasswordReset", (HttpContext c) =>
             {
                 lock (store.Gate)
@@ -325,7 +325,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E16 delete the account and everything kept for it, with the counts.
+            // Delete the account and everything kept for it, with the counts.
             app.MapDelete("/rest/deleteUser", (HttpContext c) =>
             {
                 lock (store.Gate)
@@ -346,7 +346,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E17/E18 marketing preferences of the account.
+            // Marketing preferences of the account.
             app.MapGet("/rest/marketingPrefs", (HttpContext c) =>
             {
                 lock (store.Gate)
@@ -368,14 +368,14 @@ namespace GalveTor.Server
                 }
             });
 
-            // E19 premium receipt: the billing stand-in issues no token this server can verify.
+            // Premium receipt: the billing stand-in issues no token this server can verify.
             app.MapPost("/rest/verifyPremiumReceipt", async (HttpContext c) =>
             {
                 var f = await Form(c);
                 return Fail(string.IsNullOrEmpty(f["calriraJwt"]) ? "Purchase token missing" : SignatureFailed);
             });
 
-            // E20 garage: a summary (statistics) or a full backup; the reply is a StartupResponse carrying the session's auth.
+            // Garage: a summary (statistics) or a full backup; the reply is a StartupResponse carrying the session's auth.
             app.MapPost("/rest/garage", async (HttpContext c) =>
             {
                 string body = await Body(c);
@@ -404,7 +404,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E21 restore the newest backup.
+            // Restore the newest backup.
             app.MapGet("/rest/garage", (HttpContext c) =>
             {
                 lock (store.Gate)
@@ -416,7 +416,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E22/E23/X1 photos.
+            // Photos.
             app.MapPost("/rest/image/{reg}", async (HttpContext c, string reg) =>
             {
                 string body = await Body(c);
@@ -456,7 +456,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E24 number plates read from the photo.
+            // Number plates read from the photo.
             app.MapPost("/rest/anpr", async (HttpContext c) =>
             {
                 string body = (await Body(c)).Trim();
@@ -466,7 +466,7 @@ namespace GalveTor.Server
                 return Ok(new JsonObject { ["list"] = data.Anpr(bytes) });
             });
 
-            // E25/E26 insurance quick quote, computed from the vehicle, for an account.
+            // Insurance quick quote, computed from the vehicle, for an account.
             app.MapGet("/rest/confused", (HttpContext c) =>
             {
                 var v = data.Find(Q(c, "reg"));
@@ -498,7 +498,7 @@ namespace GalveTor.Server
                 }
             });
 
-            // E27 UX analytics counters (overall and per user).
+            // UX analytics counters (overall and per user).
             app.MapPost("/rest/uxanalytic", (HttpContext c) =>
             {
                 string name = Q(c, "analytic") ?? "";
@@ -512,7 +512,7 @@ namespace GalveTor.Server
                 return Ok();
             });
 
-            // E28/E29 auto-start telemetry, E30 client logs.
+            // Auto-start telemetry, client logs.
             app.MapGet("/rest/autostart/{kind}", (HttpContext c, string kind) =>
             {
                 lock (store.Gate)

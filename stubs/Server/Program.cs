@@ -1,5 +1,5 @@
 // Stand-in backend replacement: a small working replacement of the app's backend server (the endpoints
-// E1-E30 of SimpleService), bound to 127.0.0.1 only. Vehicle lookups are computed from data/vehicles.json,
+// that SimpleService calls), bound to 127.0.0.1 only. Vehicle lookups are computed from data/vehicles.json,
 // the start-up reply from data/settings.json; users, sessions, garages, photos and statistics are kept on disk.
 // Start: dotnet run --project stubs/Server -- --port 5080 [--state DIR] [--data DIR]
 using System.Net;

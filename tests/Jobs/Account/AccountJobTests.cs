@@ -3,7 +3,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Account
 {
-    // Jobs 43-53 (jobs.md §6), run from the home page's account button against the server replacement.
+    // The account jobs, run from the home page's account button against the server replacement.
     public class AccountJobTests
     {
         const string Password = "Abc!12345";

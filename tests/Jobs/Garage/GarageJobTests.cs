@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Garage
 {
-    // Jobs 59-78: the garage, its swipe options, its drawer and the pages behind it.
+    // The garage, its swipe options, its drawer and the pages behind it.
     public class GarageJobTests
     {
         const string Menu = "tap \uf0c9", More = "tap \uf141", Bin = "tap \uf2ed";
@@ -19,7 +19,7 @@ namespace GalveTor.Tests.Jobs.Garage
             return app;
         }
 
-        // 59, 61, 62, 74: vehicles added by a plate tap are listed, refreshed on first showing, and kept across a restart.
+        // Vehicles added by a plate tap are listed, refreshed on first showing, and kept across a restart.
         [Fact]
         public void VehiclesAddedByPlateTap_AreKeptAcrossRestart()
         {
@@ -33,7 +33,7 @@ namespace GalveTor.Tests.Jobs.Garage
             Assert.Contains("=== VehicleDetailsPage ===", output);
         }
 
-        // 60, 64-66: pull to refresh, then the swipe options: sell, share, update, delete.
+        // Pull to refresh, then the swipe options: sell, share, update, delete.
         [Fact]
         public void SwipeOptions_SellShareAndDelete()
         {
@@ -57,7 +57,7 @@ namespace GalveTor.Tests.Jobs.Garage
             Assert.Contains("LM16 KTR", after);
         }
 
-        // 64, 67, 69, 70, 73, 75, 77, 78 unpaid: each premium row of the garage stops at the premium gate.
+        // Unpaid: each premium row of the garage stops at the premium gate.
         [Fact]
         public void PremiumRows_StopAtThePremiumGate()
         {
@@ -73,7 +73,7 @@ namespace GalveTor.Tests.Jobs.Garage
             Assert.Contains("=== PremiumUpgradePage ===", app.Do("tap View Premium Features"));
         }
 
-        // 68, 71: garage settings (search switch, help popup) and the garage search.
+        // Garage settings (search switch, help popup) and the garage search.
         [Fact]
         public void Settings_ShowSearch_WhichFiltersTheGarage()
         {
@@ -91,7 +91,7 @@ namespace GalveTor.Tests.Jobs.Garage
             Assert.DoesNotContain("LM16 KTR", found);
         }
 
-        // 69, 70, 77, 78 paid: statistics, reminders due, the sort orders of the drawer and the manual order.
+        // Paid: statistics, reminders due, the sort orders of the drawer and the manual order.
         [Fact]
         public void Premium_StatisticsRemindersAndSort()
         {
@@ -117,13 +117,13 @@ namespace GalveTor.Tests.Jobs.Garage
                 Assert.Equal(new[] { "PX21", "LM16", "GN09" }, Order(SortBy(app, "Year (New - Old)")));
                 Assert.Equal(new[] { "PX21", "GN09", "LM16" }, Order(SortBy(app, "Make (A - Z)")));
                 Assert.Equal("GN09", Order(SortBy(app, "SORN Vehicles First"))[0]);
-                app.Do("tap SortButton");                  // 69: manual order
+                app.Do("tap SortButton");                  // manual order
                 app.Do("drag LM16 KTR to GN09 HBW");
                 Assert.Equal("LM16", Order(app.Do("tap SortButton"))[0]);
             });
         }
 
-        // 64 paid, 67: nickname (an empty one is not shown), photo, notes and plate transfer popups' checks.
+        // Paid: nickname (an empty one is not shown), photo, notes and plate transfer popups' checks.
         [Fact]
         public void Premium_NicknamePhotoNotesAndPlateTransfer()
         {
@@ -151,7 +151,7 @@ namespace GalveTor.Tests.Jobs.Garage
             });
         }
 
-        // 75-76 paid: archived vehicles are listed, reordered, opened, updated, shared, deleted and put back in the garage.
+        // Paid: archived vehicles are listed, reordered, opened, updated, shared, deleted and put back in the garage.
         [Fact]
         public void Premium_ArchivedVehicles()
         {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Home
 {
-    // Jobs 22-24 (jobs.md §3): a photo is sent to the server, the plate read back is searched.
+    // ANPR: a photo is sent to the server, the plate read back is searched.
     public class AnprJobTests
     {
         static string Photo(AppSession app, string name, string text)

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Home
 {
-    // Jobs 25, 28-31 (jobs.md §3): the other ways out of the home page.
+    // The other ways out of the home page.
     public class HomeNavigationJobTests
     {
         [Fact]

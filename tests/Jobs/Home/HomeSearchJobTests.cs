@@ -3,7 +3,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Home
 {
-    // Jobs 20, 21, 24 (jobs.md §3): searching from the home page as the user types.
+    // Searching from the home page as the user types.
     public class HomeSearchJobTests
     {
         [Fact]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Home
 {
-    // Jobs 27, 37-42 (jobs.md §3, §5): the info page and the release notes.
+    // The info page and the release notes.
     public class InfoJobTests
     {
         const string InfoIcon = "\uF05A";

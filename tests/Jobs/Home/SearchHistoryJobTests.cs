@@ -5,7 +5,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Home
 {
-    // Jobs 26, 32-36 (jobs.md §3-4): the search history page after two searches.
+    // The search history page after two searches.
     public class SearchHistoryJobTests
     {
         const string HistoryIcon = "\uF1DA", FilterIcon = "\uF002", SelectIcon = "\uF00C", ShareIcon = "\uF56E";

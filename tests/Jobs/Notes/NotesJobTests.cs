@@ -5,7 +5,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Notes
 {
-    // Jobs 109-116: the Notes tab of a garage vehicle and the lease mileage tracker, driven as a user.
+    // The Notes tab of a garage vehicle and the lease mileage tracker, driven as a user.
     public class NotesJobTests
     {
         [Fact]

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Premium
 {
-    // The store SKU rules the check prices and purchases rest on (jobs 99-100).
+    // The store SKU rules the check prices and purchases rest on.
     public class CheckSkuRuleTests
     {
         [Theory]

@@ -5,8 +5,8 @@ using GalveTor.Tests.Kit;
 namespace GalveTor.Tests.Jobs.Premium
 {
     // An AppSession that starts without the previous session's server reply and presses back to the home
-    // page before it ends: the app keeps pages, the E1 reply and cookies in statics, which outlive one
-    // session in a test run (a cached E1 reply leaves the new server without a session for this install).
+    // page before it ends: the app keeps pages, the start-up reply and cookies in statics, which outlive one
+    // session in a test run (a cached start-up reply leaves the new server without a session for this install).
     internal sealed class HomeBoundSession : IDisposable
     {
         public AppSession App { get; }

@@ -5,7 +5,7 @@ using GalveTor.Tests.CalriraTests;
 
 namespace GalveTor.Tests.Jobs.Premium
 {
-    // Jobs 54-58: the premium page, buying and restoring premium, the store's purchase history.
+    // The premium page, buying and restoring premium, the store's purchase history.
     public class PremiumJobTests
     {
         static HomeBoundSession OpenPremiumPage()
@@ -37,7 +37,7 @@ namespace GalveTor.Tests.Jobs.Premium
 
         // Paid store (tests only): Google takes payment, Calrira cannot reach its purchase server to verify,
         // so the app says verification was interrupted. Calrira keeps the purchase, so the page opened again
-        // treats lifetime premium as held and shows the upgraded popup that links it to an account (job 57).
+        // treats lifetime premium as held and shows the upgraded popup that links it to an account.
         [Fact]
         public void PaidLifetimePurchase_StopsAtVerification_ThenOffersAccountLink()
         {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Premium
 {
-    // Jobs 98-108: the vehicle check page opened from the vehicle details page.
+    // The vehicle check page opened from the vehicle details page.
     public class VehicleCheckJobTests
     {
         static HomeBoundSession OpenCheckPage(string reg = "LM16KTR")

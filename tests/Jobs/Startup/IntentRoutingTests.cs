@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Startup
 {
-    // The head's intent routing (row 13/15): a push intent is marked by Shove_HasData, a local notification by a title.
+    // The head's intent routing: a push intent is marked by Shove_HasData, a local notification by a title.
     public class IntentRoutingTests
     {
         [Fact]

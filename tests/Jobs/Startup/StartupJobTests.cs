@@ -5,7 +5,7 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Startup
 {
-    // Start-up and background jobs (notes/jobs.md §2), each run from the program's start as a user drives it.
+    // Start-up and background jobs, each run from the program's start as a user drives it.
     public class StartupJobTests
     {
         // Adds LM16KTR to the garage as a user does: search, MOT History tab, tap the registration; the first vehicle
@@ -15,7 +15,7 @@ namespace GalveTor.Tests.Jobs.Startup
 
         static string[] With(string[] first, params string[] more) { var all = new string[first.Length + more.Length]; first.CopyTo(all, 0); more.CopyTo(all, first.Length); return all; }
 
-        [Fact] // rows 1, 2, 3, 5, 7, 11, 19, 20c, 20d: set-up, stored environment, install id, E1, auth, push init, boot telemetry, log, analytics
+        [Fact] // set-up, stored environment, install id, start-up request, auth, push init, boot telemetry, log, analytics
         public void Start_SetsUpAndSynchronisesWithServer()
         {
             using var s = new StartupSession(x => x["VehicleUpdateThresholdSeconds"] = "45");
@@ -30,12 +30,12 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.Contains("Shove initialised", log);
             Assert.Contains("[AppCenter] Analytics: App Start", log);
             var logFile = File.ReadAllText(Path.Combine(s.Data, "files", "logs", "logs.txt"));
-            Assert.Contains("GET url:dev/autostart/launch", logFile);                   // E28 sent, base URL redacted
+            Assert.Contains("GET url:dev/autostart/launch", logFile);                   // auto-start telemetry sent, base URL redacted
             Assert.DoesNotContain(s.Server.BaseUrl, logFile);
             Assert.True(Directory.Exists(Path.Combine(s.Data, "documents", "vsimagecache")));   // the image cache stays in the app's folder
         }
 
-        [Fact] // row 3: a new version replaces the stored one
+        [Fact] // a new version replaces the stored one
         public void Start_AfterUpdate_StoresNewVersion()
         {
             using var s = new StartupSession();
@@ -44,7 +44,7 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.Equal("1.0.0", s.Stored(Constants.STORAGE_KEY_FOR_APP_VERSION));
         }
 
-        [Fact] // row 6: kill switch
+        [Fact] // kill switch
         public void KillSwitch_BlocksSearch_AndOffersUpdate()
         {
             using var s = new StartupSession(x => { x["MinimumSupportedVersion"] = "9.0.0"; x["NewestVersion"] = "9.1.0"; });
@@ -54,14 +54,14 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.DoesNotContain("VehicleDetailsPage", screens[3]);
         }
 
-        [Fact] // row 6: new-version notice
+        [Fact] // new-version notice
         public void NewerVersionOnServer_ShowsNoticeAtStart()
         {
             using var s = new StartupSession(x => x["NewestVersion"] = "1.2.0");
             Assert.Contains("A new version of GalveTor (1.2.0) is available", s.Run(new[] { "screen" })[1]);
         }
 
-        [Fact] // rows 4, 8, 16, 17: free reminders, stats upload, save on sleep; the next start loads the garage
+        [Fact] // free reminders, stats upload, save on sleep; the next start loads the garage
         public void Garage_SavedOnSleep_LoadedOnNextStart_WithFreeReminders()
         {
             using var s = new StartupSession();
@@ -69,14 +69,14 @@ namespace GalveTor.Tests.Jobs.Startup
             var alarms = File.ReadAllText(Path.Combine(s.Data, "alarms.json"));
             Assert.Contains("MOT expires in 5 days", alarms);          // free: one alert 5 days before
             Assert.DoesNotContain("MOT expires in 30 days", alarms);   // the 30/14/7/1/0 set is premium
-            Assert.Contains("LM16KTR", File.ReadAllText(Path.Combine(s.Server.StateDir, "db.json")));   // E20 summary stats
+            Assert.Contains("LM16KTR", File.ReadAllText(Path.Combine(s.Server.StateDir, "db.json")));   // garage summary stats
             var saved = s.Stored(Constants.STORAGE_KEY_FOR_LAST_GARAGE_SAVE_TIME);
             var screens = s.Run(new[] { "home", "open", "tap MyGarageButton" });
             Assert.NotEqual(saved, s.Stored(Constants.STORAGE_KEY_FOR_LAST_GARAGE_SAVE_TIME));
             Assert.Contains("LM16 KTR", screens[3]);
         }
 
-        [Fact] // rows 9, 10: resume refreshes purchases (billing started lazily, unpaid)
+        [Fact] // resume refreshes purchases (billing started lazily, unpaid)
         public void Resume_RefreshesPurchases_Unpaid()
         {
             using var s = new StartupSession();
@@ -87,7 +87,7 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.Contains("Completed refresh - No Purchase Tokens to refresh", resumed);
         }
 
-        [Fact] // rows 12, 13: pushes reach the app only after registration; shown by type; an unknown type is ignored
+        [Fact] // pushes reach the app only after registration; shown by type; an unknown type is ignored
         public void Push_AfterRegistration_ShowsByType_IgnoresUnknownType()
         {
             using var s = new StartupSession();
@@ -101,7 +101,7 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.Contains("This vehicle is not currently saved in your garage", screens[11]);
         }
 
-        [Fact] // row 14
+        [Fact]
         public void DeepLink_SearchesItsRegistration()
         {
             using var s = new StartupSession();
@@ -109,7 +109,7 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.Contains("PX21 ZTO", screen);
         }
 
-        [Fact] // rows 15, 16: the MOT reminder's alarm comes due, the user taps its notification
+        [Fact] // the MOT reminder's alarm comes due, the user taps its notification
         public void ReminderNotificationTap_OpensReminderPopup()
         {
             using var s = new StartupSession();
@@ -136,7 +136,7 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.DoesNotContain("Loading...", screen);
         }
 
-        [Fact] // rows 72, 40: adding a vehicle brings the reminder-reliability prompt, whose buttons open the settings
+        [Fact] // adding a vehicle brings the reminder-reliability prompt, whose buttons open the settings
         public void ReminderReliabilityPrompt_OpensSettings_UntilConfirmed()
         {
             using var s = new StartupSession();
@@ -150,7 +150,7 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.DoesNotContain("AndroidReminderSettingsPopup", screens[13]);
         }
 
-        [Fact] // row 18: a garage refresh saves with auto backup, which stops at the premium gate (unpaid)
+        [Fact] // a garage refresh saves with auto backup, which stops at the premium gate (unpaid)
         public void GarageRefresh_Unpaid_MakesNoAutoBackup()
         {
             using var s = new StartupSession();
@@ -159,7 +159,7 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.DoesNotContain("backups", string.Join("|", Directory.GetDirectories(s.Server.StateDir, "*", SearchOption.AllDirectories)));
         }
 
-        [Fact] // row 20e: the server revokes premium only for premium tokens; an unpaid app sends none
+        [Fact] // the server revokes premium only for premium tokens; an unpaid app sends none
         public void PremiumRevocation_Unpaid_NothingRevoked()
         {
             using var s = new StartupSession(x => x["RevokePremiumIapReason"] = "Your purchase was refunded");
@@ -168,7 +168,7 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.DoesNotContain("refunded", s.Logcat);
         }
 
-        [Fact] // row 20b: the ping fails, so the monitor reports no connection on the vehicle page
+        [Fact] // the ping fails, so the monitor reports no connection on the vehicle page
         public void NetworkMonitor_FailingPing_ShowsBanner()
         {
             using var s = new StartupSession(x =>
@@ -180,7 +180,7 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.Contains("No internet connection", screens[3]);
         }
 
-        [Fact] // row 20f: after ten uses, scrolling the vehicle page asks for a review
+        [Fact] // after ten uses, scrolling the vehicle page asks for a review
         public void Scroll_AfterTenUses_RequestsReview()
         {
             using var s = new StartupSession();
@@ -190,7 +190,7 @@ namespace GalveTor.Tests.Jobs.Startup
             Assert.Contains(DateTime.Now.ToString("yyyy-MM-dd"), s.Stored(Constants.STORAGE_KEY_FOR_APP_REVIEW_REQUEST_DATA));
         }
 
-        [Fact] // row 20g
+        [Fact]
         public void BackOnHome_ClosesApp()
         {
             using var s = new StartupSession();

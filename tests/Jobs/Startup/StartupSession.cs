@@ -10,7 +10,7 @@ namespace GalveTor.Tests.Jobs.Startup
 {
     // Start-up jobs need a fresh process each time (the app keeps its start-up state in statics), so this runs
     // the console host program itself (AndroidHost, beside the tests) against a server replacement started here,
-    // optionally with edited start-up settings (E1). Run returns the screen after the start and after each command.
+    // optionally with edited start-up settings. Run returns the screen after the start and after each command.
     public sealed class StartupSession : IDisposable
     {
         public RunningServer Server { get; }

@@ -4,11 +4,11 @@ using Xunit;
 
 namespace GalveTor.Tests.Jobs.Vehicle
 {
-    // The vehicle tabs (jobs.md §10-11) run as a user drives them: LM16KTR has MOT failures and
+    // The vehicle tabs run as a user drives them: LM16KTR has MOT failures and
     // advisories, YX74NPD has no MOT history, WR13VLP has a mileage anomaly.
     public class VehicleJobTests
     {
-        [Fact] // 79, 81: the summary tab opens after a search; road tax shows the calculated rate
+        [Fact] // the summary tab opens after a search; road tax shows the calculated rate
         public void Summary_ThenRoadTax_ShowsRate()
         {
             using var app = VehicleKit.Start();
@@ -20,7 +20,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("Rate: £160", app.Do("tap Road tax"));
         }
 
-        [Fact] // 79 on an EV without MOT history; 96 shows no data and 97 offers the DVSA check
+        [Fact] // an EV without MOT history: the MOT tab shows no data and offers the DVSA check
         public void VehicleWithoutMot_ShowsNoMotData_CheckOnlineOpensDvsa()
         {
             using var app = VehicleKit.Start();
@@ -29,7 +29,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("[open] https://www.check-mot-history.example/", app.Do("tap Check Online"));
         }
 
-        [Fact] // 82: MOT details carousel; book a service
+        [Fact] // MOT details carousel; book a service
         public void Mot_OpensDetailsCarousel()
         {
             using var app = VehicleKit.Start();
@@ -40,7 +40,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("[open] https://www.whocanfixmycar.example/", app.Do("tap Book MOT / Service"));
         }
 
-        [Fact] // 83 (premium and login gate: nothing opens), 84 (vehicle-check page)
+        [Fact] // the premium and login gate (nothing opens), the vehicle-check page
         public void StolenCheck_StopsAtGate_VehicleCheckOpens()
         {
             using var app = VehicleKit.Start();
@@ -51,7 +51,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("=== VehicleCheckPage", app.Do("tap Vehicle check"));
         }
 
-        [Fact] // 85: unpaid purchase of a detailed spec ends cancelled with the app's message
+        [Fact] // unpaid purchase of a detailed spec ends cancelled with the app's message
         public void DetailedSpec_Unpaid_EndsCancelled()
         {
             using var app = VehicleKit.Start();
@@ -60,7 +60,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("has been cancelled", app.Do("tap OK"));
         }
 
-        [Fact] // 86: restore offers the restore code sheet
+        [Fact] // restore offers the restore code sheet
         public void RestorePurchase_OffersRestoreCode()
         {
             using var app = VehicleKit.Start();
@@ -68,12 +68,12 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("Use Restore Code", app.Do("tap Restore purchase"));
             Assert.Contains("=== RestorePopup", app.Do("tap Use Restore Code"));
             app.Do("type RestoreCodeText X3PL8W4N");
-            var s = app.Do("tap Submit");   // the restored check shows the status panel (79)
+            var s = app.Do("tap Submit");   // the restored check shows the status panel
             Assert.Contains("Taxed", s);
             Assert.Contains("Expires: 02 May 2027", s);
         }
 
-        [Fact] // 117: a member's quick quote (logged in), shown on the quote page
+        [Fact] // a member's quick quote (logged in), shown on the quote page
         public void InsuranceQuote_Member_ShowsQuote()
         {
             using var app = VehicleKit.Start();
@@ -91,7 +91,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("Quotes from £", s);
         }
 
-        [Fact] // 87, 117 with the harmless mistake (no e-mail), 119 guest referral
+        [Fact] // a quote without an e-mail is refused; a guest is referred to the partner
         public void InsuranceQuote_WithoutEmailIsRefused_GuestGoesToPartner()
         {
             using var app = VehicleKit.Start();
@@ -102,7 +102,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("[open] https://www.confused.example/car-insurance", app.Do("tap Get a quote as a guest"));
         }
 
-        [Fact] // 118: a quote announced by push is collected by its id when the quote page shows
+        [Fact] // a quote announced by push is collected by its id when the quote page shows
         public void InsuranceQuote_DeliveredByPush_IsCollected()
         {
             using var app = VehicleKit.Start();
@@ -125,7 +125,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("Quotes from £", s);
         }
 
-        [Fact] // 120: a reminder notification's popup leads to the products page
+        [Fact] // a reminder notification's popup leads to the products page
         public void ReminderPopup_TaxVehicle_OpensProductsPage()
         {
             using var app = VehicleKit.Start();
@@ -143,7 +143,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("=== ProductsAndServicesPage", app.Do("tap Tax vehicle"));
         }
 
-        [Fact] // 88: external checks copy the registration first
+        [Fact] // external checks copy the registration first
         public void ExternalChecks_CopyRegistrationThenOpen()
         {
             using var app = VehicleKit.Start();
@@ -154,7 +154,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("[open] https://www.ulez-check.example/", app.Do("tap ULEZ check"));
         }
 
-        [Fact] // 89, 121: products and services page and its links
+        [Fact] // products and services page and its links
         public void ProductsAndServices_OpensLinks()
         {
             using var app = VehicleKit.Start();
@@ -163,7 +163,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("[open] https://www.gov.uk/vehicle-tax", app.Do("tap Tax your vehicle"));
         }
 
-        [Fact] // 90 tyres, 91 share
+        [Fact] // tyres, share
         public void Tyres_AndShare()
         {
             using var app = VehicleKit.Start();
@@ -173,7 +173,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("[share] title:GalveTor subject: uri:https://www.galvetor.example/search/LM16KTR", app.Do("tap ShareButton"));
         }
 
-        [Fact] // 93 drawer to the insurance page, 94 promo popup, 95 premium upsell
+        [Fact] // drawer to the insurance page, promo popup, premium upsell
         public void Drawer_Promo_PremiumUpsell()
         {
             using var app = VehicleKit.Start();
@@ -187,7 +187,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("=== PremiumUpgradePage", app.Do("tap Premium features"));
         }
 
-        [Fact] // 96 statistics, 97 per-test detail
+        [Fact] // statistics, per-test detail
         public void MotHistory_InsightsAndTestDetail()
         {
             using var app = VehicleKit.Start();
@@ -199,7 +199,7 @@ namespace GalveTor.Tests.Jobs.Vehicle
             Assert.Contains("=== MotDetailsPage \"MOT History\"", app.Do("tap Fail Test Date:   28 Apr 2026"));
         }
 
-        [Fact] // 97b mileage table and anomaly, 97c row to MOT detail
+        [Fact] // mileage table and anomaly, row to MOT detail
         public void Mileage_ShowsDiscrepancy_RowOpensMotDetail()
         {
             using var app = VehicleKit.Start();
