@@ -223,10 +223,10 @@ namespace GalveTor
                 }
 
                 // takes the first item in the collection (the latest date)
-                var oldestVehicle = orderedList[0];
+                var newestVehicle = orderedList[0];
 
                 // if we can parse the vehicle year we can set the age with confidence
-                if (int.TryParse(oldestVehicle.VehicleDetails.Year, out int dt))
+                if (int.TryParse(newestVehicle.VehicleDetails.Year, out int dt))
                 {
                     // take the current year away from the int of the year.
                     var calcYears = DateTime.Now.Year - dt;

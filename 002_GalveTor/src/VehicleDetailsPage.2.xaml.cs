@@ -511,14 +511,14 @@ namespace GalveTor {
             }
             else
             {
-                Product discountedDvsProductInfo = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.detailedvehiclespec").FirstOrDefault();
-                DetailedVehicleSpecFullPriceString = discountedDvsProductInfo?.LocalisedPrice ?? "";
+                Product fullPriceDvsProductInfo = products.Where(p => p.ProductId == "com.getgalvetor.galvetor.detailedvehiclespec").FirstOrDefault();
+                DetailedVehicleSpecFullPriceString = fullPriceDvsProductInfo?.LocalisedPrice ?? "";
 
-                DetailedVehicleSpecPriceString = "Detailed Spec  " + discountedDvsProductInfo?.LocalisedPrice;
-                if (discountedDvsProductInfo != null) DetailedSpecLevel = discountedDvsProductInfo.ProductId.ConvertAppStoreSkuToVehicleCheckTypeEnum();
+                DetailedVehicleSpecPriceString = "Detailed Spec  " + fullPriceDvsProductInfo?.LocalisedPrice;
+                if (fullPriceDvsProductInfo != null) DetailedSpecLevel = fullPriceDvsProductInfo.ProductId.ConvertAppStoreSkuToVehicleCheckTypeEnum();
 
-                Product fullPriceDvsProductInfo = products.Where(p => p.ProductId == "detailedvehiclespec.discounted").FirstOrDefault();
-                DetailedVehicleSpecDiscountedPriceString = fullPriceDvsProductInfo?.LocalisedPrice ?? "";
+                Product discountedDvsProductInfo = products.Where(p => p.ProductId == "detailedvehiclespec.discounted").FirstOrDefault();
+                DetailedVehicleSpecDiscountedPriceString = discountedDvsProductInfo?.LocalisedPrice ?? "";
             }
         }
 

@@ -71,7 +71,7 @@ namespace GalveTor.Services.InternetConnectivity
 			int errorRateLowerThresholdPercentage, int errorRateUpperThresholdPercentage, int numSamples, int monitorIntervalMs,
 			string pingUrl, bool showBannerEnabled)
 		{
-			var unchangedThresholds = this.latencyLowerThresholdMs == latencyLowerThresholdMs
+			var unchangedSettings = this.latencyLowerThresholdMs == latencyLowerThresholdMs
 						&& this.latencyUpperThresholdMs == latencyUpperThresholdMs
 						&& this.jitterLowerThresholdMs == jitterLowerThresholdMs
 						&& this.jitterUpperThresholdMs == jitterUpperThresholdMs
@@ -82,7 +82,7 @@ namespace GalveTor.Services.InternetConnectivity
 						&& this.numSamples == numSamples
 						&& this.pingUrl == pingUrl;
 
-			if (!networkMonitorEnabled || !unchangedThresholds)
+			if (!networkMonitorEnabled || !unchangedSettings)
 			{
 				StopNetworkMonitor();
 
