@@ -216,9 +216,9 @@ namespace GalveTor
 
 
 
-        static string[] PricesRegisteredMarch2001ToMarch2017Alternative_M   = new string[] {"£725", "£725", "£735",
-                                                                                                   "£61.25", "£385", "£770",
-                                                                                                   "£367.50", "£735"};
+        static string[] PricesRegisteredMarch2001ToMarch2017Alternative_M   = new string[] {"£725", "£725", "£761.25",
+                                                                                                   "£63.44", "£398.75", "£797.50",
+                                                                                                   "£380.63", "£761.26"};
 
 
         static string[] RegisteredApril2017StandardElec = new string[] {"£0", "£0", "£0",

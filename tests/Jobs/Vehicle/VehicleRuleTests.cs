@@ -24,14 +24,16 @@ namespace GalveTor.Tests.Jobs.Vehicle
         public VehicleRuleTests(RunningApp app) { _ = app; }
 
         [Theory]
-        [InlineData("PETROL", "128", "2016-05-12", "£160")]    // Mar 2001 - Mar 2017, band D (121-130 g/km)
-        [InlineData("PETROL", "100", "2016-05-12", "£0")]      // band A (up to 100 g/km)
-        [InlineData("DIESEL", "118", "2021-03-26", "£190")]    // from April 2017: flat standard rate
-        [InlineData("ELECTRICITY", "0", "2024-11-05", "£0")]   // from April 2017, zero emission
-        public void TaxRate_FollowsRegistrationDateFuelAndCo2(string fuel, string co2, string registered, string rate)
+        [InlineData("PETROL", "128", "2016-05-12", "£160", "£14")]    // Mar 2001 - Mar 2017, band D (121-130 g/km)
+        [InlineData("PETROL", "100", "2016-05-12", "£0", "N/A")]      // band A (up to 100 g/km)
+        [InlineData("GAS BI-FUEL", "374", "2009-07-01", "£725", "£63.44")] // alternative fuel, band M (over 255 g/km)
+        [InlineData("DIESEL", "118", "2021-03-26", "£190", "£16.63")] // from April 2017: flat standard rate
+        [InlineData("ELECTRICITY", "0", "2024-11-05", "£0", "£0")]    // from April 2017, zero emission
+        public void TaxRate_FollowsRegistrationDateFuelAndCo2(string fuel, string co2, string registered, string rate, string monthly)
         {
             var page = new VehicleTaxPage(VehicleKit.Car(fuel, co2, DateTime.Parse(registered)));
             Assert.Equal(rate, page.Rate);
+            Assert.Equal(monthly, page.DirectDebitMonthly);
         }
 
         [Fact]
