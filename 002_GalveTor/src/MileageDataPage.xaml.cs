@@ -536,12 +536,13 @@ namespace GalveTor
 			
 			for (int i = 0; i < GraphAndTableMotData.Count; i++)
 			{
-				if (IsOdometerDrop(i))
+				bool odometerDrop = IsOdometerDrop(i);
+				if (odometerDrop)
 				{
 					MileageDiscrepancy = true;
 				}
 				MileageGraphColors.Add(GetColorValues(i,
-					IsOdometerDrop(i),
+					odometerDrop,
 					i > 0 && GraphAndTableMotData[i].GraphMotData.OdometerOriginal != null,
 					GraphAndTableMotData[i].IsSalvage));
 				MileageChartEntry.Add(new SfGraphEntry(GraphAndTableMotData[i].GraphMotData.TestDate.Year.ToString(), String.Format("{0:N0}", GraphAndTableMotData[i].GraphMotData.Odometer)));                

@@ -354,11 +354,6 @@ namespace GalveTor
                         // The count is reset to zero to match the cleared selection.
                         SearchHistoryList.SelectedItems.Clear();
                         SearchHistoryDeleteButton.Text = "Delete " + SearchHistoryList.SelectedItems.Count + " Selected";
-
-                        if (SearchHistorySearchBar.Text.Length > 0)
-                        {
-                            SearchBar_OnTextChanged(null, new TextChangedEventArgs(SearchHistorySearchBar.Text, SearchHistorySearchBar.Text));
-                        }
                     }
                 }
                 else
@@ -377,11 +372,6 @@ namespace GalveTor
                     AnalyticsManager.RegisterEvent(this, Constants.ANALYTIC_EVENT_SEARCH_HISTORY, new Dictionary<string, string> { { "What", "Deleted All Vehicles" } });
 
                     VelmeVikService.Instance.DeleteAllSearchHistory();
-
-                    if (SearchHistorySearchBar.Text.Length > 0)
-                    {
-                        SearchBar_OnTextChanged(null, new TextChangedEventArgs(SearchHistorySearchBar.Text, SearchHistorySearchBar.Text));
-                    }
                 }
             }
             // This runs on every path, including cancel and an empty selection, so the page always
